@@ -6,8 +6,6 @@ using LanneDor.MELTANIA.DataAccessObjects;
 
 namespace LanneDor.MELTANIA.DataAccessObjects.Migrations
 {
-    [DbContext(typeof(MELTANIADatabaseContext))]
-    [Migration("20220612223038_TableUpdate-3")]
     public partial class TableUpdate3 : Migration
     {
         /// <summary>
