@@ -9,7 +9,10 @@ namespace LanneDor.MELTANIA.EntityModels
         [Key]
         public long AddressId { get; set; }
 
-        public Guid AddressGuid { get; set; }
+        /// <summary>
+        /// New rows, also those copied from a view model without a guid, get a fresh one.
+        /// </summary>
+        public Guid AddressGuid { get; set; } = Guid.NewGuid();
 
         public string AddressLine1 { get; set; }
 

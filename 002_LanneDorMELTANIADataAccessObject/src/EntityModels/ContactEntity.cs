@@ -11,7 +11,10 @@ namespace LanneDor.MELTANIA.EntityModels
 
         public string CompanyName { get; set; }
 
-        public Guid ContactGuid { get; set; }
+        /// <summary>
+        /// New rows, also those copied from a view model without a guid, get a fresh one.
+        /// </summary>
+        public Guid ContactGuid { get; set; } = Guid.NewGuid();
 
         public string ContactNumber { get; set; }
 

@@ -1,5 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
+using LanneDor.MELTANIA.Common;
 
 namespace LanneDor.MELTANIA.EntityModels
 {
@@ -18,7 +19,7 @@ namespace LanneDor.MELTANIA.EntityModels
         [Column(TypeName = "varchar(150)")]
         public string CurrencyTitle { get; set; }
 
-        public int CurrencyType { get; set; }
+        public CurrencyType CurrencyType { get; set; }
 
         public bool IsActive { get; set; }
     }

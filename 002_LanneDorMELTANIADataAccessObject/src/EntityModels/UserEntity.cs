@@ -26,7 +26,10 @@ namespace LanneDor.MELTANIA.EntityModels
 
         public long? UpdatedById { get; set; }
 
-        public Guid UserGuid { get; set; }
+        /// <summary>
+        /// New rows, also those copied from a view model without a guid, get a fresh one.
+        /// </summary>
+        public Guid UserGuid { get; set; } = Guid.NewGuid();
 
         [Required]
         [Column(TypeName = "varchar(150)")]
