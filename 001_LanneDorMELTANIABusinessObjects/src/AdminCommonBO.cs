@@ -18,18 +18,22 @@ namespace LanneDor.MELTANIA.BusinessObjects
     {
         #region "Private Objects"
         private readonly Template template;
+        private readonly IGeneric iGeneric;
         #endregion
         #region "Constructor"
         public AdminCommonBO(MELTANIAAuthDatabaseContext authContext, MELTANIADatabaseContext dbContext, AppSetting appSetting, IHttpContextAccessor httpContextAccessor)
             : base(authContext, dbContext, appSetting, httpContextAccessor)
         {
             template = new Template(appSetting.StoragePath);
+            iGeneric = new GenericBO(authContext, dbContext, appSetting, httpContextAccessor);
         }
         #endregion
 
         #region "Public Methods"
 
         #region "Company"
+        public List<Currency> GetCompanyCurrencies(Guid companyGuid) => iGeneric.GetCompanyCurrencies(companyGuid);
+
         public Company GetCompanyById(Guid companyGuid, bool isMaster = true, long? masterCompanyId = null)
         {
             try

@@ -57,5 +57,8 @@ namespace LanneDor.MELTANIA.ViewModels
 
     public class KeyValue
     {
+        public int Key { get; set; }
+
+        public string Value { get; set; }
     }
 }
