@@ -30,6 +30,16 @@ namespace LanneDor.MELTANIA.Common
         public JWTSetting JWTSetting { get; set; }
 
         public SmtpSetting SmtpSetting { get; set; }
+
+        /// <summary>
+        /// Extensions, with the dot, that uploads may have, separated by ',' or ';'; empty allows all.
+        /// </summary>
+        public string AllowedExtensions { get; set; }
+
+        /// <summary>
+        /// Largest upload in bytes; null means no limit.
+        /// </summary>
+        public long? MaxFileSize { get; set; }
     }
 
     /// <summary>
