@@ -31,6 +31,67 @@ namespace LanneDor.MELTANIA.BusinessObjects
             commonBO = new AdminCommonBO(authContext, dbContext, appSetting, httpContextAccessor);
             iGeneric = new GenericBO(authContext, dbContext, appSetting, httpContextAccessor);
         }
+
+        /// <summary>
+        /// The currencies of every company of the tenant, each with its company.
+        /// </summary>
+        public List<CompanyCurrency> GetCurrencies()
+        {
+            try
+            {
+                List<CompanyCurrency> currencies = new List<CompanyCurrency>();
+                var entities = this.DbContext.CompanyCurrencies.Include(c => c.Company)
+                                                                .Include(c => c.Currency)
+                                                                .Where(f => f.MasterCompanyId == this.MasterCompanyId
+                                                                            && f.Company.IsDeleted == false).ToList();
+
+                if (entities != null && entities.Count > 0)
+                {
+                    foreach (CompanyCurrencyEntity entity in entities)
+                    {
+                        var model = new CompanyCurrency();
+                        model.Company = new Company();
+                        model.Company.CompanyGuid = entity.Company.CompanyGuid;
+                        model.Company.CompanyName = Encryption.Decrypt(entity.Company.CompanyName);
+                        model.Currency = this.ToView(entity.Currency);
+                        model.Currency.CurrencyName = entity.Currency.CurrencyTitle;
+                        currencies.Add(model);
+                    }
+                }
+                return currencies;
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+
+        /// <summary>
+        /// The hedge pairs of every company of the tenant. Without includeNonExposure, only the
+        /// pairs whose currency has a company exposure row (of any year) are given.
+        /// </summary>
+        public List<HedgeCurrency> GetHedgeCurrencies(bool includeNonExposure = true)
+        {
+            try
+            {
+                List<HedgeCurrency> hedgeCurrencies = new List<HedgeCurrency>();
+                var companyGuids = this.DbContext.Companies.Where(f => (f.CompanyId == this.MasterCompanyId || f.MasterCompanyId == this.MasterCompanyId)
+                                                                        && f.IsDeleted == false).Select(s => s.CompanyGuid).ToList();
+                var exposures = this.DbContext.CompanyExposures.Where(f => f.MasterCompanyId == this.MasterCompanyId && f.IsDeleted == false).ToList();
+
+                foreach (Guid companyGuid in companyGuids)
+                {
+                    hedgeCurrencies.AddRange(this.iGeneric.GetAllHedgeCurrencies(companyGuid)
+                                                            .Where(f => includeNonExposure || exposures.Exists(e => e.CompanyId == f.CompanyId && e.CurrencyId == f.ToCurrency.CurrencyId)));
+                }
+                return hedgeCurrencies;
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+
         public List<Company> GetCompanies()
         {
             try
@@ -162,6 +223,155 @@ namespace LanneDor.MELTANIA.BusinessObjects
             return this.commonBO.SaveCompany(model, out long contactId);
         }
 
+        public List<Address> GetCompanyAddresses(Guid companyGuid)
+        {
+            try
+            {
+                List<Address> addresses = new List<Address>();
+                // Addresses are linked to the company through CompanyAddresses, which carries the
+                // tenant.
+                var items = from ca in this.DbContext.CompanyAddresses
+                            join c in this.DbContext.Companies
+                            on ca.CompanyId equals c.CompanyId
+                            join a in this.DbContext.Addresses.Include(a => a.Country)
+                            on ca.AddressId equals a.AddressId
+                            where c.CompanyGuid == companyGuid
+                                    && ca.MasterCompanyId == this.MasterCompanyId
+                                    && a.IsDeleted == false
+                            select a;
+                var entities = items.ToList();
+
+                if (entities != null && entities.Count > 0)
+                {
+                    foreach (AddressEntity entity in entities)
+                    {
+                        addresses.Add(this.commonBO.EntityToView(entity));
+                    }
+                }
+                return addresses;
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+
+        public Address GetAddressById(Guid addressGuid)
+        {
+            try
+            {
+                var items = from ca in this.DbContext.CompanyAddresses
+                            join a in this.DbContext.Addresses.Include(a => a.Country)
+                            on ca.AddressId equals a.AddressId
+                            where a.AddressGuid == addressGuid
+                                    && ca.MasterCompanyId == this.MasterCompanyId
+                                    && a.IsDeleted == false
+                            select a;
+                var entity = items.FirstOrDefault();
+
+                if (entity != null)
+                {
+                    return this.commonBO.EntityToView(entity);
+                }
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+
+            return null;
+        }
+
+        public Address SaveCompanyAddress(Guid companyGuid, Address model)
+        {
+            // The address is validated before anything is read or written.
+            ValidateModel(model);
+
+            AddressEntity entity;
+            if (model.AddressGuid.HasValue)    // Update scenario
+            {
+                var items = from ca in this.DbContext.CompanyAddresses
+                            join c in this.DbContext.Companies
+                            on ca.CompanyId equals c.CompanyId
+                            join a in this.DbContext.Addresses
+                            on ca.AddressId equals a.AddressId
+                            where c.CompanyGuid == companyGuid
+                                    && ca.MasterCompanyId == this.MasterCompanyId
+                                    && a.AddressGuid == model.AddressGuid
+                                    && a.IsDeleted == false
+                            select a;
+                entity = items.FirstOrDefault();
+
+                if (entity != null)
+                {
+                    entity = this.commonBO.ViewToEntity(model, entity);
+                    entity.UpdatedById = this.UserId;
+                    DbContext.SaveChanges();
+                }
+            }
+            else    // Save(Add) scenario
+            {
+                // The address is saved first so that its generated AddressId exists for the link.
+                entity = this.commonBO.ViewToEntity(model);
+                entity.CreatedById = this.UserId;
+                DbContext.Addresses.Add(entity);
+                DbContext.SaveChanges();
+
+                CompanyAddressEntity companyAddress = new CompanyAddressEntity();
+                companyAddress.AddressId = entity.AddressId;
+                companyAddress.CompanyId = GetCompanyId(companyGuid);
+                companyAddress.MasterCompanyId = MasterCompanyId;
+                DbContext.CompanyAddresses.Add(companyAddress);
+                DbContext.SaveChanges();
+            }
+
+            if (model.AddressGuid.HasValue == false)
+            {
+                model.AddressGuid = entity.AddressGuid;
+                this.Logger.SaveLog(LogTypes.Created, "Company address created, Address Name: " + model.AddressName, model, companyGuid, DTable.Companies);
+            }
+            else
+            {
+                this.Logger.SaveLog(LogTypes.Updated, "Company address updated, Address Name: " + model.AddressName, model, companyGuid, DTable.Companies);
+            }
+
+            return model;
+        }
+
+        public bool DeleteAddress(Guid addressGuid)
+        {
+            try
+            {
+                var items = from ca in this.DbContext.CompanyAddresses
+                            join c in this.DbContext.Companies
+                            on ca.CompanyId equals c.CompanyId
+                            join a in this.DbContext.Addresses
+                            on ca.AddressId equals a.AddressId
+                            where a.AddressGuid == addressGuid
+                                    && ca.MasterCompanyId == this.MasterCompanyId
+                                    && a.IsDeleted == false
+                            select new { Address = a, Company = c };
+                var item = items.FirstOrDefault();
+
+                if (item != null)
+                {
+                    // The address row is flagged; its company link stays.
+                    item.Address.IsDeleted = true;
+                    item.Address.UpdatedById = this.UserId;
+                    this.DbContext.SaveChanges();
+
+                    this.Logger.SaveLog(LogTypes.Deleted, "Company address deleted, Address Name: " + Encryption.Decrypt(item.Address.AddressName), item.Company.CompanyGuid, DTable.Companies);
+                    return true;
+                }
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+
+            return false;
+        }
+
         /// <summary>
         /// The stored currency set of the master company is replaced by the given list: missing
         /// ones are added and absent ones removed. An empty list removes every currency, and a null
@@ -180,6 +390,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                     var item = new CompanyCurrencyEntity()
                     {
                         CompanyId = MasterCompanyId,
+                        MasterCompanyId = MasterCompanyId,
                         CurrencyId = currency.CurrencyId.Value
                     };
 
@@ -318,6 +529,41 @@ namespace LanneDor.MELTANIA.BusinessObjects
 
             // The whole submitted list is attached to the log entry, not only the changed months.
             Logger.SaveLog(LogTypes.CompanyTurnoverSaved, $"Company turnover saved, Year: {year}", turnovers, companyGuid, DTable.CompanyTurnovers);
+        }
+
+        public List<CompanyExposure> GetCompanyExposure(Guid companyGuid, int year)
+        {
+            try
+            {
+                List<CompanyExposure> exposures = new List<CompanyExposure>();
+                // As for turnover, the company is matched by Guid and the rows by tenant and year.
+                var items = from ce in this.DbContext.CompanyExposures.Include(e => e.Currency)
+                            join c in this.DbContext.Companies
+                            on ce.CompanyId equals c.CompanyId
+                            where c.CompanyGuid == companyGuid
+                             && ce.MasterCompanyId == this.MasterCompanyId
+                             && ce.Year == year
+                             && ce.IsDeleted == false
+                            select ce;
+                var entities = items.ToList();
+
+                if (entities != null && entities.Count > 0)
+                {
+                    foreach (var entity in entities)
+                    {
+                        var model = new CompanyExposure();
+                        model.Currency = this.ToView(entity.Currency);
+                        model.ExposureValue = entity.ExposureValue;
+                        model.BaseRate = entity.BaseRate;
+                        exposures.Add(model);
+                    }
+                }
+                return exposures;
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
         }
 
         public void SaveCompanyExposure(Guid companyGuid, int year, List<CompanyExposure> exposures)
@@ -548,7 +794,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
             try
             {
                 List<User> users = new List<User>();
-                // Contact is included because Copy<User>() maps it into the view.
+                // Contact is included because it is copied into the view below.
                 var entities = this.DbContext.Users.Include(c => c.Contact)
                                                         .Where(f => f.MasterCompanyId == this.MasterCompanyId
                                                                         && f.IsDeleted == false).ToList();
@@ -558,6 +804,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                     foreach (UserEntity entity in entities)
                     {
                         var model = entity.Copy<User>();
+                        model.Contact = entity.Contact.Copy<Contact>();
                         users.Add(model);
                     }
                 }
@@ -580,6 +827,8 @@ namespace LanneDor.MELTANIA.BusinessObjects
             if (entity != null)
             {
                 User model = entity.Copy<User>();
+                model.Contact = entity.Contact.Copy<Contact>();
+                model.Address = entity.Address.Copy<Address>();
 
                 // A company admin is shown every module of the company. Any other role is shown
                 // only its own per-user module rows.
@@ -1236,6 +1485,158 @@ namespace LanneDor.MELTANIA.BusinessObjects
                     // The decrypted client name goes into the log message.
                     this.Logger.SaveLog(LogTypes.ClientDeleted, "Client deleted, Client Name: " + Encryption.Decrypt(entity.ClientName), clientGuid, DTable.Clients);
 
+                    return true;
+                }
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+
+            return false;
+        }
+
+        public List<Contact> GetClientContacts(Guid clientGuid)
+        {
+            try
+            {
+                List<Contact> contacts = new List<Contact>();
+                // Contacts are scoped through their client, which carries the tenant.
+                var items = from cc in this.DbContext.ClientContacts
+                            join cl in this.DbContext.Clients
+                            on cc.ClientId equals cl.ClientId
+                            join ct in this.DbContext.Contacts
+                            on cc.ContactId equals ct.ContactId
+                            where cl.ClientGuid == clientGuid
+                                    && cl.MasterCompanyId == this.MasterCompanyId
+                                    && cl.IsDeleted == false
+                                    && ct.IsDeleted == false
+                            select ct;
+                var entities = items.ToList();
+
+                if (entities != null && entities.Count > 0)
+                {
+                    foreach (ContactEntity entity in entities)
+                    {
+                        contacts.Add(this.commonBO.EntityToView(entity));
+                    }
+                }
+                return contacts;
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+
+        public Contact GetClientContactById(Guid contactGuid)
+        {
+            try
+            {
+                var items = from cc in this.DbContext.ClientContacts
+                            join cl in this.DbContext.Clients
+                            on cc.ClientId equals cl.ClientId
+                            join ct in this.DbContext.Contacts
+                            on cc.ContactId equals ct.ContactId
+                            where ct.ContactGuid == contactGuid
+                                    && cl.MasterCompanyId == this.MasterCompanyId
+                                    && cl.IsDeleted == false
+                                    && ct.IsDeleted == false
+                            select ct;
+                var entity = items.FirstOrDefault();
+
+                if (entity != null)
+                {
+                    return this.commonBO.EntityToView(entity);
+                }
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+
+            return null;
+        }
+
+        public Contact SaveClientContact(Guid clientGuid, Contact model)
+        {
+            // The contact is validated before any read or write.
+            ValidateModel(model);
+
+            ContactEntity entity;
+            if (model.ContactGuid.HasValue)    // Update scenario
+            {
+                var items = from cc in this.DbContext.ClientContacts
+                            join cl in this.DbContext.Clients
+                            on cc.ClientId equals cl.ClientId
+                            join ct in this.DbContext.Contacts
+                            on cc.ContactId equals ct.ContactId
+                            where cl.ClientGuid == clientGuid
+                                    && cl.MasterCompanyId == this.MasterCompanyId
+                                    && cl.IsDeleted == false
+                                    && ct.ContactGuid == model.ContactGuid
+                                    && ct.IsDeleted == false
+                            select ct;
+                entity = items.FirstOrDefault();
+
+                if (entity != null)
+                {
+                    entity = this.commonBO.ViewToEntity(model, entity);
+                    entity.UpdatedById = this.UserId;
+                    DbContext.SaveChanges();
+                }
+            }
+            else    // Save(Add) scenario
+            {
+                // The contact is saved first so that its generated ContactId exists for the link.
+                entity = this.commonBO.ViewToEntity(model);
+                entity.CreatedById = this.UserId;
+                DbContext.Contacts.Add(entity);
+                DbContext.SaveChanges();
+
+                ClientContactEntity clientContact = new ClientContactEntity();
+                clientContact.ClientId = GetClientId(clientGuid);
+                clientContact.ContactId = entity.ContactId;
+                DbContext.ClientContacts.Add(clientContact);
+                DbContext.SaveChanges();
+            }
+
+            if (model.ContactGuid.HasValue == false)
+            {
+                model.ContactGuid = entity.ContactGuid;
+                this.Logger.SaveLog(LogTypes.Created, "Client contact created, Email Id: " + model.EmailAddress, model, clientGuid, DTable.Clients);
+            }
+            else
+            {
+                this.Logger.SaveLog(LogTypes.Updated, "Client contact updated, Email Id: " + model.EmailAddress, model, clientGuid, DTable.Clients);
+            }
+
+            return model;
+        }
+
+        public bool DeleteClientContact(Guid contactGuid)
+        {
+            try
+            {
+                var items = from cc in this.DbContext.ClientContacts
+                            join cl in this.DbContext.Clients
+                            on cc.ClientId equals cl.ClientId
+                            join ct in this.DbContext.Contacts
+                            on cc.ContactId equals ct.ContactId
+                            where ct.ContactGuid == contactGuid
+                                    && cl.MasterCompanyId == this.MasterCompanyId
+                                    && cl.IsDeleted == false
+                                    && ct.IsDeleted == false
+                            select new { Contact = ct, Client = cl };
+                var item = items.FirstOrDefault();
+
+                if (item != null)
+                {
+                    item.Contact.IsDeleted = true;
+                    item.Contact.UpdatedById = this.UserId;
+                    this.DbContext.SaveChanges();
+
+                    this.Logger.SaveLog(LogTypes.Deleted, "Client contact deleted, Email Id: " + Encryption.Decrypt(item.Contact.EmailAddress), item.Client.ClientGuid, DTable.Clients);
                     return true;
                 }
             }
