@@ -87,7 +87,7 @@ namespace LanneDor.MELTANIA.Tests
         /// </summary>
         public MELTANIADatabaseContext Main(IHttpContextAccessor accessor) => new MELTANIADatabaseContext(new DbContextOptions<MELTANIADatabaseContext>(), AppSetting, accessor);
 
-        public static IHttpContextAccessor Anonymous() => new HttpContextAccessor { HttpContext = new DefaultHttpContext() };
+        public static IHttpContextAccessor Anonymous() => new TestDatabase.Request { HttpContext = new DefaultHttpContext() };
 
         /// <summary>
         /// The request of a signed-in user: the token's claims, as the host's JWT authentication

@@ -72,7 +72,16 @@ namespace LanneDor.MELTANIA.Tests
             new MELTANIAForexDatabaseContext(new DbContextOptionsBuilder<MELTANIAForexDatabaseContext>().UseNpgsql(Connection(database)).Options);
 
         public static IHttpContextAccessor Accessor(IEnumerable<Claim> claims) =>
-            new HttpContextAccessor { HttpContext = new DefaultHttpContext { User = new ClaimsPrincipal(new ClaimsIdentity(claims, "Test")) } };
+            new Request { HttpContext = new DefaultHttpContext { User = new ClaimsPrincipal(new ClaimsIdentity(claims, "Test")) } };
+
+        /// <summary>
+        /// One request: unlike HttpContextAccessor, which keeps one context per async flow, each
+        /// instance holds its own.
+        /// </summary>
+        public sealed class Request : IHttpContextAccessor
+        {
+            public HttpContext HttpContext { get; set; }
+        }
 
         public void Dispose()
         {
