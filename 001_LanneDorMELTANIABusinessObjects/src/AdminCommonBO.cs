@@ -364,7 +364,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
 
                     if (userEntity != null)
                     {
-                        if (userEntity.UserName != model.Contact.EmailAddress && IsUserExists(model.Contact.EmailAddress) == true)
+                        if (userEntity.UserName != model.Contact.EmailAddress.ToLower() && IsUserExists(model.Contact.EmailAddress) == true)
                         {
                             Logger.SaveLog(LogTypes.Update, "User already exists.", model.Contact.EmailAddress);
                             throw new ExceptionEx(HttpStatusCode.Conflict, "User already exists.");

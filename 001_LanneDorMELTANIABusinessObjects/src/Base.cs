@@ -43,7 +43,7 @@ namespace LanneDor.MELTANIA.BusinessObjects {
         /// </summary>
         public IEnumerable<System.Security.Claims.Claim> Claims => IsAuthenticated ? HttpContext.User.Claims : throw new ExceptionEx(System.Net.HttpStatusCode.Unauthorized, "Unauthorized Access", "");
 
-        public long UserId => Convert.ToInt64(this.Claims.FirstOrDefault(f => f.Type == "userid").Value);
+        public long UserId => Convert.ToInt64(this.Claims.FirstOrDefault(f => f.Type == "userid")?.Value);
         public Guid UserGuid => new Guid(this.Claims.FirstOrDefault(f => f.Type == "userguid").Value);
         public long MasterCompanyId => Convert.ToInt64(this.Claims.FirstOrDefault(f => f.Type == "mastercompanyid").Value);
         public Guid MasterCompanyGuid => new Guid(this.Claims.FirstOrDefault(f => f.Type == "mastercompanyguid").Value);

@@ -816,6 +816,10 @@ namespace LanneDor.MELTANIA.BusinessObjects
             if (user != null)
             {
                 var model = user.Copy<User>();
+                // Copy maps members of the same type only, so the included contact and address are
+                // mapped to their view models here.
+                model.Contact = user.Contact.Copy<Contact>();
+                model.Address = user.Address.Copy<Address>();
                 if (model.Address != null && user.Address != null)
                 {
                     if (user.Address.CountryId.HasValue)
