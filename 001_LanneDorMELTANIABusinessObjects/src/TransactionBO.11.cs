@@ -16,10 +16,8 @@ namespace LanneDor.MELTANIA.BusinessObjects
     /// Every read, save and delete is limited to the current master company, to rows that are not
     /// soft-deleted, and to the user's companies unless the user is an admin.
     /// </summary>
-    public class TransactionBO : Base, ITransaction
+    public partial class TransactionBO : Base, ITransaction
     {
-        private readonly EntityToModel entityToModel;
-        private readonly IForex iForex;
         public Utilisation GetUtilisationById(
           Guid utilisationGuid
         )
@@ -320,7 +318,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
 
                 // Only a rate with an effective date of yesterday is used; with none, the currency
                 // list stays empty and no rows are returned.
-                var currencyData = currenciesResult.ForexRates
+                var currencyData = currenciesResult
                     .Where(f => f.CurrencyCode == currency.CurrencyCode &&
                                 f.EffectiveDate.Date == DateTime.Today.AddDays(-1).Date)
                     .FirstOrDefault();
@@ -330,9 +328,9 @@ namespace LanneDor.MELTANIA.BusinessObjects
                     currencies.Add(new Currency()
                     {
                         CurrencyId = currency.CurrencyId,
-                        CurrencyGuid = currency.CurrencyGuid.ToString(),
+                        CurrencyGuid = currency.CurrencyId.ToString(),
                         CurrencyCode = currency.CurrencyCode,
-                        CurrencyName = currency.CurrencyName,
+                        CurrencyName = currency.CurrencyTitle,
                         CurrencyExchangeRate = NullToZero(currencyData.CurrencyExchangeRate),
                         NetOrderRate = NullToZero(currencyData.NetOrderRate),
                         LiveRate = NullToZero(currencyData.LiveRate)
@@ -341,21 +339,21 @@ namespace LanneDor.MELTANIA.BusinessObjects
             }
             else
             {
-                // Soft-deleted currencies are skipped; an unknown id leaves currency null, and the
+                // Inactive currencies are skipped; an unknown id leaves currency null, and the
                 // rate lookup after it then throws.
                 Currency currency = DbContext.Currencies
-                .Where(c => c.IsDeleted == false && c.CurrencyId == request.CurrencyId)
+                .Where(c => c.IsActive == true && c.CurrencyId == request.CurrencyId)
                 .Select(e => new Currency(e)
                 {
                     CurrencyId = e.CurrencyId,
-                    CurrencyGuid = e.CurrencyGuid.ToString(),
+                    CurrencyGuid = e.CurrencyId.ToString(),
                     CurrencyCode = e.CurrencyCode,
-                    CurrencyName = e.CurrencyName,
+                    CurrencyName = e.CurrencyTitle,
 
                 })
                 .FirstOrDefault();
 
-                var currencyData = currenciesResult.ForexRates
+                var currencyData = currenciesResult
                     .Where(f => f.CurrencyCode == currency.CurrencyCode &&
                                 f.EffectiveDate.Date == DateTime.Today.AddDays(-1).Date)
                     .FirstOrDefault();
@@ -378,7 +376,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
             List<RemittancePaymentEntity> dbEntities = new List<RemittancePaymentEntity>();
             if (request.CurrencyId == null)
             {
-                dbEntities = DbContext.RemittancePayments
+                dbEntities = DbContext.RemittancePayments.Include(f => f.Order).ThenInclude(o => o.Currency)
                     .Where(f => f.IsDeleted == false &&
                     f.MasterCompanyId == MasterCompanyId &&
                     f.RemittancePaymentType == RemittancePaymentType.Outward &&     // default remittance => OUTWARD
@@ -390,14 +388,14 @@ namespace LanneDor.MELTANIA.BusinessObjects
             }
             else
             {
-                dbEntities = DbContext.RemittancePayments
+                dbEntities = DbContext.RemittancePayments.Include(f => f.Order).ThenInclude(o => o.Currency)
                    .Where(f => f.IsDeleted == false &&
                    f.MasterCompanyId == MasterCompanyId &&
                    f.RemittancePaymentType == RemittancePaymentType.Outward &&     // default remittance => OUTWARD
                    f.UserSegment == request.UserSegment &&
                    (HasAdminRole ||
                     UserCompanies.Contains(f.Order.CompanyId)) &&
-                   f.Order.CompanyId == request.CurrencyId)
+                   f.Order.CurrencyId == request.CurrencyId)
                .OrderBy(o => o.CreatedTimestamp).ToList();
             }
 
@@ -424,7 +422,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
 
                     // The debit rate is the product of the live rate, the order margin rate and
                     // the row's own exchange rate; for example 83.2 × 1.001 × 1 = 83.2832.
-                    debitRate = NullToZero(debitExchangeRate) * NullToZero(model.OrderMarginRate) * entity.ExchangeRate.GetValueOrDefault();
+                    debitRate = NullToZero(debitExchangeRate) * NullToZero(model.OrderMarginRate) * entity.ExchangeRate;
 
                     debitamount = model.RemittancePaymentValue;
 
@@ -438,8 +436,8 @@ namespace LanneDor.MELTANIA.BusinessObjects
                         if (credit != null)
                         {
                             creditdate = credit.RemittancePaymentDate;
-                            decimal crCurrencyExchangeRate = currencies.Where(f => f.CurrencyCode == credit.RemittanceCurrency.CurrencyCode).Select(s => s.LiveRate).FirstOrDefault();
-                            creditRate = NullToZero(crCurrencyExchangeRate) * NullToZero(model.OrderMarginRate) * credit.ExchangeRate.GetValueOrDefault();
+                            decimal crCurrencyExchangeRate = currencies.Where(f => f.CurrencyCode == credit.Order.Currency.CurrencyCode).Select(s => s.LiveRate).FirstOrDefault();
+                            creditRate = NullToZero(crCurrencyExchangeRate) * NullToZero(model.OrderMarginRate) * credit.ExchangeRate;
                             creditAmount = credit.RemittancePaymentValue;
 
                             realisedPL = calculatePL(creditAmount, creditRate, debitamount, debitRate);
@@ -461,15 +459,15 @@ namespace LanneDor.MELTANIA.BusinessObjects
 
                             var crExchange = currencies.Where(f => f.CurrencyId == request.CurrencyId).Select(a => a.LiveRate).FirstOrDefault();
                             var crPremium = NullToZero(model.OrderMarginRate);
-                            var crCurrentContractRate =  NullToZero(crExchange)*NullToZero(crPremium)*credit.ExchangeRate.GetValueOrDefault();
-                            var crPreviousContractRate = NullToZero(currencies.Where(f => f.CurrencyId == request.CurrencyId).Select(s=>s.CurrencyExchangeRate).FirstOrDefault())* NullToZero(crPremium) * credit.ExchangeRate.GetValueOrDefault();
+                            var crCurrentContractRate =  NullToZero(crExchange)*NullToZero(crPremium)*credit.ExchangeRate;
+                            var crPreviousContractRate = NullToZero(currencies.Where(f => f.CurrencyId == request.CurrencyId).Select(s=>s.CurrencyExchangeRate).FirstOrDefault())* NullToZero(crPremium) * credit.ExchangeRate;
 
                             model.UnrealisedPlPerDay = NullToZero(calculatePL(creditAmount, crCurrentContractRate, debitamount, crPreviousContractRate));
 
-                            var spotCr = request.LiveRatesList.Where(f => f.CurrencyCode == credit.RemittanceCurrency.CurrencyCode).Select(a => a.LiveRate).FirstOrDefault();
+                            var spotCr = request.LiveRatesList.Where(f => f.CurrencyCode == credit.Order.Currency.CurrencyCode).Select(a => a.LiveRate).FirstOrDefault();
                             var crSpotRate = NullToZero(spotCr);
-                            var crAccountRatePrevious = NullToZero(crSpotRate) * NullToZero(crPremium) * credit.ExchangeRate.GetValueOrDefault();
-                            var crAccountRate = NullToZero(crSpotRate) * NullToZero(crPremium) * credit.ExchangeRate.GetValueOrDefault();
+                            var crAccountRatePrevious = NullToZero(crSpotRate) * NullToZero(crPremium) * credit.ExchangeRate;
+                            var crAccountRate = NullToZero(crSpotRate) * NullToZero(crPremium) * credit.ExchangeRate;
                             // Both account rates come from the same spot, premium and exchange
                             // rate, so the two rates passed are equal; the result is divided by
                             // the spot rate and rounded to 2 places. A spot rate of zero makes the
@@ -526,7 +524,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                         creditAmount = model.Credit.GetValueOrDefault();
                         realisedPL = calculatePL(creditAmount, creditRate, debitamount, debitRate);
 
-                        var contractRate = NullToZero(currencies.Where(f => f.CurrencyCode == credCurrency).Select(s => s.CurrencyExchangeRate).FirstOrDefault()) * NullToZero(model.OrderMarginRate) * entity.ExchangeRate.GetValueOrDefault();
+                        var contractRate = NullToZero(currencies.Where(f => f.CurrencyCode == credCurrency).Select(s => s.CurrencyExchangeRate).FirstOrDefault()) * NullToZero(model.OrderMarginRate) * entity.ExchangeRate;
                         // Realised PL
                         model.RealisedPL = ToDecimal(calculatePL(creditAmount, creditRate, debitamount, debitRate), 2);
 
@@ -534,8 +532,8 @@ namespace LanneDor.MELTANIA.BusinessObjects
 
                         var spotCr = request.LiveRatesList.Where(f => f.CurrencyCode == credCurrency).Select(a => a.SpotRate).FirstOrDefault();
                         var crSpotRate = NullToZero(spotCr);
-                        var crAccountRatePrevious = NullToZero(crSpotRate) * NullToZero(model.OrderMarginRate) * entity.ExchangeRate.GetValueOrDefault();
-                        var crAccountRate = NullToZero(crSpotRate) * NullToZero(model.OrderMarginRate) * entity.ExchangeRate.GetValueOrDefault();
+                        var crAccountRatePrevious = NullToZero(crSpotRate) * NullToZero(model.OrderMarginRate) * entity.ExchangeRate;
+                        var crAccountRate = NullToZero(crSpotRate) * NullToZero(model.OrderMarginRate) * entity.ExchangeRate;
                         model.UnrealisedDifferentialPL = ToDecimal(NullToZero(calculatePL(model.Credit, crAccountRatePrevious, debitamount, crAccountRate))/NullToZero(crSpotRate), 2);
 
                         var existingDiff = DbContext.RemittancePaymentsPLDifferentials.Where(l => l.RemittancePaymentId == model.RemittancePaymentId && l.CurrencyId == request.CurrencyId).FirstOrDefault();
@@ -600,6 +598,15 @@ namespace LanneDor.MELTANIA.BusinessObjects
                 }
             }
             return entries;
+        }
+
+        /// <summary>
+        /// The profit or loss of a credit against a debit, each at its own rate: credit × credit
+        /// rate less debit × debit rate, a missing amount counting as zero.
+        /// </summary>
+        private decimal calculatePL(decimal? creditAmount, decimal creditRate, decimal? debitAmount, decimal debitRate)
+        {
+            return NullToZero(creditAmount) * creditRate - NullToZero(debitAmount) * debitRate;
         }
     }
 }

@@ -30,7 +30,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
            .Where(f => f.Forward.MasterCompanyId == MasterCompanyId &&
                        f.Forward.Company.CompanyGuid == companyGuid &&
                        f.Forward.ForwardType == ForwardType.Hedge &&
-                       (contractType == null || f.Forward.ContractType == (int?)contractType) &&
+                       (contractType == null || f.Forward.ContractType == contractType) &&
                        (HasAdminRole || UserCompanies.Contains((long)f.Forward.CompanyId)) &&
                        !f.IsDeleted &&
                        !(bool)f.Forward.IsDeleted &&

@@ -28,7 +28,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                 .Include(f => f.FromCurrency).Include(f => f.ToCurrency)
                 .Where(f => f.MasterCompanyId == this.MasterCompanyId &&
                 (int)f.ForwardType == 1
-                && (contractType == null || (f.ContractType == (int)contractType.Value))
+                && (contractType == null || (f.ContractType == contractType.Value))
                 && (companyGuid == null || (f.Company != null && f.Company.CompanyGuid == companyGuid))
                 && (HasAdminRole || UserCompanies.Contains(f.CompanyId))
                 && !f.IsDeleted && !f.Company.IsDeleted

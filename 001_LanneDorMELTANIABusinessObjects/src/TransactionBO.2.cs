@@ -61,7 +61,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                     .Include(p => p.Product).Include(c => c.Currency).Include(u => u.MarketingUser).ThenInclude(c=>c.Contact)
                                 .Where(f => f.MasterCompanyId == this.MasterCompanyId &&
                                 (this.HasAdminRole || this.UserCompanies.Contains(f.CompanyId)) &&
-                                (request.ContractType == null || (f.OrderType == (int)request.ContractType)) &&
+                                (request.ContractType == null || (f.OrderType == request.ContractType)) &&
                                 (request.CompanyGuid == null || f.Company.CompanyGuid == request.CompanyGuid) && f.IsDeleted == false && f.Company.IsDeleted == false)
                 .OrderBy(o => o.CreatedTimestamp).ToList();
             if (data != null && data.Count > 0)
@@ -90,7 +90,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                               from marketing in marketingp.DefaultIfEmpty()
                               where p.MasterCompanyId == this.MasterCompanyId &&
                               (this.HasAdminRole || this.UserCompanies.Contains(p.CompanyId)) &&
-                              (type == null || ((refType == null || refType == DTable.Marketing) && ((marketing != null && marketing.ContractType == (int)type) || (marketing == null && p.OrderType == (int)type)))) &&
+                              (type == null || ((refType == null || refType == DTable.Marketing) && ((marketing != null && marketing.ContractType == type) || (marketing == null && p.OrderType == type)))) &&
                               (orderGuid == null || p.OrderGuid == orderGuid) && p.IsDeleted == false
                               select new
                               {
@@ -101,13 +101,13 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                   OrderDate = p.OrderDate,
                                   DeliveryPeriod = p.DeliveryPeriod,
                                   ExpiryDate = p.ExpiryDate,
-                                  OrderNumber = p.OrderNumber,
+                                  OrderNumber = p.OrderNo.ToString(),
                                   OrderType = marketing != null ? marketing.ContractType : p.OrderType,
-                                  OrderPrice = p.OrderPrice,
+                                  OrderPrice = p.ProductPrice,
                                   Tolerance = p.Tolerance,
                                   CurrencyName = p.Currency.CurrencyCode,
-                                  CurrencyGuid = p.Currency.CurrencyGuid,
-                                  CurrencyUnit = p.Currency.CurrencyUnit,
+                                  CurrencyGuid = p.Currency.CurrencyId.ToString(),
+                                  CurrencyUnit = p.Currency.CurrencySymbol,
 
                                   BrandGuid = p.Brand.BrandGuid,
                                   BrandName = Encryption.Decrypt(p.Brand.BrandName),
@@ -132,13 +132,13 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                   CategoryName = p.Product.CategoryName,
                                   CategoryTypeGuid = p.Product.CategoryTypeGuid,
                                   CategoryTypeName = p.Product.CategoryTypeName,
-                                  TheirRef = marketing != null ? marketing.Reference : p.Reference,
+                                  TheirRef = marketing != null ? marketing.Reference : p.OrderReference,
                                   ItemDescription = p.Product.ItemDescription != null ? Encryption.Decrypt(p.Product.ItemDescription) : null,
                                   Remarks = p.Remarks != null ? Encryption.Decrypt(p.Remarks) : null,
                                   IsDisable=p.IsDisable,
-                                  CompanyDivisionGuid=p.Division!=null?p.Division.CompanyDivisionGuid:null,
-                                  CompanyDivisionCode=p.Division!=null?p.Division.CompanyDivisionCode:null,
-                                  CompanyDivisionName=p.Division!=null?p.Division.CompanyDivisionName:null,
+                                  CompanyDivisionGuid=p.Division!=null?(Guid?)p.Division.DivisionGuid:null,
+                                  CompanyDivisionCode=p.Division!=null?p.Division.DivisionCode:null,
+                                  CompanyDivisionName=p.Division!=null?Encryption.Decrypt(p.Division.DivisionName):null,
                                   ReferenceType = marketing != null ? DTable.Marketing : DTable.Order,
                                   AdditionInformation = marketing != null ? marketing.AdditionInformation : null
                                   
@@ -169,7 +169,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                 Product = new Product { ProductGuid = c.ProductGuid, ProductName = c.ProductName, ProductCode = c.ProductCode },
                 OrderGuid = c.OrderGuid,
                 Currency = new Currency { CurrencyGuid = c.CurrencyGuid, CurrencyName = c.CurrencyName, CurrencyUnit = c.CurrencyUnit },
-                OrderType = (int)c.OrderType,
+                OrderType = c.OrderType,
                 IsClosed = c.IsClosed,
                 ReferenceType = c.ReferenceType,
                 AdditionInformation = c.AdditionInformation

@@ -10,11 +10,8 @@ using LanneDor.MELTANIA.BusinessObjects.Interfaces;
 
 namespace LanneDor.MELTANIA.BusinessObjects
 {
-    public class TransactionBO : Base, ITransaction
+    public partial class TransactionBO : Base, ITransaction
     {
-        private readonly Helpers.EntityToModel entityToModel;
-        private readonly IForex iForex;
-
         /// <summary>
         /// Returns null when the order is missing, deleted or outside the caller's companies. Only
         /// non-deleted invoices and payments are loaded, so the mark-to-market figures ignore

@@ -93,13 +93,13 @@ namespace LanneDor.MELTANIA.BusinessObjects
         public async Task<List<ForwardItem>> GetForwardItemList(Guid? companyGuid, Guid? orderGuid, ContractType? contractType = null, Guid? forwardItemGuid = null)
         {
             var forwards = DbContext.ForwardItems
-               .Include(c => c.Company)
+               .Include(c => c.Forward).ThenInclude(c => c.Company)
                .Include(d => d.Order)
-               .Include(c => c.Bank)
-               .Where(f => f.MasterCompanyId == MasterCompanyId
-               && (!companyGuid.HasValue || f.Company.CompanyGuid == companyGuid)
-               && (!orderGuid.HasValue || f.OrderGuid == orderGuid)
-               && (!contractType.HasValue || (int)f.ContractType == (int)contractType)
+               .Include(c => c.Forward).ThenInclude(c => c.Bank)
+               .Where(f => f.Forward.MasterCompanyId == MasterCompanyId
+               && (!companyGuid.HasValue || f.Forward.Company.CompanyGuid == companyGuid)
+               && (!orderGuid.HasValue || f.Order.OrderGuid == orderGuid)
+               && (!contractType.HasValue || (int)f.Forward.ContractType == (int)contractType)
                && (!forwardItemGuid.HasValue || f.ForwardItemGuid == forwardItemGuid)
                && !f.IsDeleted)
                .OrderByDescending(o => o.ForwardItemId).ToList();
@@ -230,13 +230,14 @@ namespace LanneDor.MELTANIA.BusinessObjects
             var invoiceList = new List<Invoice>();
             if (request != null)
             {
-                // The string Include paths load nested navigations of Borrowing and Forward for
-                // the mapper. Only the first 10 non-deleted invoices of the master company are
-                // fetched, with no ordering applied, so which 10 come back is up to the database.
-                var transactionEntities = DbContext.Invoices.Include("Forward.Company").Include("Borrowing.FromBankMaster")
-                    .Include("Borrowing.ToBankMaster").Include("Borrowing.Bank").Include("Borrowing.FromCompanyEntity")
-                    .Include("Borrowing.ToCompanyEntity").Include("Borrowing.FCYCurrency")
-                    .Include("Borrowing.INRCurrency").Include(x => x.Order).Include(c => c.Payments)
+                // The string Include paths load the invoice's company and the borrowings drawn
+                // against it (their bank, company, currency and the company's home currency). Only
+                // the first 10 non-deleted invoices of the master company are fetched, with no
+                // ordering applied, so which 10 come back is up to the database.
+                var transactionEntities = DbContext.Invoices.Include("Order.Company").Include("Borrowings.Bank")
+                    .Include("Borrowings.Bank").Include("Borrowings.Bank").Include("Borrowings.Company")
+                    .Include("Borrowings.Company").Include("Borrowings.FCYCurrency")
+                    .Include("Borrowings.Company.Currency").Include(x => x.Order).Include(c => c.RemittancePayments)
                     .Where(r => !r.IsDeleted && r.MasterCompanyId == MasterCompanyId).Take(10).ToList();
                 
                 if (transactionEntities != null && transactionEntities.Count > 0)

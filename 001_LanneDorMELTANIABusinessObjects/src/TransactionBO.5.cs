@@ -287,7 +287,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                 .Include(c => c.Bank)
                 .Include(c => c.FromCurrency)
                 .Include(c => c.ToCurrency)
-                .Include(f => f.ForwardItems.Where(s => s.IsDeleted == false))
+                .Include(f => f.Items.Where(s => s.IsDeleted == false))
                     .ThenInclude(o => o.Order)
                 .Where(f => f.MasterCompanyId == MasterCompanyId &&
                     (HasAdminRole || UserCompanies.Contains(f.CompanyId)) &&

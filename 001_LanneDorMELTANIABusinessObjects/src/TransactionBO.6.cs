@@ -42,11 +42,11 @@ namespace LanneDor.MELTANIA.BusinessObjects
                 var cancellations = await GetCancellations(forwardGuid);
                 if (cancellations is not null && cancellations.Count > 0)
                 {
-                    item.Cancelled = ToDecimal(cancellations.Sum(s => s.FCCancelledAmount), precision: 4);
-                    item.CancelledPL = ToDecimal(cancellations.Sum(s => s.CancellationPL ?? 0), precision: 4);
+                    item.Cancelled = ToDecimal(cancellations.Sum(s => s.FCCancelledAmount), decimals: 4);
+                    item.CancelledPL = ToDecimal(cancellations.Sum(s => s.CancellationPL ?? 0), decimals: 4);
                     // Outstanding equals hedge value minus realised minus cancelled, e.g. 100000 -
                     // 30000 - 20000 = 50000. It is recomputed only when cancellations exist.
-                    item.OutstandingValue = ToDecimal(item.HedgeValue - (item.Realised ?? 0) - (item.Cancelled ?? 0), precision: 4);
+                    item.OutstandingValue = ToDecimal(item.HedgeValue - (item.Realised ?? 0) - (item.Cancelled ?? 0), decimals: 4);
                 }
 
                 // Options are valued to the end of the delivery window, while other contract types
@@ -95,7 +95,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                     var pair = item.HedgeCurrency.ToCurrency.CurrencyCode + item.Company.Currency.CurrencyCode;
                     var rate = await iForex.GetLiveRate(pair);
                     if (rate is not null)
-                        item.MTMValue = ToDecimal((item.MTMValue ?? 0) * (rate.LastTradedPrice ?? 0), precision: 4);
+                        item.MTMValue = ToDecimal((item.MTMValue ?? 0) * (rate.LastTradedPrice ?? 0), decimals: 4);
                 }
                 return item;
             }

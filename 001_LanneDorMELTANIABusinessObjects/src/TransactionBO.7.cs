@@ -27,7 +27,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                                   .Include(c => c.FCYCurrency)
                                                   .Where(f => f.MasterCompanyId == MasterCompanyId &&
                                                               (HasAdminRole || UserCompanies.Contains(f.CompanyId)) &&
-                                                              (!request.ContractType.HasValue || f.ContractType == (int)request.ContractType) &&
+                                                              (!request.ContractType.HasValue || f.ContractType == request.ContractType) &&
                                                               (!request.CompanyGuid.HasValue || (f.Company != null && f.Company.CompanyGuid == request.CompanyGuid)) &&
                                                               !f.IsDeleted)
                                                   .OrderBy(o => o.CreatedTimestamp)
@@ -60,7 +60,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                                       .Where(f => f.MasterCompanyId == MasterCompanyId &&
                                                                   (HasAdminRole || UserCompanies.Contains(f.CompanyId)) &&
                                                                   (!companyGuid.HasValue || (f.Company != null && f.Company.CompanyGuid == companyGuid)) &&
-                                                                  (!contractType.HasValue || f.ContractType == (int)contractType) &&
+                                                                  (!contractType.HasValue || f.ContractType == contractType) &&
                                                                       !f.IsDeleted)
                                                       .OrderBy(o => o.CreatedTimestamp)
                                                       .ToList();

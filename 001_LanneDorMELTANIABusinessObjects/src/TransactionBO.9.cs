@@ -89,6 +89,37 @@ namespace LanneDor.MELTANIA.BusinessObjects
         }
 
         /// <summary>
+        /// The company's EEFC credits (order receipts and opening balances, the rows
+        /// GetEEFCRemittancePayments lists) with what is left of each after the payments linked to
+        /// it, in the way of GetAdvanceRemittancePayments: used-up credits are dropped except the
+        /// one named by remittancePaymentGuid.
+        /// </summary>
+        public List<RemittancePayment> GetEEFCList(Guid companyGuid, Guid remittancePaymentGuid)
+        {
+            var mData = new List<RemittancePayment>();
+            var dbRemPay = DbContext.RemittancePayments.Include(r => r.Order).ThenInclude(o => o.Currency)
+                .Where(r => r.Order.Company.CompanyGuid == companyGuid &&
+                            (HasAdminRole || UserCompanies.Contains(r.Order.CompanyId)) &&
+                            (r.ReferenceType == TransactionType.Order ||
+                             r.RemittancePaymentType == RemittancePaymentType.OpeningBalance) &&
+                            r.MasterCompanyId == MasterCompanyId && !r.IsDeleted).OrderBy(o => o.RemittancePaymentDate)
+                .ThenBy(o => o.CreatedTimestamp).ToList();
+            var ids = dbRemPay.Select(s => (long?)s.RemittancePaymentId).ToList();
+            var dbLinkedRemPay = DbContext.RemittancePayments.Where(r => ids.Contains(r.LinkRemittancePaymentId) &&
+                r.MasterCompanyId == MasterCompanyId && !r.IsDeleted).ToList();
+            foreach (var entity in dbRemPay)
+            {
+                var mRemPay = entityToModel.View(entity);
+                mRemPay.OutstandingBalance = mRemPay.RemittancePaymentValue - dbLinkedRemPay
+                    .FindAll(f => f.LinkRemittancePaymentId == entity.RemittancePaymentId).Sum(s => s.RemittancePaymentValue);
+                if (mRemPay.OutstandingBalance.Value > 0 ||
+                    mRemPay.RemittancePaymentGuid == remittancePaymentGuid) mData.Add(mRemPay);
+            }
+
+            return mData;
+        }
+
+        /// <summary>
         /// Entries are ordered by order, then payment date, then creation time; non-admin users see
         /// only their own companies.
         /// </summary>

@@ -29,6 +29,29 @@ namespace LanneDor.MELTANIA.BusinessObjects
             iForex = new ForexBO(dbContext, fdbContext, appSetting, httpContextAccessor, cache);
             iGeneric = new GenericBO(authContext, dbContext, appSetting, httpContextAccessor);
         }
+        /// <summary>
+        /// The master company and the companies under it, as AdminBO.GetCompanies lists them;
+        /// non-admin users get only their own companies. Names are decrypted and sorted in memory.
+        /// </summary>
+        public List<Company> GetCompanyList()
+        {
+            try
+            {
+                List<Company> companies = new();
+                var dbCompanies = DbContext.Companies.Include(c => c.Currency).Where(f => (f.CompanyId == MasterCompanyId || f.MasterCompanyId == MasterCompanyId) && (HasAdminRole || UserCompanies.Contains(f.CompanyId)) && !f.IsDeleted).ToList();
+                foreach (var item in dbCompanies)
+                {
+                    Company company = new() { CompanyGuid = item.CompanyGuid, CompanyName = Encryption.Decrypt(item.CompanyName), IsMaster = item.IsMaster };
+                    if (item.Currency != null) company.Currency = ToView(item.Currency);
+                    companies.Add(company);
+                }
+                return companies.OrderBy(o => o.CompanyName).ToList();
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
         public List<User> GetUsers()
         {
             try

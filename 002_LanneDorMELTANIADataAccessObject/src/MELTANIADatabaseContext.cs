@@ -80,6 +80,10 @@ namespace LanneDor.MELTANIA.DataAccessObjects
 
         public DbSet<UserDataEntity> UserData { get; set; }
 
+        public DbSet<MarketingEntity> Marketings { get; set; }
+
+        public DbSet<RemittancePaymentsPLDifferential> RemittancePaymentsPLDifferentials { get; set; }
+
         /// <summary>
         /// Only the synchronous overload stamps BaseEntity fields before saving.
         /// </summary>

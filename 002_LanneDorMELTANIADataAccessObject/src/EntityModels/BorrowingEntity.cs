@@ -35,7 +35,7 @@ namespace LanneDor.MELTANIA.EntityModels
         [Column(TypeName = "varchar(200)")]
         public string ContractNo { get; set; }
 
-        public int ContractType { get; set; }
+        public ContractType ContractType { get; set; }
 
         public decimal? ConversionRate { get; set; }
 

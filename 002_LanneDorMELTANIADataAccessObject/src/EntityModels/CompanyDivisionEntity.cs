@@ -23,6 +23,9 @@ namespace LanneDor.MELTANIA.EntityModels
 
         public long? UpdatedById { get; set; }
 
+        // Read by TransactionBO.GetOrderList (TableUpdate-11).
+        public string DivisionCode { get; set; }
+
         public CompanyEntity Company { get; set; }
 
         public CompanyEntity MasterCompany { get; set; }

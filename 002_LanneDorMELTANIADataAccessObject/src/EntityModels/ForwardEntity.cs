@@ -26,7 +26,7 @@ namespace LanneDor.MELTANIA.EntityModels
         [Column(TypeName = "varchar(200)")]
         public string ContractNo { get; set; }
 
-        public int ContractType { get; set; }
+        public ContractType ContractType { get; set; }
 
         public decimal? ConversionValue { get; set; }
 
@@ -85,6 +85,9 @@ namespace LanneDor.MELTANIA.EntityModels
         public TradeType TradeType { get; set; }
 
         public long? UpdatedById { get; set; }
+
+        // Queried by TransactionBO.GetForwardOutstandingList (TableUpdate-11); 0 = OPEN.
+        public ContractStatus ContractStatus { get; set; }
 
         public BankEntity Bank { get; set; }
 

@@ -32,6 +32,9 @@ namespace LanneDor.MELTANIA.EntityModels
 
         public long? UpdatedById { get; set; }
 
+        // The order reference of an item linked to no order (TableUpdate-11).
+        public string OrderReference { get; set; }
+
         public ForwardEntity Forward { get; set; }
 
         public OrderEntity Order { get; set; }

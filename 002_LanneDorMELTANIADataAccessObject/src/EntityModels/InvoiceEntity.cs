@@ -20,7 +20,7 @@ namespace LanneDor.MELTANIA.EntityModels
 
         public bool? CommercialInvoiceDoc { get; set; }
 
-        public int ContractType { get; set; }
+        public ContractType ContractType { get; set; }
 
         public long? CreatedById { get; set; }
 
@@ -89,5 +89,10 @@ namespace LanneDor.MELTANIA.EntityModels
         public VesselEntity Vessel { get; set; }
 
         public ICollection<RemittancePaymentEntity> RemittancePayments { get; set; } = new List<RemittancePaymentEntity>();
+
+        /// <summary>
+        /// The borrowings drawn against this invoice (BorrowingEntity.Invoice seen from here).
+        /// </summary>
+        public ICollection<BorrowingEntity> Borrowings { get; set; } = new List<BorrowingEntity>();
     }
 }

@@ -60,7 +60,7 @@ namespace LanneDor.MELTANIA.EntityModels
         [Column(TypeName = "varchar(200)")]
         public string OrderReference { get; set; }
 
-        public int OrderType { get; set; }
+        public ContractType OrderType { get; set; }
 
         public decimal? PremiumValue { get; set; }
 
@@ -79,6 +79,29 @@ namespace LanneDor.MELTANIA.EntityModels
         public Status? Status { get; set; }
 
         public long? UpdatedById { get; set; }
+
+        // Read by TransactionBO.GetOrderList (TableUpdate-11).
+        public long? MarketingId { get; set; }
+
+        [Column(TypeName = "timestamp without time zone")]
+        public DateTime? DeliveryPeriod { get; set; }
+
+        [Column(TypeName = "timestamp without time zone")]
+        public DateTime? ExpiryDate { get; set; }
+
+        public decimal? Tolerance { get; set; }
+
+        public decimal? ConsumedQuantity { get; set; }
+
+        public Guid? OrderDetailGuid { get; set; }
+
+        public string OrderDetailCode { get; set; }
+
+        public bool? IsBufferSecured { get; set; }
+
+        public bool? IsClosed { get; set; }
+
+        public bool? IsDisable { get; set; }
 
         public BrandEntity Brand { get; set; }
 

@@ -42,6 +42,29 @@ namespace LanneDor.MELTANIA.EntityModels
 
         public long? UpdatedById { get; set; }
 
+        // Read by TransactionBO.GetOrderList (TableUpdate-11).
+        public string GenderName { get; set; }
+
+        public Guid? GenderGuid { get; set; }
+
+        public string ColorName { get; set; }
+
+        public Guid? ColorGuid { get; set; }
+
+        public string SeasonName { get; set; }
+
+        public Guid? SeasonGuid { get; set; }
+
+        public string CategoryName { get; set; }
+
+        public Guid? CategoryGuid { get; set; }
+
+        public string CategoryTypeName { get; set; }
+
+        public Guid? CategoryTypeGuid { get; set; }
+
+        public string ItemDescription { get; set; }
+
         public BrandEntity Brand { get; set; }
 
         public CompanyEntity Company { get; set; }

@@ -79,11 +79,19 @@ namespace LanneDor.MELTANIA.EntityModels
 
         public long? UpdatedById { get; set; }
 
+        // TableUpdate-11: the forward item a payment is booked against, and the user segment
+        // TransactionBO.GetEEFCOutstandings filters on.
+        public long? ForwardItemId { get; set; }
+
+        public string UserSegment { get; set; }
+
         public BankEntity Bank { get; set; }
 
         public BorrowingEntity Borrowing { get; set; }
 
         public ForwardEntity Forward { get; set; }
+
+        public ForwardItemEntity ForwardItem { get; set; }
 
         public InvoiceEntity Invoice { get; set; }
 

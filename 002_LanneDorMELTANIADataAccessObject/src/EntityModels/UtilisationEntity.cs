@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
+using LanneDor.MELTANIA.Common;
 
 namespace LanneDor.MELTANIA.EntityModels
 {
@@ -23,7 +24,7 @@ namespace LanneDor.MELTANIA.EntityModels
 
         public string Remarks { get; set; }
 
-        public int? Status { get; set; }
+        public Status? Status { get; set; }
 
         public long? UpdatedById { get; set; }
 
