@@ -92,6 +92,16 @@ namespace LanneDor.MELTANIA.BusinessObjects
             }
         }
 
+        /// <summary>
+        /// The oldest borrowing of the master company, drawn on or before the date, that still has
+        /// an outstanding value; null when there is none.
+        /// </summary>
+        public BorrowingEntity GetFifoBorrowing(DateTime date, long masterCompanyId, List<BorrowingEntity> borrowings)
+        {
+            return borrowings?.Where(f => f.MasterCompanyId == masterCompanyId && f.BorrowingDate <= date && f.OutstandingValue > 0)
+                              .OrderBy(o => o.BorrowingDate).ThenBy(o => o.BorrowingId).FirstOrDefault();
+        }
+
         public List<Company> GetCompanies()
         {
             try

@@ -17,7 +17,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
         /// deleted, and sets OutstandingValue on each. Passing ForwardType.Forward returns every
         /// type instead of filtering.
         /// </summary>
-        public async Task<List<ForwardEntity>> LoadAllByForwardType(ForwardType forwardType)
+        public async Task<List<ForwardEntity>> GetForwardList(ForwardType forwardType)
         {
             var result = await DbContext.Forwards
                                 .Include(c => c.Company).ThenInclude(c => c.Currency)
@@ -59,8 +59,8 @@ namespace LanneDor.MELTANIA.BusinessObjects
             try
             {
                 var companies = await DbContext.Companies.Where(f => f.MasterCompanyId == MasterCompanyId && !f.IsDeleted).ToListAsync();
-                var currencies = DataManager.Currency.All.Where(f => !f.IsDeleted).ToList();
-                var countries = DataManager.Country.All.Where(f => !f.IsDeleted).ToList();
+                var currencies = DbContext.Currencies.Where(f => f.IsActive).ToList();
+                var countries = DbContext.Countries.Where(f => f.IsActive).ToList();
                 foreach (DataRow dr in dt.Rows)
                 {
                     var company = companies.FirstOrDefault(f => Compare(f.CompanyName, dr["CompanyName"]));
@@ -81,23 +81,23 @@ namespace LanneDor.MELTANIA.BusinessObjects
                         var addresDBO = await DbContext.Addresses.AddAsync(address);
                         // Saved here so that address.AddressId is populated before the client
                         // refers to it.
-                        await SaveChangesAsync();
+                        await DbContext.SaveChangesAsync();
 
                         ClientEntity clientEntity = new ClientEntity
                         {
                             CompanyId = company.CompanyId,
                             AddressId = address.AddressId,
                             IsHedgingAllowed = ToBoolean(dr["AllowHedging"]),
-                            MaximumFXLimit = ToDecimal(dr["MaximumFXLimit"]),
+                            MaximumFXLimit = ParseDecimal(dr["MaximumFXLimit"]),
                             MaximumFXLimitCurrencyId = limitCurrency?.CurrencyId ?? 0,
-                            MaximumBorrowingLimit = ToDecimal(dr["MaximumFXBorrowingLimit"]),
+                            MaximumBorrowingLimit = ParseDecimal(dr["MaximumFXBorrowingLimit"]),
                             MaximumBorrowingLimitCurrencyId = limitCurrency?.CurrencyId ?? 0,
                             IsDeleted = false
                         };
 
                         var ClientDBO = await DbContext.Clients.AddAsync(clientEntity);
                         // Saved so the client id exists before the currency links are added.
-                        await SaveChangesAsync();
+                        await DbContext.SaveChangesAsync();
 
                         // Codes are split on commas only, so surrounding spaces stay part of each
                         // code. Codes that match no currency are ignored.
@@ -113,7 +113,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                     IsDeleted = false
                                 });
 
-                                await SaveChangesAsync();
+                                await DbContext.SaveChangesAsync();
                             }
                         }
                     }

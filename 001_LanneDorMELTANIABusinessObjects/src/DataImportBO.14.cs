@@ -17,7 +17,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
     /// <summary>
     /// Data import business object
     /// </summary>
-    public class DataImportBO : Base, Interfaces.IDataImport
+    public partial class DataImportBO : Base, Interfaces.IDataImport
     {
         #region Client excel
 
@@ -25,7 +25,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
         /// Import client from Excel
         /// </summary>
         /// <param name="dt">Client data table</param>
-        public async Task ImportClients(DataTable dt)
+        public async Task ProcessClientExcelData(DataTable dt)
         {
             //check
             string message = string.Empty;

@@ -19,7 +19,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
         /// Imports one company per data row in three passes: check the columns, validate every row,
         /// then save. Problems are collected as HTML fragments and thrown together as a BadRequest.
         /// </summary>
-        public async Task Import(DataTable dt)
+        public async Task ProcessCompanyExcelData(DataTable dt)
         {
             string message = string.Empty;
 

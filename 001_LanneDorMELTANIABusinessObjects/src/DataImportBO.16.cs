@@ -16,6 +16,14 @@ namespace LanneDor.MELTANIA.BusinessObjects
         #region Order Import
 
         /// <summary>
+        /// The order import of the interface is this one, the fuller of the two forms of the job.
+        /// ProcessOrderExcelData in DataImportBO.2.cs, the other form (price terms, receiving
+        /// currency, opening ledger balance, FIFO borrowing; no division, product or master
+        /// company), stays a method of its own.
+        /// </summary>
+        Task IDataImport.ProcessOrderExcelData(DataTable dt) => ImportOrder(dt);
+
+        /// <summary>
         /// Checks the sheet's columns, then validates every row, and saves only if no row produced
         /// an error. All messages are gathered into one HTML string and thrown together as a
         /// BadRequest.
@@ -109,7 +117,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                     errors += string.Format("<strong>OrderReference: {0}</strong> at <strong>row number {1}</strong> in Excel file already exists in the excel or in the system.<br/>", entity.OrderReference, rowIndex);
                                 }
 
-                                var division = divisions.Find(x => x.Division.ToLower() == ToLower(dr["Division"]));
+                                var division = divisions.Find(x => x.DivisionName.ToLower() == ToLower(dr["Division"]));
                                 if (division == null)
                                 {
                                     errors += string.Format("<strong>Division</strong> is invalid or does not exist in the system at <strong>row number {0}</strong> in Excel file.<br/>", rowIndex);
@@ -122,7 +130,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                     // matched. A row with a bad division therefore never reports a
                                     // marketing error.
                                     var marketingUserName = ToLower(dr["Marketing"]);
-                                    var user = users.Find(x => x.MarketingUserName.ToLower() == marketingUserName);
+                                    var user = users.Find(x => x.Contact.EmailAddress.ToLower() == marketingUserName || (x.Contact.FirstName + " " + x.Contact.LastName).ToLower() == marketingUserName);
                                     if (user == null)
                                     {
                                         errors += string.Format("<strong>Marketing</strong> is invalid or does not exist in the system at <strong>row number {0}</strong> in Excel file.<br/>", rowIndex);
@@ -131,7 +139,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                 }
 
                                 var clientName = ToLower(dr["BuyerSeller"]);
-                                var client = clients.Find(x => x.Client.ToLower() == clientName);
+                                var client = clients.Find(x => x.ClientName.ToLower() == clientName);
                                 if (client == null)
                                 {
                                     errors += string.Format("<strong>BuyerSeller</strong> is invalid or does not exist in the system at <strong>row number {0}</strong> in Excel file.<br/>", rowIndex);
@@ -139,7 +147,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                 else entity.ClientId = client.ClientId;
 
                                 var brandName = ToLower(dr["Brand"]);
-                                var brand = brands.Find(x => x.Brand.ToLower() == brandName);
+                                var brand = brands.Find(x => x.BrandName.ToLower() == brandName);
                                 if (brand == null)
                                 {
                                     errors += string.Format("<strong>Brand</strong> is invalid or does not exist in the system at <strong>row number {0}</strong> in Excel file.<br/>", rowIndex);
@@ -147,7 +155,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                 else entity.BrandId = brand.BrandId;
 
                                 var productName = ToLower(dr["Product"]);
-                                var product = products.Find(x => x.Product.ToLower() == productName);
+                                var product = products.Find(x => x.ProductName.ToLower() == productName);
                                 if (product == null)
                                 {
                                     errors += string.Format("<strong>Product</strong> is invalid or does not exist in the system at <strong>row number {0}</strong> in Excel file.<br/>", rowIndex);

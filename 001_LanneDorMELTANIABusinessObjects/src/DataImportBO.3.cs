@@ -438,7 +438,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                         entity.ExpectedRemittanceDate = ParseDateTime(dr["ExpectedRemittanceDate"]);
                                         // Remarks are stored encrypted, and an empty remark is
                                         // passed through the encryption as well.
-                                        entity.Remarks = LanneDor.MELTANIA.Common.Encryption.Encrypt(ToString(dr["Remarks"]));
+                                        entity.Remarks = Encryption.Encrypt(ToString(dr["Remarks"]));
                                         entity.CreatedTimestamp = DateTime.UtcNow;
                                         // Imported invoices are marked as having every supporting
                                         // document.

@@ -11,10 +11,8 @@ using LanneDor.MELTANIA.ViewModels;
 
 namespace LanneDor.MELTANIA.BusinessObjects
 {
-    public class DataImportBO : Base, IDataImport
+    public partial class DataImportBO : Base, IDataImport
     {
-        private readonly IAdmin iAdmin;
-
         #region ProcessForwardItemUpdateExcelData
 
         /// <summary>
@@ -124,7 +122,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                 #endregion
 
                                 #region HedgeValue
-                                if (HasValue(dr["OrderReference"]))
+                                if (HasValue(dr["HedgeValue"]))
                                 {
                                     forwardItem.HedgeValue = ParseDecimal(dr["HedgeValue"]);
                                     if (forwardItem.HedgeValue <= 0)

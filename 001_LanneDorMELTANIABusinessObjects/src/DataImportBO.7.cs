@@ -99,7 +99,8 @@ namespace LanneDor.MELTANIA.BusinessObjects
                             #region CompanyName
                             // The company is resolved first because the order, bank, currency and
                             // duplicate-contract checks below all use the borrowing's CompanyId or
-                            // Company.CompanyGuid.
+                            // the Guid of its company.
+                            Guid companyGuid = borrowing.Company.CompanyGuid;
                             if (HasValue(dr["CompanyName"]))
                             {
                                 var companyName = dr["CompanyName"];
@@ -110,8 +111,9 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                 {
                                     borrowing.CompanyId = company.CompanyId;
                                     // The currency lookup compares against this Guid, so it must
-                                    // be updated together with CompanyId.
-                                    borrowing.Company.CompanyGuid = company.CompanyGuid;
+                                    // be updated together with CompanyId (the loaded company row
+                                    // itself is left as it is).
+                                    companyGuid = company.CompanyGuid;
                                 }
                             }
                             #endregion
@@ -264,7 +266,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                 {
                                     // The currency code is compared ignoring case, and the
                                     // currency must be set up for the borrowing's company.
-                                    var currencycompany = currencyList.Find(f => f.Company.CompanyGuid == borrowing.Company.CompanyGuid && f.Currency.CurrencyCode.ToLower() == currency.ToLower());
+                                    var currencycompany = currencyList.Find(f => f.Company.CompanyGuid == companyGuid && f.Currency.CurrencyCode.ToLower() == currency.ToLower());
                                     if (currencycompany == null)
                                         error += $"<strong>FCYCurrency: {currency}</strong> at <strong>row number {rowNumber}</strong> in Excel file does not exist in the system.<br/>";
                                     else

@@ -24,6 +24,45 @@ namespace LanneDor.MELTANIA.BusinessObjects
             iGeneric = new GenericBO(authContext, dbContext, appSetting, httpContextAccessor);
         }
 
+        async Task<List<CompanyEntity>> GetCompanyList()
+        {
+            try
+            {
+                // The master company itself (its CompanyId is the MasterCompanyId) and the companies
+                // under it, limited like the lists below. The name comes back decrypted, so rows
+                // are matched on the name the user typed.
+                return await DbContext.Companies.Where(c => (c.CompanyId == MasterCompanyId || c.MasterCompanyId == MasterCompanyId) && (HasAdminRole || UserCompanies.Contains(c.CompanyId)) && !c.IsDeleted).Select(c => new CompanyEntity()
+                {
+                    CompanyId = c.CompanyId,
+                    CompanyGuid = c.CompanyGuid,
+                    CompanyName = Encryption.Decrypt(c.CompanyName),
+                    CurrencyId = c.CurrencyId
+                }).ToListAsync();
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+
+        /// <summary>
+        /// The next number of the OrderNumbers sequence, the one the database draws a new order's
+        /// OrderNo from when it is left empty.
+        /// </summary>
+        async Task<long?> GetNextOrderNo()
+        {
+            return await DbContext.Database.SqlQueryRaw<long>("SELECT nextval('\"OrderNumbers\"') AS \"Value\"").SingleAsync();
+        }
+
+        /// <summary>
+        /// A Yes/No or True/False cell as a bool; anything else, and an empty cell, is false.
+        /// </summary>
+        bool ToBoolean(object value)
+        {
+            string text = ToString(value).Trim();
+            return string.Equals(text, "yes", StringComparison.OrdinalIgnoreCase) || (bool.TryParse(text, out bool result) && result);
+        }
+
         async Task<List<CompanyDivisionEntity>> GetDivisionList()
         {
             try

@@ -20,6 +20,16 @@ namespace LanneDor.MELTANIA.BusinessObjects.Interfaces
 
         #endregion
 
+        #region Borrowing
+
+        /// <summary>
+        /// Picks, first in first out, the borrowing an order of the given date draws on from a list
+        /// already loaded (the data import's borrowings, with their outstanding values).
+        /// </summary>
+        EntityModels.BorrowingEntity GetFifoBorrowing(DateTime date, long masterCompanyId, List<EntityModels.BorrowingEntity> borrowings);
+
+        #endregion
+
         #region Company
 
         List<Company> GetCompanies();

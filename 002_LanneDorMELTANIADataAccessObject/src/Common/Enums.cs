@@ -203,7 +203,9 @@ namespace LanneDor.MELTANIA.Common
         Receipt,
         ReceiptTransfer,
         SalaryPayment,
-        TermLoanPayment
+        TermLoanPayment,
+        CommissionPayment,
+        InsurancePayment
     }
 
     public enum ContractType

@@ -102,5 +102,12 @@ namespace LanneDor.MELTANIA.EntityModels
         public BorrowingEntity ParentBorrowing { get; set; }
 
         public ICollection<RemittancePaymentEntity> RemittancePayments { get; set; } = new List<RemittancePaymentEntity>();
+
+        /// <summary>
+        /// Worked out in memory by the data import (DataImportBO) from the rows loaded with it;
+        /// not stored.
+        /// </summary>
+        [NotMapped]
+        public decimal OutstandingValue { get; set; }
     }
 }

@@ -14,5 +14,8 @@ namespace LanneDor.MELTANIA.EntityModels
         public ClientEntity Client { get; set; }
 
         public CurrencyEntity Currency { get; set; }
+
+        // Written by DataImportBO.ImportClientAsync (TableUpdate-11).
+        public bool IsDeleted { get; set; }
     }
 }

@@ -41,5 +41,17 @@ namespace LanneDor.MELTANIA.EntityModels
         public CurrencyEntity LimitCurrency { get; set; }
 
         public CompanyEntity MasterCompany { get; set; }
+
+        // Written by the other form of the client import, DataImportBO.ImportClientAsync
+        // (TableUpdate-11).
+        public bool IsHedgingAllowed { get; set; }
+
+        public decimal? MaximumFXLimit { get; set; }
+
+        public int? MaximumFXLimitCurrencyId { get; set; }
+
+        public decimal? MaximumBorrowingLimit { get; set; }
+
+        public int? MaximumBorrowingLimitCurrencyId { get; set; }
     }
 }

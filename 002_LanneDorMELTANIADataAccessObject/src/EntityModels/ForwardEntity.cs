@@ -108,5 +108,12 @@ namespace LanneDor.MELTANIA.EntityModels
         public ICollection<ForwardItemEntity> Items { get; set; } = new List<ForwardItemEntity>();
 
         public ICollection<RemittancePaymentEntity> RemittancePayments { get; set; } = new List<RemittancePaymentEntity>();
+
+        /// <summary>
+        /// Worked out in memory by the data import (DataImportBO) from the rows loaded with it;
+        /// not stored.
+        /// </summary>
+        [NotMapped]
+        public decimal OutstandingValue { get; set; }
     }
 }

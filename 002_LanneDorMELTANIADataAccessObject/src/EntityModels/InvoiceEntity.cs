@@ -94,5 +94,12 @@ namespace LanneDor.MELTANIA.EntityModels
         /// The borrowings drawn against this invoice (BorrowingEntity.Invoice seen from here).
         /// </summary>
         public ICollection<BorrowingEntity> Borrowings { get; set; } = new List<BorrowingEntity>();
+
+        /// <summary>
+        /// Worked out in memory by the data import (DataImportBO) from the rows loaded with it;
+        /// not stored.
+        /// </summary>
+        [NotMapped]
+        public decimal OutstandingValue { get; set; }
     }
 }

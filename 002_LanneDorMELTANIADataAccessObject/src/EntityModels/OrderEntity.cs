@@ -124,5 +124,24 @@ namespace LanneDor.MELTANIA.EntityModels
         public ICollection<RemittancePaymentEntity> RemittancePayments { get; set; } = new List<RemittancePaymentEntity>();
 
         public ICollection<ShipmentEntity> Shipments { get; set; } = new List<ShipmentEntity>();
+
+        /// <summary>
+        /// Worked out in memory by the data import (DataImportBO) from the rows loaded with it;
+        /// not stored.
+        /// </summary>
+        [NotMapped]
+        public decimal OutstandingValue { get; set; }
+
+        // Written by the other form of the order import, DataImportBO.ProcessOrderExcelData
+        // (TableUpdate-11).
+        public PriceTerms PriceTerms { get; set; }
+
+        public decimal? LocalSalesValueInReceivingCurrency { get; set; }
+
+        public int? BankCurrencyId { get; set; }
+
+        public decimal? OpeningLedgerBalance { get; set; }
+
+        public long? BorrowingId { get; set; }
     }
 }

@@ -558,6 +558,9 @@ namespace LanneDor.MELTANIA.DataAccessObjects.Migrations
                     b.Property<int>("CurrencyId")
                         .HasColumnType("integer");
 
+                    b.Property<bool>("IsDeleted")
+                        .HasColumnType("boolean");
+
                     b.HasKey("ClientCurrencyId");
 
                     b.HasIndex("ClientId");
@@ -605,6 +608,9 @@ namespace LanneDor.MELTANIA.DataAccessObjects.Migrations
                     b.Property<bool>("IsDeleted")
                         .HasColumnType("boolean");
 
+                    b.Property<bool>("IsHedgingAllowed")
+                        .HasColumnType("boolean");
+
                     b.Property<string>("LimitAssigned")
                         .HasMaxLength(2000)
                         .HasColumnType("varchar");
@@ -614,6 +620,18 @@ namespace LanneDor.MELTANIA.DataAccessObjects.Migrations
 
                     b.Property<long>("MasterCompanyId")
                         .HasColumnType("bigint");
+
+                    b.Property<decimal?>("MaximumBorrowingLimit")
+                        .HasColumnType("numeric");
+
+                    b.Property<int?>("MaximumBorrowingLimitCurrencyId")
+                        .HasColumnType("integer");
+
+                    b.Property<decimal?>("MaximumFXLimit")
+                        .HasColumnType("numeric");
+
+                    b.Property<int?>("MaximumFXLimitCurrencyId")
+                        .HasColumnType("integer");
 
                     b.Property<string>("Remarks")
                         .HasMaxLength(2000)
@@ -1635,8 +1653,14 @@ namespace LanneDor.MELTANIA.DataAccessObjects.Migrations
                     b.Property<DateTime?>("BLDate")
                         .HasColumnType("timestamp without time zone");
 
+                    b.Property<int?>("BankCurrencyId")
+                        .HasColumnType("integer");
+
                     b.Property<decimal>("BenchmarkCost")
                         .HasColumnType("numeric");
+
+                    b.Property<long?>("BorrowingId")
+                        .HasColumnType("bigint");
 
                     b.Property<long?>("BrandId")
                         .HasColumnType("bigint");
@@ -1701,6 +1725,9 @@ namespace LanneDor.MELTANIA.DataAccessObjects.Migrations
                         .HasMaxLength(2000)
                         .HasColumnType("varchar(200)");
 
+                    b.Property<decimal?>("LocalSalesValueInReceivingCurrency")
+                        .HasColumnType("numeric");
+
                     b.Property<long?>("MarketingId")
                         .HasColumnType("bigint");
 
@@ -1711,6 +1738,9 @@ namespace LanneDor.MELTANIA.DataAccessObjects.Migrations
                         .HasColumnType("bigint");
 
                     b.Property<decimal?>("NetRate")
+                        .HasColumnType("numeric");
+
+                    b.Property<decimal?>("OpeningLedgerBalance")
                         .HasColumnType("numeric");
 
                     b.Property<DateTime>("OrderDate")
@@ -1740,6 +1770,9 @@ namespace LanneDor.MELTANIA.DataAccessObjects.Migrations
 
                     b.Property<decimal?>("PremiumValue")
                         .HasColumnType("numeric");
+
+                    b.Property<int>("PriceTerms")
+                        .HasColumnType("integer");
 
                     b.Property<long?>("ProductId")
                         .HasColumnType("bigint");

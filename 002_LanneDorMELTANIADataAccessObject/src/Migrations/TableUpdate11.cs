@@ -14,7 +14,11 @@ namespace LanneDor.MELTANIA.DataAccessObjects.Migrations
         /// (ContractStatus defaults to 0, OPEN): the forward item of a remittance payment and its
         /// user segment, a forward item's own order reference, a forward's contract status, the
         /// order, product and division columns and the Marketing table read by the order list, and
-        /// the RemittancePaymentsPLDifferential table kept by the EEFC outstanding list.
+        /// the RemittancePaymentsPLDifferential table kept by the EEFC outstanding list; and what the
+        /// other forms of the order and client imports write (DataImportBO.ProcessOrderExcelData,
+        /// ImportClientAsync): an order's price terms, receiving-currency value, bank currency,
+        /// opening ledger balance and borrowing, a client's hedging flag and limits, and a client
+        /// currency's deletion flag (the flags default to false, price terms to 0, None).
         /// </summary>
         protected override void Up(MigrationBuilder migrationBuilder)
         {
@@ -230,11 +234,124 @@ namespace LanneDor.MELTANIA.DataAccessObjects.Migrations
                 column: "ForwardItemId",
                 principalTable: "ForwardItem",
                 principalColumn: "ForwardItemId");
+
+            migrationBuilder.AddColumn<int>(
+                name: "BankCurrencyId",
+                table: "Order",
+                type: "integer",
+                nullable: true);
+
+            migrationBuilder.AddColumn<long>(
+                name: "BorrowingId",
+                table: "Order",
+                type: "bigint",
+                nullable: true);
+
+            migrationBuilder.AddColumn<decimal>(
+                name: "LocalSalesValueInReceivingCurrency",
+                table: "Order",
+                type: "numeric",
+                nullable: true);
+
+            migrationBuilder.AddColumn<decimal>(
+                name: "OpeningLedgerBalance",
+                table: "Order",
+                type: "numeric",
+                nullable: true);
+
+            migrationBuilder.AddColumn<int>(
+                name: "PriceTerms",
+                table: "Order",
+                type: "integer",
+                nullable: false,
+                defaultValue: 0);
+
+            migrationBuilder.AddColumn<bool>(
+                name: "IsDeleted",
+                table: "ClientCurrency",
+                type: "boolean",
+                nullable: false,
+                defaultValue: false);
+
+            migrationBuilder.AddColumn<bool>(
+                name: "IsHedgingAllowed",
+                table: "Client",
+                type: "boolean",
+                nullable: false,
+                defaultValue: false);
+
+            migrationBuilder.AddColumn<decimal>(
+                name: "MaximumBorrowingLimit",
+                table: "Client",
+                type: "numeric",
+                nullable: true);
+
+            migrationBuilder.AddColumn<int>(
+                name: "MaximumBorrowingLimitCurrencyId",
+                table: "Client",
+                type: "integer",
+                nullable: true);
+
+            migrationBuilder.AddColumn<decimal>(
+                name: "MaximumFXLimit",
+                table: "Client",
+                type: "numeric",
+                nullable: true);
+
+            migrationBuilder.AddColumn<int>(
+                name: "MaximumFXLimitCurrencyId",
+                table: "Client",
+                type: "integer",
+                nullable: true);
         }
 
         /// <inheritdoc />
         protected override void Down(MigrationBuilder migrationBuilder)
         {
+            migrationBuilder.DropColumn(
+                name: "BankCurrencyId",
+                table: "Order");
+
+            migrationBuilder.DropColumn(
+                name: "BorrowingId",
+                table: "Order");
+
+            migrationBuilder.DropColumn(
+                name: "LocalSalesValueInReceivingCurrency",
+                table: "Order");
+
+            migrationBuilder.DropColumn(
+                name: "OpeningLedgerBalance",
+                table: "Order");
+
+            migrationBuilder.DropColumn(
+                name: "PriceTerms",
+                table: "Order");
+
+            migrationBuilder.DropColumn(
+                name: "IsDeleted",
+                table: "ClientCurrency");
+
+            migrationBuilder.DropColumn(
+                name: "IsHedgingAllowed",
+                table: "Client");
+
+            migrationBuilder.DropColumn(
+                name: "MaximumBorrowingLimit",
+                table: "Client");
+
+            migrationBuilder.DropColumn(
+                name: "MaximumBorrowingLimitCurrencyId",
+                table: "Client");
+
+            migrationBuilder.DropColumn(
+                name: "MaximumFXLimit",
+                table: "Client");
+
+            migrationBuilder.DropColumn(
+                name: "MaximumFXLimitCurrencyId",
+                table: "Client");
+
             migrationBuilder.DropForeignKey(
                 name: "FK_RemittancePayment_ForwardItem_ForwardItemId",
                 table: "RemittancePayment");
