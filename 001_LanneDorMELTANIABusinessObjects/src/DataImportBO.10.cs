@@ -500,12 +500,12 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                     // AddressType is not checked in the first pass. A bad value is
                                     // reported only here, after earlier rows are already saved.
                                     addressEntity.AddressType = Enum.Parse<AddressType>(TrimString(dr["AddressType"]));
-                                    addressEntity.AddressName = ToString(dr["AddressName"]);
-                                    addressEntity.AddressLine1 = ToString(dr["AddressLine1"]);
-                                    addressEntity.AddressLine2 = ToString(dr["AddressLine2"]);
-                                    addressEntity.City = ToString(dr["City/Town"]);
-                                    addressEntity.Region = (ToString(dr["Region/County"]));
-                                    addressEntity.PostCode = ToString(dr["PostCode"]);
+                                    addressEntity.AddressName = Encryption.Encrypt(ToString(dr["AddressName"]));
+                                    addressEntity.AddressLine1 = Encryption.Encrypt(ToString(dr["AddressLine1"]));
+                                    addressEntity.AddressLine2 = Encryption.Encrypt(ToString(dr["AddressLine2"]));
+                                    addressEntity.City = Encryption.Encrypt(ToString(dr["City/Town"]));
+                                    addressEntity.Region = Encryption.Encrypt(ToString(dr["Region/County"]));
+                                    addressEntity.PostCode = Encryption.Encrypt(ToString(dr["PostCode"]));
                                     addressEntity.CountryId = countryItem?.CountryId;
                                     addressEntity.Remarks = Encryption.Encrypt(ToString(dr["Remarks"]));
                                     await DbContext.Addresses.AddAsync(addressEntity);

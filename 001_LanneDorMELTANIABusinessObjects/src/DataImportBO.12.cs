@@ -306,11 +306,11 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                         CreatedById = UserId,
                                         CreatedTimestamp = DateTime.UtcNow,
 
-                                        AddressLine1 = ToString(dr["AddressLine1"]),
-                                        AddressLine2 = ToString(dr["AddressLine2"]),
-                                        City = ToString(dr["City/Town"]),
-                                        Region = ToString(dr["Region/County"]),
-                                        PostCode = ToString(dr["PostCode"]),
+                                        AddressLine1 = Encryption.Encrypt(ToString(dr["AddressLine1"])),
+                                        AddressLine2 = Encryption.Encrypt(ToString(dr["AddressLine2"])),
+                                        City = Encryption.Encrypt(ToString(dr["City/Town"])),
+                                        Region = Encryption.Encrypt(ToString(dr["Region/County"])),
+                                        PostCode = Encryption.Encrypt(ToString(dr["PostCode"])),
                                         CountryId = countryList.Find(f => Compare(f.CountryName, dr["Country"]))?.CountryId
                                     };
 

@@ -125,11 +125,11 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                     address.CreatedById = this.UserId;
                                     address.CreatedTimestamp = DateTime.UtcNow;
 
-                                    address.AddressLine1 = this.ToString(dr["AddressLine1"]);
-                                    address.AddressLine2 = this.ToString(dr["AddressLine2"]);
-                                    address.City = this.ToString(dr["City/Town"]);
-                                    address.Region = this.ToString(dr["Region/County"]);
-                                    address.PostCode = this.ToString(dr["PostCode"]);
+                                    address.AddressLine1 = this.Encryption.Encrypt(this.ToString(dr["AddressLine1"]));
+                                    address.AddressLine2 = this.Encryption.Encrypt(this.ToString(dr["AddressLine2"]));
+                                    address.City = this.Encryption.Encrypt(this.ToString(dr["City/Town"]));
+                                    address.Region = this.Encryption.Encrypt(this.ToString(dr["Region/County"]));
+                                    address.PostCode = this.Encryption.Encrypt(this.ToString(dr["PostCode"]));
                                     // Country and limit currency are matched by exact,
                                     // case-sensitive name; no match leaves the id null rather than
                                     // failing the row.
