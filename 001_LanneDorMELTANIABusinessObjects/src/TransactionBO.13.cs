@@ -62,5 +62,17 @@ namespace LanneDor.MELTANIA.BusinessObjects
 
             return forwards;
         }
+
+        /// <summary>
+        /// ITransaction's outstanding list is served by the overload above, the fuller of the two
+        /// pieces that do this job (GetForwardOutstandingList of TransactionBO.4 only filters on
+        /// ContractStatus): the forwards with hedge value left after remittances, cancellations and
+        /// borrowings, of the given to-currency when one other than 0 is given.
+        /// </summary>
+        async Task<List<Forward>> ITransaction.GetForwardOutstandingList(Guid? companyGuid, ContractType? contractType, int? currencyId)
+        {
+            List<Forward> forwards = await GetForwards(contractType, companyGuid);
+            return forwards.FindAll(f => !currencyId.HasValue || currencyId == 0 || f.HedgeCurrency?.ToCurrency?.CurrencyId == currencyId);
+        }
     }
 }

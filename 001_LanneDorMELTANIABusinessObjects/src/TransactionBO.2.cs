@@ -109,7 +109,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                   CurrencyGuid = p.Currency.CurrencyId.ToString(),
                                   CurrencyUnit = p.Currency.CurrencySymbol,
 
-                                  BrandGuid = p.Brand.BrandGuid,
+                                  BrandGuid = (Guid?)p.Brand.BrandGuid,
                                   BrandName = Encryption.Decrypt(p.Brand.BrandName),
                                   BrandCode = Encryption.Decrypt(p.Brand.BrandCode),
                                   ConsumedQuantity = p.ConsumedQuantity,
@@ -118,7 +118,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                   IsBufferSecured = p.IsBufferSecured,
                                   IsClosed = p.IsClosed,
 
-                                  ProductGuid = p.Product.ProductGuid,
+                                  ProductGuid = (Guid?)p.Product.ProductGuid,
                                   ProductName = p.Product.ProductName != null ? Encryption.Decrypt(p.Product.ProductName) : null,
                                   ProductCode = p.Product.ProductCode != null ? Encryption.Decrypt(p.Product.ProductCode) : null,
 

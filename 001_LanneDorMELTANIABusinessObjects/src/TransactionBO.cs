@@ -100,7 +100,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                     {
                         Client client = new() { ClientGuid = item.ClientGuid, ClientName = Encryption.Decrypt(item.ClientName), ClientCode = Encryption.Decrypt(item.ClientCode) };
                         client.LimitAssigned = Encryption.Decrypt<decimal?>(item.LimitAssigned);
-                        client.LimitCurrency = ToView(item.LimitCurrency);
+                        client.LimitCurrency = item.LimitCurrency == null ? null : ToView(item.LimitCurrency);
                         clients.Add(client);
                     }
                 }

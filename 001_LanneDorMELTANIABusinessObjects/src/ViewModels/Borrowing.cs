@@ -47,6 +47,12 @@ namespace LanneDor.MELTANIA.ViewModels
 
         public decimal? OutstandingValue { get; set; }
 
+        /// <summary>
+        /// Set by GetBorrowingCalc: the outstanding value at the forward or spot rate against the
+        /// conversion rate.
+        /// </summary>
+        public decimal? MTMValue { get; set; }
+
         public decimal? EDC { get; set; }
 
         public decimal? ConversionRate { get; set; }

@@ -52,6 +52,11 @@ namespace LanneDor.MELTANIA.ViewModels
 
         public decimal BankMargin { get; set; }
 
+        /// <summary>
+        /// The rate the contract was booked at, as stored by SaveForward.
+        /// </summary>
+        public decimal? NetRate { get; set; }
+
         public decimal? ConversionValue { get; set; }
 
         public Status? Status { get; set; }

@@ -15,6 +15,11 @@ namespace LanneDor.MELTANIA.ViewModels
 
         public ForexRate SpotRate { get; set; }
 
+        /// <summary>
+        /// Set by GetInvoiceCalc: the outstanding value at SpotRate against BenchmarkCost.
+        /// </summary>
+        public decimal? MTMValue { get; set; }
+
         public ShipmentStatus ShipmentStatus { get; set; }
 
         public Vessel Vessel { get; set; }

@@ -66,6 +66,14 @@ namespace LanneDor.MELTANIA.ViewModels
 
         public decimal? OutstandingValue { get; set; }
 
+        /// <summary>
+        /// Set by GetOrderCalc: the outstanding value at SpotRate against BenchmarkCost, and the
+        /// same for what is open of the order's invoices.
+        /// </summary>
+        public decimal? MTMValue { get; set; }
+
+        public decimal? InvoiceMTMValue { get; set; }
+
         // The members below are set only by TransactionBO.GetOrderList.
 
         public decimal? QuantityDiscount { get; set; }

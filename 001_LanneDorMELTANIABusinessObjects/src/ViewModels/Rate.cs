@@ -10,9 +10,9 @@ namespace LanneDor.MELTANIA.ViewModels
         public decimal? LastTradedPrice { get; set; }
 
         /// <summary>
-        /// The pair the rate quotes, e.g. USDINR (ForexRateEntity.CurrencyName).
+        /// The pair the rate quotes, e.g. USDINR.
         /// </summary>
-        public string CurrencyName { get; set; }
+        public string Symbol { get; set; }
 
         /// <summary>
         /// Set on forward rates only: the value date and its days from spot.
