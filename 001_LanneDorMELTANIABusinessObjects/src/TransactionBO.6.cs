@@ -103,8 +103,8 @@ namespace LanneDor.MELTANIA.BusinessObjects
         }
         /// <summary>
         /// Saves each item and commits it before the next, so an item that fails leaves earlier
-        /// items saved. A null forwardEntity is accepted for the parent id, but the reference id
-        /// below still reads forwardEntity.ContractNo.
+        /// items saved. With a null forwardEntity each item's own forward gives the parent id and
+        /// the contract number of the reference id.
         /// </summary>
         public async Task SaveForwardItems(List<ForwardItem> forwardItems, ForwardEntity forwardEntity = default)
         {
@@ -139,6 +139,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                         itemDb.UpdatedById = UserId;
                         itemDb.UpdatedTimestamp = DateTime.UtcNow;
                     }
+                    var forward = forwardEntity ?? DbContext.Forwards.Find(itemDb.ForwardId);
                     itemDb.ForwardItemNo = item.ForwardItemNo;
                     itemDb.ContractCategory = item.ContractCategory;
                     var orderLinked = false;
@@ -151,7 +152,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                             // with the item number padded to two digits, e.g.
                             // C100/ORD7/Payment/03. The order reference comes from the linked
                             // order, not from the item.
-                            itemDb.ReferenceId = $"{forwardEntity.ContractNo}/{item.Order.OrderReference}/{item.ContractCategory}/{item.ForwardItemNo:D2}";
+                            itemDb.ReferenceId = $"{forward.ContractNo}/{item.Order.OrderReference}/{item.ContractCategory}/{item.ForwardItemNo:D2}";
                             orderLinked = true;
                         }
                     }
@@ -162,10 +163,10 @@ namespace LanneDor.MELTANIA.BusinessObjects
                         itemDb.OrderReference = item.OrderReference;
                         if (!string.IsNullOrEmpty(item.OrderReference))
                         {
-                            itemDb.ReferenceId = $"{forwardEntity.ContractNo}/{item.OrderReference}/{item.ContractCategory}/{item.ForwardItemNo:D2}";
+                            itemDb.ReferenceId = $"{forward.ContractNo}/{item.OrderReference}/{item.ContractCategory}/{item.ForwardItemNo:D2}";
                         }
                         else
-                            itemDb.ReferenceId = $"{forwardEntity.ContractNo}/-/{item.ContractCategory}/{item.ForwardItemNo:D2}";
+                            itemDb.ReferenceId = $"{forward.ContractNo}/-/{item.ContractCategory}/{item.ForwardItemNo:D2}";
                     }
                     itemDb.HedgeValue = item.HedgeValue;
                     await DbContext.SaveChangesAsync();

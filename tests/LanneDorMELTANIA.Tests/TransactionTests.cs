@@ -293,7 +293,9 @@ namespace LanneDor.MELTANIA.Tests
             Assert.Equal(40000M, bo.GetForwardItemList(d.A.CompanyGuid, order.OrderGuid).Result.Single().HedgeValue);
             var items = bo.GetForwardItems(forward.ForwardGuid.Value).Result;
             Assert.True(bo.DeleteForwardItem(items.Single(i => i.ForwardItemNo == 2).ForwardItemGuid.Value).Result);
-            Assert.Single(bo.GetForwardItems(forward.ForwardGuid.Value).Result);
+            bo.SaveForwardItems(new List<ForwardItem> { new ForwardItem { Forward = forward, ForwardItemNo = 3, ContractCategory = ContractCategory.CommercialExchange, OrderReference = "LOT-3", HedgeValue = 500 } }).Wait();
+            Assert.Equal(new[] { 1L, 3L }, bo.GetForwardItems(forward.ForwardGuid.Value).Result.Select(i => i.ForwardItemNo).OrderBy(n => n));
+            Assert.Contains("FW-1/LOT-3/CommercialExchange/03", d.Main().ForwardItems.Select(i => i.ReferenceId));
 
             // 100,000 less a remittance of 10,000, a borrowing of 5,000 and a cancellation of 5,000.
             d.Pay(10000, RemittancePaymentType.Payment, forward: forward);
@@ -310,9 +312,10 @@ namespace LanneDor.MELTANIA.Tests
             var calc = bo.GetForwardCalc(forward.ForwardGuid.Value).Result;
             Assert.Equal((84.60M, 80000M, 5000M, 80000M), (calc.ForwardRate.LastTradedPrice.Value, calc.OutstandingValue.Value, calc.Cancelled.Value, calc.MTMValue.Value));
 
-            // A matured forward is valued at spot.
-            var matured = d.Forward("FW-2", startDays: -1, hedge: 1000);
-            Assert.Equal(400M, bo.GetForwardCalc(matured.ForwardGuid.Value).Result.MTMValue);
+            // A matured forward is valued at spot; a translation trade's MTM is then taken into the
+            // company currency at the USDINR rate: (84 - 83.6) x 1,000 x 84.
+            var matured = d.Forward("FW-2", startDays: -1, hedge: 1000, trade: TradeType.Translation);
+            Assert.Equal(33600M, bo.GetForwardCalc(matured.ForwardGuid.Value).Result.MTMValue);
 
             // An at-the-money call for 90 days at 6% volatility and 3% interest is worth 1.3347.
             var option = d.Forward("OP-1", ForwardType.Option, hedge: 1000, startDays: 90);
