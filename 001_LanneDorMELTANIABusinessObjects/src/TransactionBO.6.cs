@@ -42,11 +42,11 @@ namespace LanneDor.MELTANIA.BusinessObjects
                 var cancellations = await GetCancellations(forwardGuid);
                 if (cancellations is not null && cancellations.Count > 0)
                 {
-                    item.Cancelled = ToDecimal(cancellations.Sum(s => s.FCCancelledAmount), precision: 4);
-                    item.CancelledPL = ToDecimal(cancellations.Sum(s => s.CancellationPL ?? 0), precision: 4);
+                    item.Cancelled = ToDecimal(cancellations.Sum(s => s.FCCancelledAmount), decimals: 4);
+                    item.CancelledPL = ToDecimal(cancellations.Sum(s => s.CancellationPL ?? 0), decimals: 4);
                     // Outstanding equals hedge value minus realised minus cancelled, e.g. 100000 -
                     // 30000 - 20000 = 50000. It is recomputed only when cancellations exist.
-                    item.OutstandingValue = ToDecimal(item.HedgeValue - (item.Realised ?? 0) - (item.Cancelled ?? 0), precision: 4);
+                    item.OutstandingValue = ToDecimal(item.HedgeValue - (item.Realised ?? 0) - (item.Cancelled ?? 0), decimals: 4);
                 }
 
                 // Options are valued to the end of the delivery window, while other contract types
@@ -95,7 +95,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                     var pair = item.HedgeCurrency.ToCurrency.CurrencyCode + item.Company.Currency.CurrencyCode;
                     var rate = await iForex.GetLiveRate(pair);
                     if (rate is not null)
-                        item.MTMValue = ToDecimal((item.MTMValue ?? 0) * (rate.LastTradedPrice ?? 0), precision: 4);
+                        item.MTMValue = ToDecimal((item.MTMValue ?? 0) * (rate.LastTradedPrice ?? 0), decimals: 4);
                 }
                 return item;
             }
@@ -103,8 +103,8 @@ namespace LanneDor.MELTANIA.BusinessObjects
         }
         /// <summary>
         /// Saves each item and commits it before the next, so an item that fails leaves earlier
-        /// items saved. A null forwardEntity is accepted for the parent id, but the reference id
-        /// below still reads forwardEntity.ContractNo.
+        /// items saved. With a null forwardEntity each item's own forward gives the parent id and
+        /// the contract number of the reference id.
         /// </summary>
         public async Task SaveForwardItems(List<ForwardItem> forwardItems, ForwardEntity forwardEntity = default)
         {
@@ -139,6 +139,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                         itemDb.UpdatedById = UserId;
                         itemDb.UpdatedTimestamp = DateTime.UtcNow;
                     }
+                    var forward = forwardEntity ?? DbContext.Forwards.Find(itemDb.ForwardId);
                     itemDb.ForwardItemNo = item.ForwardItemNo;
                     itemDb.ContractCategory = item.ContractCategory;
                     var orderLinked = false;
@@ -151,7 +152,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                             // with the item number padded to two digits, e.g.
                             // C100/ORD7/Payment/03. The order reference comes from the linked
                             // order, not from the item.
-                            itemDb.ReferenceId = $"{forwardEntity.ContractNo}/{item.Order.OrderReference}/{item.ContractCategory}/{item.ForwardItemNo:D2}";
+                            itemDb.ReferenceId = $"{forward.ContractNo}/{item.Order.OrderReference}/{item.ContractCategory}/{item.ForwardItemNo:D2}";
                             orderLinked = true;
                         }
                     }
@@ -162,10 +163,10 @@ namespace LanneDor.MELTANIA.BusinessObjects
                         itemDb.OrderReference = item.OrderReference;
                         if (!string.IsNullOrEmpty(item.OrderReference))
                         {
-                            itemDb.ReferenceId = $"{forwardEntity.ContractNo}/{item.OrderReference}/{item.ContractCategory}/{item.ForwardItemNo:D2}";
+                            itemDb.ReferenceId = $"{forward.ContractNo}/{item.OrderReference}/{item.ContractCategory}/{item.ForwardItemNo:D2}";
                         }
                         else
-                            itemDb.ReferenceId = $"{forwardEntity.ContractNo}/-/{item.ContractCategory}/{item.ForwardItemNo:D2}";
+                            itemDb.ReferenceId = $"{forward.ContractNo}/-/{item.ContractCategory}/{item.ForwardItemNo:D2}";
                     }
                     itemDb.HedgeValue = item.HedgeValue;
                     await DbContext.SaveChangesAsync();
