@@ -11,23 +11,34 @@ using LanneDor.MELTANIA.EntityModels;
 using LanneDor.MELTANIA.ViewModels;
 using Microsoft.AspNetCore.Http;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Caching.Distributed;
+using Microsoft.Extensions.Caching.Memory;
+using Microsoft.Extensions.Options;
 
 namespace LanneDor.MELTANIA.Tests
 {
     public class DataImportTests
     {
         /// <summary>
-        /// A tenant whose admin is signed in, with INR (the master company's own) and USD as its
-        /// currencies. Import and Admin give a fresh business object per call, as the host builds
-        /// one per request; Stored is the tenant database as stored.
+        /// A tenant (with a forex database) whose admin is signed in, with INR (the master
+        /// company's own) and USD as its currencies. Import, Admin and Transaction give a fresh
+        /// business object per call, as the host builds one per request; Stored is the tenant
+        /// database as stored.
         /// </summary>
         private sealed class Site : IDisposable
         {
             public Tenant T { get; } = new Tenant();
             public IHttpContextAccessor Request { get; }
+            public string ForexName { get; }
 
             public Site()
             {
+                ForexName = T.Db.CreateDatabase();
+                using (var forex = T.Db.Forex(ForexName))
+                {
+                    forex.Database.Migrate();
+                }
+
                 T.AddUser("admin@acme.test");
                 Request = new TestDatabase.Request { HttpContext = T.SignIn("admin@acme.test").HttpContext };
                 using (var main = T.Db.Main(T.MainName))
@@ -51,6 +62,7 @@ namespace LanneDor.MELTANIA.Tests
             /// <summary>The class itself, for the forms beside the interface.</summary>
             public DataImportBO Bo => new DataImportBO(T.Auth(), T.Main(Request), T.AppSetting, Request);
             public AdminBO Admin => new AdminBO(T.Auth(), T.Main(Request), T.AppSetting, Request);
+            public ITransaction Transaction => new TransactionBO(T.Auth(), T.Main(Request), T.Db.Forex(ForexName), T.AppSetting, Request, new MemoryDistributedCache(Options.Create(new MemoryDistributedCacheOptions())));
             public MELTANIADatabaseContext Stored => T.Db.Main(T.MainName);
             public Guid Master => T.Master.MasterCompanyGuid;
 
@@ -81,6 +93,8 @@ namespace LanneDor.MELTANIA.Tests
             public void Dispose() => T.Dispose();
         }
 
+        private const string CompanyColumns = "CompanyName|DefaultCurrency|ContactFirstName|ContactLastName|ContactEmailAddress|ContactNo|CINNumber|DGFTRegistrationNo|ExportLicensee|ImportLicensee|BillingCurrency|Remarks";
+        private const string OrderUpdateColumns = "OrderNo|OrderReference|Type|CompanyName|OrderDate|OrderReferenceNew|PI InvoiceNo|LCNumber|Division|Marketing|BuyerSeller|Brand|Product|Currency|ProductPrice|Quantity|SalesValue|BenchmarkCost|Remarks";
         private const string MarketingColumns = "CompanyName|DivisionName|Title|JobTitle|FirstName|LastName|EmailAddress|ContactNo|MobileNo|FaxNo|Remarks";
         private const string ClientColumns = "CompanyName|ClientType|ClientName|ClientCode|LimitCurrency|LimitAssigned|BillingCurrency|AddressLine1|AddressLine2|City/Town|Region/County|PostCode|Country|Remarks";
         private const string ProductColumns = "CompanyName|Brand|ProductCode|ProductName|SubProductName|ProductSerialNo|TradeMarkRegistration|ITHCode|HSCode|Remarks";
@@ -121,8 +135,7 @@ namespace LanneDor.MELTANIA.Tests
         public async Task Masters_EachImportStoresItsTableAndABadRowRefusesAll()
         {
             using var s = new Site();
-            await s.Import.ProcessCompanyExcelData(Table("CompanyName|DefaultCurrency|ContactFirstName|ContactLastName|ContactEmailAddress|ContactNo|CINNumber|DGFTRegistrationNo|ExportLicensee|ImportLicensee|BillingCurrency|Remarks",
-                "Acme Knits|USD|Meera|Iyer|meera@knits.test|0484|CIN1|DG1|EX1|IM1|USD, INR|branch"));
+            await s.Import.ProcessCompanyExcelData(Table(CompanyColumns, "Acme Knits|USD|Meera|Iyer|meera@knits.test|0484|CIN1|DG1|EX1|IM1|USD, INR|branch"));
             Guid knits = s.Admin.GetCompanies().Single(c => c.CompanyName == "Acme Knits").CompanyGuid.Value;
             Assert.Equal(("USD", "meera@knits.test", "CIN1"), (s.Admin.GetCompanyById(knits).Currency.CurrencyCode, s.Admin.GetCompanyById(knits).Contact.EmailAddress, s.Admin.GetCompanyById(knits).CINNumber));
             Assert.Equal(new[] { "INR", "USD" }, s.Admin.GetCurrencies().Where(c => c.Company.CompanyGuid == knits).Select(c => c.Currency.CurrencyCode).OrderBy(c => c));
@@ -145,8 +158,7 @@ namespace LanneDor.MELTANIA.Tests
 
             // One bad row (here the second data row, row 3 of the sheet) and nothing of the table is kept.
             int addresses = s.Stored.Addresses.Count();
-            await Refused(() => s.Import.ProcessCompanyExcelData(Table("CompanyName|DefaultCurrency|ContactFirstName|ContactLastName|ContactEmailAddress|ContactNo|CINNumber|DGFTRegistrationNo|ExportLicensee|ImportLicensee|BillingCurrency|Remarks",
-                "Acme Dyes|USD|Ravi|Nair|ravi@dyes.test||||||USD|", "Acme Prints|USD|Ravi|Nair|not-an-address||||||USD|")), "<strong>ContactEmailAddress</strong> at <strong>row number 3</strong>");
+            await Refused(() => s.Import.ProcessCompanyExcelData(Table(CompanyColumns, "Acme Dyes|USD|Ravi|Nair|ravi@dyes.test||||||USD|", "Acme Prints|USD|Ravi|Nair|not-an-address||||||USD|")), "<strong>ContactEmailAddress</strong> at <strong>row number 3</strong>");
             await Refused(() => s.Import.ProcessCompanyAddressExcelData(Table("CompanyName|AddressType|AddressName|AddressLine1|AddressLine2|City/Town|Region/County|PostCode|Country|Remarks",
                 "Acme Knits|Billing|Depot|||Pune|||India|", "Nobody Ltd|Billing|Depot|||Pune|||India|")), "<strong>CompanyName</strong> is invalid or does not exist in the system at <strong>row number 3</strong>");
             await Refused(() => s.Import.ProcessCompanyDivisionExcelData(Table("CompanyName|DivisionName|Remarks", "Acme Exports|Dyeing|", "Nobody Ltd|Weaving|")), "row number 3");
@@ -188,21 +200,21 @@ namespace LanneDor.MELTANIA.Tests
             using var s = new Site();
             await s.Masters();
             await s.Orders();
-            var orders = s.Stored.Orders.OrderBy(o => o.OrderReference).ToList();
-            Assert.Equal(new[] { "PO-1", "PO-2" }, orders.Select(o => o.OrderReference));
-            Assert.Equal((1000m, 500m, 500m, ContractType.Export, ContractType.Import), (orders[0].SalesFC, orders[1].SalesFC, orders[1].ProductPrice.Value, orders[0].OrderType, orders[1].OrderType));
-            Assert.All(orders, o => Assert.True(o.OrderNo > 0 && o.MasterCompanyId == s.T.CompanyId && o.DivisionId != null && o.MarketingUserId != null && o.ClientId != null && o.ProductId != null && o.CurrencyId == 2));
+            var orders = s.Transaction.GetOrderList().Result.OrderBy(o => o.TheirRef).Select(o => s.Transaction.GetOrderById(o.OrderGuid.Value)).ToList();
+            Assert.Equal(new[] { ("PO-1", ContractType.Export, 1000m, 10m, 100m), ("PO-2", ContractType.Import, 500m, 500m, 1m) }, orders.Select(o => (o.OrderReference, o.OrderType, o.SalesFC, o.ProductPrice.Value, o.Quantity.Value)));
+            Assert.All(orders, o => Assert.Equal(("Knits", "meera@acme.test", "Globex", "Zenith", "Tee", "USD", Status.Enabled), (o.Division.DivisionName, o.MarketingUser.Contact.EmailAddress, o.Client.ClientName, o.Brand.BrandName, o.Product.ProductName, o.Currency.CurrencyCode, o.Status.Value)));
+            Assert.True(orders[0].OrderNo > 0 && orders[1].OrderNo > orders[0].OrderNo);
             // A reference already in the system, or twice in the file, refuses the table.
             await Refused(() => s.Orders(), "<strong>OrderReference: PO-1</strong> at <strong>row number 2</strong> in Excel file already exists");
             await Refused(() => s.Import.ProcessOrderExcelData(Table(OrderColumns, "Export|Acme Exports|2025-01-15|PO-3||||||||US Dollar|1|1||0|", "Export|Acme Exports|2025-01-15|PO-4|||Weaving||Globex|Zenith|Tee|US Dollar|1|1||0|")),
                 "<strong>Division</strong> is invalid or does not exist in the system at <strong>row number 3</strong>");
 
-            string update = "OrderNo|OrderReference|Type|CompanyName|OrderDate|OrderReferenceNew|PI InvoiceNo|LCNumber|Division|Marketing|BuyerSeller|Brand|Product|Currency|ProductPrice|Quantity|SalesValue|BenchmarkCost|Remarks";
+            string update = OrderUpdateColumns;
             await s.Import.ProcessOrderUpdateExcelData(Table(update, $"{orders[1].OrderNo}||||2025-01-20|PO-2A|PI-2||||||||8|500||60|", "|PO-1||||||||||||USD||200|||"));
             await Refused(() => s.Import.ProcessOrderUpdateExcelData(Table(update, "|PO-2A||||||||||||||5|||", "|PO-9||||||||||||||5|||")), "<strong>OrderNo or OrderReference</strong> is invalid or does not exist in the system at <strong>row number 3</strong>");
-            orders = s.Stored.Orders.OrderBy(o => o.OrderReference).ToList();
-            Assert.Equal(new[] { "PO-1", "PO-2A" }, orders.Select(o => o.OrderReference));
-            Assert.Equal((2000m, 4000m, 60m, new DateTime(2025, 1, 20)), (orders[0].SalesFC, orders[1].SalesFC, orders[1].BenchmarkCost, orders[1].OrderDate));
+            orders = orders.Select(o => s.Transaction.GetOrderById(o.OrderGuid.Value)).ToList();
+            Assert.Equal(new[] { ("PO-1", 2000m, 50m), ("PO-2A", 4000m, 60m) }, orders.Select(o => (o.OrderReference, o.SalesFC, o.BenchmarkCost)));
+            Assert.Equal((new DateTime(2025, 1, 20), "PI-2"), (orders[1].OrderDate, orders[1].InvoiceNumber));
 
             // Shipments of an order may not add up to more than its value, counting those of the file.
             await s.Import.ProcessShipmentExcelData(Table(ShipmentColumns, "Acme Exports|PO-1|SH-1|1200|30|2025-02-01|2025-03-01", $"Acme Exports|{orders[0].OrderNo}|SH-2|500|45|2025-02-15|"));
@@ -212,9 +224,9 @@ namespace LanneDor.MELTANIA.Tests
             await s.Import.ProcessShipmentUpdateExcelData(Table(shipmentUpdate, "PO-1|SH-2|SH-2B|800|60||2025-04-01"));
             await Refused(() => s.Import.ProcessShipmentUpdateExcelData(Table(shipmentUpdate, "PO-1|SH-1||1300|||")), "<strong>Sales Value</strong> can not be greater than order FC value. <strong>Order Sales FC: 2000</strong>", "<strong>row number 2</strong>");
             await Refused(() => s.Import.ProcessShipmentUpdateExcelData(Table(shipmentUpdate, "PO-1|SH-1||100|||", "PO-2A|SH-1||100|||")), "<strong>OrderReference or ReferenceId</strong> is invalid or does not exist in the system at <strong>row number 3</strong>");
-            var shipments = s.Stored.Shipments.OrderBy(o => o.ReferenceId).ToList();
+            var shipments = s.Transaction.GetShipmentList(orders[0].OrderGuid.Value).Result.OrderBy(o => o.ReferenceId).ToList();
             Assert.Equal(new[] { ("SH-1", 1200m, 30), ("SH-2B", 800m, 60) }, shipments.Select(o => (o.ReferenceId, o.SalesValue, o.CreditPeriod.Value)));
-            Assert.All(shipments, o => Assert.Equal(orders[0].OrderId, o.OrderId));
+            Assert.Empty(s.Transaction.GetShipmentList(orders[1].OrderGuid.Value).Result);
         }
 
         [Fact]
@@ -231,19 +243,20 @@ namespace LanneDor.MELTANIA.Tests
                 "<strong>SalesFC</strong> can not be greater than order outstanding value. <strong>Outstanding: 50</strong>", "<strong>row number 3</strong>");
             await Refused(() => s.Import.ProcessInvoiceExcelData(Table(InvoiceColumns, "Acme Exports|2025-02-11|PO-2|INV-6|0|0|10|0|||SH-9|Shipped|Titanic||")), "<strong>Vessel</strong> is invalid or does not exist in the system at <strong>row number 2</strong>");
             await Refused(() => s.Import.ProcessInvoiceExcelData(Table(InvoiceColumns.Replace("|Vessel|", "|"), "x")), "<strong>Vessel</strong> Column is missing from Excel file");
-            var invoices = s.Stored.Invoices.Include(i => i.Vessel).OrderBy(i => i.InvoiceNumber).ToList();
-            Assert.Equal(new[] { ("INV-1", 500m, ShipmentStatus.Shipped), ("INV-2", 300m, ShipmentStatus.Confirmed), ("INV-3", 100m, ShipmentStatus.Confirmed) }, invoices.Select(i => (i.InvoiceNumber, i.SalesFC, i.ShipmentStatus)));
-            Assert.Equal(("V-01", ContractType.Export, ContractType.Import), (invoices[0].VesselNo, invoices[0].ContractType, invoices[2].ContractType));
-            Assert.All(invoices, i => Assert.True(i.MasterCompanyId == s.T.CompanyId && i.ShipmentId != null && i.CommercialInvoiceDoc == true));
+            var invoices = s.Transaction.GetInvoiceList(s.Master, ContractType.Export).Result.Concat(s.Transaction.GetInvoiceList(s.Master, ContractType.Import).Result).OrderBy(i => i.InvoiceNumber).ToList();
+            Assert.Equal(new[] { ("INV-1", 500m, ShipmentStatus.Shipped, ContractType.Export), ("INV-2", 300m, ShipmentStatus.Confirmed, ContractType.Export), ("INV-3", 100m, ShipmentStatus.Confirmed, ContractType.Import) },
+                invoices.Select(i => (i.InvoiceNumber, i.SalesFC, i.ShipmentStatus, i.ContractType)));
+            Assert.Equal(("V-01", "Sea Star"), (invoices[0].VesselNo, s.Transaction.GetInvoiceById(invoices[0].InvoiceGuid.Value).Result.Vessel?.VesselName));
+            Assert.All(invoices, i => Assert.True(i.CommercialInvoiceDoc.Value && i.AnalysisCertificateDoc.Value));
 
             string update = "OrderReference|InvoiceNo|InvoiceDate|InvoiceNoNew|ProductPrice|Quantity|SalesValue|BenchmarkCost|BLDate|ExpectedRemittanceDate|ShipmentReference|ShipmentStatus|Vessel|VesselId|Remarks";
             await s.Import.ProcessInvoiceUpdateExcelData(Table(update, "PO-1|INV-2|2025-02-13|INV-2A|||400|7|||||||checked"));
             await Refused(() => s.Import.ProcessInvoiceUpdateExcelData(Table(update, "PO-1|INV-1", "PO-1|INV-2A||||||||||Lost|||")), "Error at <strong>row number 3</strong>");
             await Refused(() => s.Import.ProcessInvoiceUpdateExcelData(Table(update, "PO-1|INV-1|||||700")), "<strong>Outstanding: 600</strong> <strong>OrderNo:", "<strong>row number 2</strong>");
             await Refused(() => s.Import.ProcessInvoiceUpdateExcelData(Table(update, "PO-2|INV-1")), "<strong>OrderReference/InvoiceNo</strong> is invalid or does not exist in the system at <strong>row number 2</strong>");
-            var updated = s.Stored.Invoices.Single(i => i.InvoiceNumber == "INV-2A");
-            Assert.Equal((400m, 7m, new DateTime(2025, 2, 13)), (updated.SalesFC, updated.BenchmarkCost, updated.InvoiceDate));
-            Assert.Equal(500m, s.Stored.Invoices.Single(i => i.InvoiceNumber == "INV-1").SalesFC);
+            invoices = s.Transaction.GetInvoiceList(s.Master, ContractType.Export).Result.OrderBy(i => i.InvoiceNumber).ToList();
+            Assert.Equal(new[] { ("INV-1", 500m), ("INV-2A", 400m) }, invoices.Select(i => (i.InvoiceNumber, i.SalesFC)));
+            Assert.Equal((7m, new DateTime(2025, 2, 13), "checked"), (invoices[1].BenchmarkCost, invoices[1].InvoiceDate.Value, s.Transaction.GetInvoiceById(invoices[1].InvoiceGuid.Value).Result.Remarks));
         }
 
         [Theory]
@@ -260,16 +273,18 @@ namespace LanneDor.MELTANIA.Tests
             await Refused(() => s.Import.ProcessForwardOptionExcelData(Table(columns, "Sell|Acme Exports|2025-01-20|Call|State Bank|C-3|USDINR|1|1|1|0|0|2025-06-01|2025-06-30|",
                 "Sell|Acme Exports|2025-01-20|Call|State Bank|C-4|EURINR|1|1|1|0|0|2025-06-01|2025-06-30|"), type), "<strong>HedgeCurrency</strong> at <strong>row number 3</strong> in Excel file does not exist");
             await Refused(() => s.Import.ProcessForwardOptionExcelData(Table(columns, "Sell|Acme Exports|2025-01-20|Call|State Bank|C-1|USDINR|1|1|1|0|0|2025-06-01|2025-06-30|"), type), "<strong>ContractNo: C-1</strong> at <strong>row number 2</strong> in Excel file already exists");
-            var forwards = s.Stored.Forwards.OrderBy(f => f.ContractNo).ToList();
-            Assert.Equal(new[] { ("C-1", ContractType.Sell, 83.8m), ("C-2", ContractType.Buy, 83.5m) }, forwards.Select(f => (f.ContractNo, f.ContractType, f.NetRate.Value)));
-            Assert.All(forwards, f => Assert.Equal((type, 1, 2, TradeType.Normal, Status.Active, s.T.CompanyId), (f.ForwardType, f.FromCurrencyId.Value, f.ToCurrencyId.Value, f.TradeType, f.Status.Value, f.MasterCompanyId)));
-            Assert.Equal(type == ForwardType.Option ? (83.3m, 84.7m) : (null, null), (forwards[0].RateDownside, forwards[0].RateUpside));
+            var forwards = s.Transaction.GetForwardList().Result.OrderBy(f => f.ContractNo).ToList();
+            Assert.Equal(new[] { ("C-1", ContractType.Sell, 83.8m, ContractTerm.Call), ("C-2", ContractType.Buy, 83.5m, ContractTerm.DnOB) }, forwards.Select(f => (f.ContractNo, f.ContractType, f.NetRate.Value, f.Term)));
+            Assert.All(forwards, f => Assert.Equal((type, TradeType.Normal, Status.Active, "State Bank"), (f.ForwardType, f.TradeType, f.Status.Value, f.Bank.BankName)));
+            Assert.Equal(type == ForwardType.Option ? 84m : null, forwards[0].Strike);
+            var c1 = s.Stored.Forwards.Single(f => f.ContractNo == "C-1");
+            Assert.Equal(type == ForwardType.Option ? (83.3m, 84.7m) : (null, null), (c1.RateDownside, c1.RateUpside));
 
             string update = "CompanyName|ContractNo|DateOfBooking|Term|Bank|ContractNoNew|HedgeCurrency|HedgeValue|Spot|Strike|Premium|BankMargin|DeliveryStartDate|DeliveryEndDate|Remarks";
             await s.Import.ProcessForwardOptionUpdateExcelData(Table(update, "|C-1||||||12000", "Acme Exports|C-2||||C-2A"), type);
             await Refused(() => s.Import.ProcessForwardOptionUpdateExcelData(Table(update, "|C-1||||||1", "|C-9||||||1"), type), "<strong>ContractNo</strong> is invalid or does not exist in the system at <strong>row number 3</strong>");
             await Refused(() => s.Import.ProcessForwardOptionUpdateExcelData(Table(update, "|C-1||Undefined"), type), "<strong>Term</strong> is invalid or does not exist in the system at <strong>row number 2</strong>");
-            forwards = s.Stored.Forwards.OrderBy(f => f.ContractNo).ToList();
+            forwards = s.Transaction.GetForwardList().Result.OrderBy(f => f.ContractNo).ToList();
             Assert.Equal(new[] { ("C-1", 12000m), ("C-2A", 5000m) }, forwards.Select(f => (f.ContractNo, f.HedgeValue)));
             Assert.All(forwards, f => Assert.Equal(TradeType.ForeignExchange, f.TradeType));
 
@@ -282,10 +297,10 @@ namespace LanneDor.MELTANIA.Tests
             await s.Import.ProcessForwardItemUpdateExcelData(Table(itemUpdate, "C-1/-/Payment/02|Payment|REF-9|2500", "C-1/PO-1/CashSettlementSales/01|||4500"), type);
             await Refused(() => s.Import.ProcessForwardItemUpdateExcelData(Table(itemUpdate, "C-1/PO-1/CashSettlementSales/01|||10000"), type), "<strong>Hedge Value</strong> can not be greater than forward hedge value", "<strong>row number 2</strong>");
             await Refused(() => s.Import.ProcessForwardItemUpdateExcelData(Table(itemUpdate, "C-1/-/Payment/09|||1"), type), "<strong>CompanyName/ItemReference</strong> is invalid or does not exist in the system at <strong>row number 2</strong>");
-            var stored = s.Stored.ForwardItems.OrderBy(i => i.ForwardItemId).ToList();
-            Assert.Equal(new[] { ("C-1/PO-1/CashSettlementSales/01", 4500m, ContractCategory.CashSettlementSales), ("C-1/REF-9/Payment/03", 2500m, ContractCategory.Payment) },
-                stored.Select(i => (i.ReferenceId, i.HedgeValue, i.ContractCategory)));
-            Assert.Equal(("REF-9", s.Stored.Orders.Single(o => o.OrderReference == "PO-1").OrderId), (stored[1].OrderReference, stored[0].OrderId.Value));
+            var listed = s.Transaction.GetForwardItems(forwards[0].ForwardGuid.Value).Result.OrderBy(i => i.ForwardItemNo).ToList();
+            Assert.Equal(new[] { (1L, 4500m, ContractCategory.CashSettlementSales), (3L, 2500m, ContractCategory.Payment) }, listed.Select(i => (i.ForwardItemNo, i.HedgeValue, i.ContractCategory)));
+            var stored = s.Stored.ForwardItems.Include(i => i.Order).OrderBy(i => i.ForwardItemNo).ToList();
+            Assert.Equal(new (string, string, string)[] { ("C-1/PO-1/CashSettlementSales/01", "PO-1", null), ("C-1/REF-9/Payment/03", null, "REF-9") }, stored.Select(i => (i.ReferenceId, i.Order?.OrderReference, i.OrderReference)));
         }
 
         [Fact]
@@ -295,7 +310,7 @@ namespace LanneDor.MELTANIA.Tests
             await s.Masters();
             await s.Orders();
             // A post-finance borrowing draws on an order of its own type (Sales) with value left.
-            await s.Import.ProcessOrderUpdateExcelData(Table("OrderNo|OrderReference|Type|CompanyName|OrderDate|OrderReferenceNew|PI InvoiceNo|LCNumber|Division|Marketing|BuyerSeller|Brand|Product|Currency|ProductPrice|Quantity|SalesValue|BenchmarkCost|Remarks", "|PO-2|Sales"));
+            await s.Import.ProcessOrderUpdateExcelData(Table(OrderUpdateColumns, "|PO-2|Sales"));
             string columns = "Type|CompanyName|Category|BorrowingType|DateofBorrowing|OrderReference|Bank|ContractNo|ReferenceNo|FCYCurrency|FCYValue|PaymentDueDate|ConversionRate|InterestRate|Remarks";
             await s.Import.ProcessBorrowingExcelData(Table(columns, "Sales|Acme Exports|ProformaInvoice|Prefinance|2025-01-10|PO-X|State Bank|PCFC-1|R-1|USD|5000|2025-07-10|82.5|7.5|",
                 "Sales|Acme Exports|CommercialInvoice|Post finance|2025-01-12|PO-2|SB01|PSFC-1|R-2|usd|400|2025-08-01|83|8|"));
@@ -303,22 +318,23 @@ namespace LanneDor.MELTANIA.Tests
                 "<strong>FCYValue</strong> at <strong>row number 2</strong> can not be greater than Order outstanding value <strong>500");
             await Refused(() => s.Import.ProcessBorrowingExcelData(Table(columns, "Sales|Acme Exports|ProformaInvoice|Prefinance|2025-01-10||State Bank|PCFC-2||USD|10|2025-07-10|1|1|",
                 "Sales|Acme Exports|ProformaInvoice|Prefinance|2025-01-10||State Bank|PCFC-2||USD|10|2025-07-10|1|1|")), "<strong>ContractNo: PCFC-2</strong> at <strong>row number 3</strong> in Excel file already exists");
-            var borrowings = s.Stored.Borrowings.OrderBy(b => b.ContractNo).ToList();
-            Assert.Equal(new[] { ("PCFC-1", BorrowingType.Prefinance, TransactionType.ProformaInvoice, 5000m), ("PSFC-1", BorrowingType.Postfinance, TransactionType.CommercialInvoice, 400m) },
-                borrowings.Select(b => (b.ContractNo, b.BorrowingType, b.Category, b.FCYValue)));
-            Assert.Equal(("PO-X", null, s.Stored.Orders.Single(o => o.OrderReference == "PO-2").OrderId), (borrowings[0].OrderReference, borrowings[0].OrderId, borrowings[1].OrderId.Value));
-            Assert.All(borrowings, b => Assert.Equal((ContractType.Sales, 2, TransactionType.Borrowing, Status.Active, s.T.CompanyId), (b.ContractType, b.FCYCurrencyId, b.TransferType.Value, b.Status.Value, b.MasterCompanyId)));
+            var borrowings = s.Transaction.GetBorrowingList(s.Master).Result.OrderBy(b => b.ContractNo).ToList();
+            Assert.Equal(new[] { ("PCFC-1", BorrowingType.Prefinance, TransactionType.ProformaInvoice, 5000m, "PO-X"), ("PSFC-1", BorrowingType.Postfinance, TransactionType.CommercialInvoice, 400m, null) },
+                borrowings.Select(b => (b.ContractNo, b.BorrowingType, b.Category, b.FCYValue, b.OrderReference)));
+            Assert.Equal((null, "PO-2"), (borrowings[0].Order, s.Transaction.GetBorrowingById(borrowings[1].BorrowingGuid.Value).Order.OrderReference));
+            Assert.All(borrowings, b => Assert.Equal((ContractType.Sales, "USD", TransactionType.Borrowing, Status.Active, "State Bank"), (b.ContractType, b.FCYCurrency.CurrencyCode, b.TransferType.Value, b.Status.Value, b.Bank.BankName)));
 
             // Moving a borrowing to another company takes that company's currencies; the companies stay as they were.
-            await s.Import.ProcessCompanyExcelData(Table("CompanyName|DefaultCurrency|ContactFirstName|ContactLastName|ContactEmailAddress|ContactNo|CINNumber|DGFTRegistrationNo|ExportLicensee|ImportLicensee|BillingCurrency|Remarks",
-                "Acme Knits|INR|Meera|Iyer|meera@knits.test||||||USD|"));
+            await s.Import.ProcessCompanyExcelData(Table(CompanyColumns, "Acme Knits|INR|Meera|Iyer|meera@knits.test||||||USD|"));
             string update = "ContractNo|CompanyName|Category|BorrowingType|DateofBorrowing|OrderReference|Bank|ReferenceNo|FCYCurrency|FCYValue|PaymentDueDate|ConversionRate|InterestRate|Remarks|ContractNoNew";
             await s.Import.ProcessBorrowingUpdateExcelData(Table(update, "PCFC-1|Acme Knits||||||R-1A|USD|4500|||7.25||PCFC-1A"));
             await Refused(() => s.Import.ProcessBorrowingUpdateExcelData(Table(update, "PSFC-1||NotApplicable")), "<strong>Category: NotApplicable</strong> is invalid or does not exist in the system at <strong>row number 2</strong>");
             await Refused(() => s.Import.ProcessBorrowingUpdateExcelData(Table(update, "PSFC-1|||||||||450", "PCFC-9|||||||||1")), "<strong>ContractNo: PCFC-9</strong> is invalid or does not exist in the system at <strong>row number 3</strong>");
-            var updated = s.Stored.Borrowings.Include(b => b.Company).OrderBy(b => b.ContractNo).ToList();
-            Assert.Equal(("PCFC-1A", "R-1A", 4500m, 7.25m, 400m), (updated[0].ContractNo, updated[0].ReferenceNo, updated[0].FCYValue, updated[0].InterestRate.Value, updated[1].FCYValue));
-            Assert.Equal((s.Master, "Acme Knits"), (updated[1].Company.CompanyGuid, s.Admin.GetCompanies().Single(c => c.CompanyGuid == updated[0].Company.CompanyGuid).CompanyName));
+            Guid knits = s.Admin.GetCompanies().Single(c => c.CompanyName == "Acme Knits").CompanyGuid.Value;
+            var moved = Assert.Single(s.Transaction.GetBorrowingList(knits).Result);
+            Assert.Equal(("PCFC-1A", "R-1A", 4500m, 7.25m), (moved.ContractNo, moved.ReferenceNo, moved.FCYValue, moved.InterestRate.Value));
+            Assert.Equal(400m, s.Transaction.GetBorrowingList(s.Master).Result.Single().FCYValue);
+            Assert.Equal(new[] { s.Master, knits }.OrderBy(g => g), s.Stored.Companies.Select(c => c.CompanyGuid).OrderBy(g => g));
         }
 
         [Fact]
@@ -342,8 +358,7 @@ namespace LanneDor.MELTANIA.Tests
             await Refused(() => s.Import.ProcessRemittancePaymentExcelData(Table(columns, "Import||PAY-2|PO-2||2025-03-02|||50"), RemittancePaymentType.Payment), "<strong>ReferenceType</strong> is invalid or missing at <strong>row number 2</strong>");
 
             // The public update form and the EEFC form add payments of buy/sell contracts and of purchase/sales orders.
-            await s.Import.ProcessOrderUpdateExcelData(Table("OrderNo|OrderReference|Type|CompanyName|OrderDate|OrderReferenceNew|PI InvoiceNo|LCNumber|Division|Marketing|BuyerSeller|Brand|Product|Currency|ProductPrice|Quantity|SalesValue|BenchmarkCost|Remarks",
-                "|PO-2|SellContract", "|PO-1|Sales"));
+            await s.Import.ProcessOrderUpdateExcelData(Table(OrderUpdateColumns, "|PO-2|SellContract", "|PO-1|Sales"));
             string update = "OrderNo|OrderReference|Type|ReferenceType|ReferenceContract|InvoiceNoNew|RemittancePaymentAmount|RemittancePaymentDate|TransferTo|PCINRReferenceContract|Bank|BankMargin|SpotRate|CashSpot|EDC|Remarks";
             await s.Bo.ProcessRemittancePaymentUpdateExcelData(Table(update, "|PO-2|SellContract|BankTransfer|BT-1||50|2025-03-03|||12345|0.05|83.5|0.1"), RemittancePaymentType.Remittance);
             await Refused(() => s.Bo.ProcessRemittancePaymentUpdateExcelData(Table(update, "|PO-2|SellContract|BankTransfer|BT-2||50|2025-03-03|||Other Bank|0|1|0"), RemittancePaymentType.Remittance), "<strong>Bank</strong> at <strong>row number 2</strong> in Excel file does not exist");
@@ -361,6 +376,9 @@ namespace LanneDor.MELTANIA.Tests
                 ("FX-1", RemittancePaymentType.Payment, 300m, 83.45m, null, null),
             }, payments.Select(p => (p.ReferenceNo, p.RemittancePaymentType, p.RemittancePaymentValue, p.ExchangeRate, p.InvoiceId, p.LinkRemittancePaymentId)));
             Assert.All(payments, p => Assert.True(p.MasterCompanyId == s.T.CompanyId && p.Status == Status.Active && p.NetRate == p.ExchangeRate && p.OrderId != null));
+            var orders = s.Transaction.GetOrderList().Result.ToDictionary(o => o.TheirRef, o => o.OrderGuid.Value);
+            Assert.Equal(new[] { ("ADV-1", 200m, "INV-1"), (null, 150m, "INV-1") }, s.Transaction.GetRemittancePayments(orders["PO-1"], DTable.CreditNote, TransactionType.None).Select(r => (r.ReferenceNo, r.RemittancePaymentValue, r.Invoice.InvoiceNumber)));
+            Assert.Equal(new[] { ("BT-1", TransactionType.BankTransfer, "State Bank") }, s.Transaction.GetRemittancePayments(orders["PO-2"], DTable.CreditNote, TransactionType.None).Select(r => (r.ReferenceNo, r.ReferenceType, r.Bank.BankName)));
         }
     }
 }
