@@ -32,10 +32,6 @@ namespace LanneDor.MELTANIA.Tests
                 Request = new TestDatabase.Request { HttpContext = T.SignIn("admin@acme.test").HttpContext };
                 var encryption = new Encryption(T.Master.EncryptionKey.Key, T.Master.EncryptionKey.IV);
                 using var main = T.Db.Main(T.MainName);
-                // The master company row as the super admin creates it: encrypted name, a contact.
-                var master = main.Companies.Single();
-                master.CompanyName = encryption.Encrypt(master.CompanyName);
-                master.Contact = new ContactEntity { EmailAddress = "office@acme.test", FirstName = "Asha", LastName = "Rao" };
                 var other = new CompanyEntity { CompanyGuid = Guid.NewGuid(), CompanyName = encryption.Encrypt("Other Ltd"), IsMaster = true, CurrencyId = 1 };
                 main.Companies.Add(other);
                 main.SaveChanges();

@@ -41,14 +41,6 @@ namespace LanneDor.MELTANIA.Tests
 
                 T.AddUser("admin@acme.test");
                 Request = new TestDatabase.Request { HttpContext = T.SignIn("admin@acme.test").HttpContext };
-                using (var main = T.Db.Main(T.MainName))
-                {
-                    var master = main.Companies.Single();
-                    master.CompanyName = new Encryption(T.Master.EncryptionKey.Key, T.Master.EncryptionKey.IV).Encrypt(master.CompanyName);
-                    master.Contact = new ContactEntity { EmailAddress = "office@acme.test", FirstName = "Asha", LastName = "Rao" };
-                    main.SaveChanges();
-                }
-
                 using (var auth = T.Auth())
                 {
                     auth.Companies.Single().IsMaster = true;

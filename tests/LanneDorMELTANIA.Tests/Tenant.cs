@@ -72,7 +72,12 @@ namespace LanneDor.MELTANIA.Tests
 
             using (var main = Db.Main(MainName))
             {
-                var company = new CompanyEntity { CompanyGuid = Master.MasterCompanyGuid, CompanyName = Master.CompanyName, IsMaster = true, CurrencyId = 1 };
+                // The master company row as the super admin creates it: encrypted name, a contact.
+                var company = new CompanyEntity
+                {
+                    CompanyGuid = Master.MasterCompanyGuid, CompanyName = new Encryption(key).Encrypt(Master.CompanyName), IsMaster = true, CurrencyId = 1,
+                    Contact = new ContactEntity { EmailAddress = "office@acme.test", FirstName = "Asha", LastName = "Rao" },
+                };
                 main.Companies.Add(company);
                 main.SaveChanges();
                 CompanyId = company.CompanyId;

@@ -35,12 +35,6 @@ namespace LanneDor.MELTANIA.Tests
             ForexName = T.Db.CreateDatabase();
             using (var fx = T.Db.Forex(ForexName)) fx.Database.Migrate();
             Enc = new Encryption(T.Master.EncryptionKey.Key, T.Master.EncryptionKey.IV);
-            using (var db = Main())
-            {
-                db.Companies.Single().CompanyName = Enc.Encrypt("Acme Exports");
-                db.SaveChanges();
-            }
-
             T.AddUser("admin@acme.test");
             Admin = T.SignIn("admin@acme.test");
             A = Company("Alpha Exports");
