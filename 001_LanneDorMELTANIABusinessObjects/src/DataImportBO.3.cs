@@ -295,8 +295,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
 
                                 // The order must belong to that company and still have
                                 // OutstandingValue above zero. It can be matched by OrderNo or by
-                                // OrderReference. If none is found, the row adds no message of its
-                                // own.
+                                // OrderReference. If none is found, the row is refused.
                                 OrderEntity? oe = orderList.Find(f => f.CompanyId == ce.CompanyId && (Compare(f.OrderNo.ToString(), dr["OrderReference"]) || Compare(f.OrderReference, dr["OrderReference"])) && f.OutstandingValue > 0);
                                 if (oe != null)
                                 {
@@ -460,6 +459,10 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                         // later rows aware of this invoice.
                                         invoiceList.Add(entity);
                                     }
+                                }
+                                else
+                                {
+                                    error += $"<strong>OrderReference</strong> is invalid or does not exist in the system at <strong>row number {rowNo}</strong> in Excel file.<br/>";
                                 }
                             }
                             else

@@ -221,6 +221,11 @@ namespace LanneDor.MELTANIA.BusinessObjects
                 }
             }
             ValidateModel(model.Contact);
+            // A past or missing expiry date is refused before anything is created.
+            if (model.ExpiresOn == null || model.ExpiresOn.Value.Date < DateTime.UtcNow.Date)
+            {
+                throw new Exception(InvalidValue("Expires On"));
+            }
             companyId = 0;
             var entity = new MasterCompanyEntity();
             entity.MasterCompanyGuid = Guid.NewGuid();
@@ -291,13 +296,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                 AuthContext.SaveChangesWithoutBase();
             }
 
-            // The expiry check runs after the database and auth rows already exist, so a past or
-            // missing date throws with those already persisted.
             companyEntity.IsMaster = true;
-            if (model.ExpiresOn == null || model.ExpiresOn.Value.Date < DateTime.UtcNow.Date)
-            {
-                throw new Exception(InvalidValue("Expires On"));
-            }
             companyEntity.ExpiresOn = model.ExpiresOn;
 
             // The contact is saved first so its generated ContactId can be set on the tenant

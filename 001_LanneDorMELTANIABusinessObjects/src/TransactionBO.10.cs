@@ -143,6 +143,7 @@ public partial class TransactionBO : Base, ITransaction
         remittancePaymentEntity.SalesBenchmarkSpot = model.SalesBenchmarkSpot;
         remittancePaymentEntity.SalesBenchmarkSpotPremium = model.SalesBenchmarkSpotPremium;
         remittancePaymentEntity.Status = model.Status;
+        remittancePaymentEntity.OrderMarginRate = model.OrderMarginRate;
         // Remarks are stored encrypted. Only GetRemittancePaymentById decrypts them, and the list
         // method returns them as stored.
         remittancePaymentEntity.Remarks = Encryption.Encrypt(model.Remarks);

@@ -90,6 +90,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                               from marketing in marketingp.DefaultIfEmpty()
                               where p.MasterCompanyId == this.MasterCompanyId &&
                               (this.HasAdminRole || this.UserCompanies.Contains(p.CompanyId)) &&
+                              (!companyGuid.HasValue || p.Company.CompanyGuid == companyGuid) &&
                               (type == null || ((refType == null || refType == DTable.Marketing) && ((marketing != null && marketing.ContractType == type) || (marketing == null && p.OrderType == type)))) &&
                               (orderGuid == null || p.OrderGuid == orderGuid) && p.IsDeleted == false
                               select new

@@ -61,6 +61,9 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                                                   (HasAdminRole || UserCompanies.Contains(f.CompanyId)) &&
                                                                   (!companyGuid.HasValue || (f.Company != null && f.Company.CompanyGuid == companyGuid)) &&
                                                                   (!contractType.HasValue || f.ContractType == contractType) &&
+                                                                  (!orderGuid.HasValue || (f.Order != null && f.Order.OrderGuid == orderGuid)) &&
+                                                                  (!category.HasValue || f.Category == category) &&
+                                                                  (!borrowingGuid.HasValue || f.BorrowingGuid == borrowingGuid) &&
                                                                       !f.IsDeleted)
                                                       .OrderBy(o => o.CreatedTimestamp)
                                                       .ToList();

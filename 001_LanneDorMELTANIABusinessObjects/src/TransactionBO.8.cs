@@ -235,7 +235,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                 entity.OtherCharge = model.OtherCharge;
                 entity.CanTransfer = true;
             }
-            else if (model.ConversionRate == null || model.ConversionRate <= 0)
+            else if (entity.ConversionRate == null || entity.ConversionRate <= 0)
             {
                 entity.ConversionRate = DefaultExchangeRate;
             }

@@ -34,7 +34,7 @@ namespace LanneDor.MELTANIA.Tests
             using var forexContext = db.Forex(forex);
             var bootstrapper = new PostgresDatabaseBootstrapper(new List<DbContext> { mainContext, authContext, forexContext }, Configuration("postgres"), db.Tools);
 
-            Assert.True(bootstrapper.BootstrapDatabases(true, true, SeedFlags.None));
+            Assert.True(bootstrapper.BootstrapDatabases(true, true, SeedFlags.BaseData));
 
             foreach (DbContext context in new DbContext[] { mainContext, authContext, forexContext })
             {
@@ -46,6 +46,19 @@ namespace LanneDor.MELTANIA.Tests
             Assert.Empty(mainContext.RemittancePayments.Include(r => r.Invoice).ToList());
             Assert.Empty(authContext.Users.Include(u => u.MasterCompany).ToList());
             Assert.Empty(forexContext.ForexRates.ToList());
+
+            // Base data is seeded once, and the identity sequences stand past the imported ids.
+            Assert.True(bootstrapper.BootstrapDatabases(false, true, SeedFlags.BaseData));
+            Assert.Equal("India", mainContext.Countries.Single(c => c.CountryId == 83).CountryName);
+            mainContext.Currencies.Add(new CurrencyEntity { CurrencyCode = "JPY", CurrencyTitle = "Yen", IsActive = true });
+            mainContext.SaveChanges();
+            Assert.Equal(5, mainContext.Currencies.Count());
+
+            // A failing context is not hidden by those that succeed after it.
+            using var wrongPassword = new MELTANIADatabaseContext(new DbContextOptionsBuilder<MELTANIADatabaseContext>()
+                .UseNpgsql(TestDatabase.Connection(main).Replace("Password=", "Password=wrong")).Options);
+            var failing = new PostgresDatabaseBootstrapper(new List<DbContext> { wrongPassword, authContext, forexContext }, Configuration("postgres"), db.Tools);
+            Assert.False(failing.BootstrapDatabases(false, true, SeedFlags.None));
         }
 
         [Fact]
@@ -77,6 +90,11 @@ namespace LanneDor.MELTANIA.Tests
                 using var context = db.Main(database);
                 Assert.Empty(context.Database.GetPendingMigrations());
             }
+
+            // Every company with a connection string of its own: no default company joins the list.
+            authContext.Companies.Remove(authContext.Companies.Single(c => c.ConnectionString == null));
+            authContext.SaveChanges();
+            Assert.True(bootstrapper.BootstrapDatabaseMigrationOnly());
         }
 
         [Fact]

@@ -235,6 +235,8 @@ namespace LanneDor.MELTANIA.Tests
                 "<strong>SalesFC</strong> can not be greater than order outstanding value. <strong>Outstanding: 50</strong>", "<strong>row number 3</strong>");
             await Refused(() => s.Import.ProcessInvoiceExcelData(Table(InvoiceColumns, "Acme Exports|2025-02-11|PO-2|INV-6|0|0|10|0|||SH-9|Shipped|Titanic||")), "<strong>Vessel</strong> is invalid or does not exist in the system at <strong>row number 2</strong>");
             await Refused(() => s.Import.ProcessInvoiceExcelData(Table(InvoiceColumns.Replace("|Vessel|", "|"), "x")), "<strong>Vessel</strong> Column is missing from Excel file");
+            await Refused(() => s.Import.ProcessInvoiceExcelData(Table(InvoiceColumns, "Acme Exports|2025-02-11|PO-2|INV-7|0|0|10|0|||SH-9|Confirmed|||", "Acme Exports|2025-02-11|PO-77|INV-8|0|0|10|0|||SH-9|Confirmed|||")),
+                "<strong>OrderReference</strong> is invalid or does not exist in the system at <strong>row number 3</strong>");
             var invoices = s.Transaction.GetInvoiceList(s.Master, ContractType.Export).Result.Concat(s.Transaction.GetInvoiceList(s.Master, ContractType.Import).Result).OrderBy(i => i.InvoiceNumber).ToList();
             Assert.Equal(new[] { ("INV-1", 500m, ShipmentStatus.Shipped, ContractType.Export), ("INV-2", 300m, ShipmentStatus.Confirmed, ContractType.Export), ("INV-3", 100m, ShipmentStatus.Confirmed, ContractType.Import) },
                 invoices.Select(i => (i.InvoiceNumber, i.SalesFC, i.ShipmentStatus, i.ContractType)));

@@ -136,6 +136,7 @@ namespace LanneDor.MELTANIA.Tests
             var expired = Operator.NewCompany("expired");
             expired.ExpiresOn = DateTime.UtcNow.AddDays(-1);
             Assert.Contains("Expires On", Assert.ThrowsAny<Exception>(() => o.SuperAdmin().CreateMasterAccount(expired)).Message);
+            Assert.False(o.T.Auth().Companies.Any(c => c.Tenant == "expired"));
             Assert.Empty(o.T.Auth().Users.Where(u => u.Role == UserRole.Admin && u.MasterCompanyGuid != o.T.Master.MasterCompanyGuid));
             Assert.Empty(o.T.Mails());
         }

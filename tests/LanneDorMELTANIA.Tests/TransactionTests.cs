@@ -130,11 +130,11 @@ namespace LanneDor.MELTANIA.Tests
                 Remarks = "Booked by phone", Items = items,
             }).Result;
 
-        public RemittancePayment Pay(decimal value, RemittancePaymentType type, Order order = null, Invoice invoice = null, Forward forward = null, RemittancePayment link = null, decimal rate = 82, DateTime? date = null, TransactionType reference = TransactionType.Order, ContractType contract = ContractType.Buy)
+        public RemittancePayment Pay(decimal value, RemittancePaymentType type, Order order = null, Invoice invoice = null, Forward forward = null, RemittancePayment link = null, decimal rate = 82, DateTime? date = null, TransactionType reference = TransactionType.Order, ContractType contract = ContractType.Buy, decimal? margin = null)
             => Bo().SaveRemittancePayment(new RemittancePayment
             {
                 ContractType = contract, ReferenceType = reference, RemittancePaymentType = type, RemittancePaymentDate = date ?? Today, RemittancePaymentValue = value,
-                ExchangeRate = rate, Order = order, Invoice = invoice, Forward = forward, LinkRemittancePayment = link, ReferenceNo = "RP-" + value, Remarks = "Wire " + value,
+                ExchangeRate = rate, Order = order, Invoice = invoice, Forward = forward, LinkRemittancePayment = link, ReferenceNo = "RP-" + value, Remarks = "Wire " + value, OrderMarginRate = margin,
             });
 
         public void Dispose() => T.Dispose();
@@ -199,6 +199,7 @@ namespace LanneDor.MELTANIA.Tests
             bo.SaveOrder(new Order { OrderReference = "PO-3", OrderType = ContractType.Import, Company = new Company { CompanyGuid = d.A.CompanyGuid }, Currency = new Currency { CurrencyId = Desk.USD } }).Wait();
             Assert.Equal(new[] { "PO-1" }, bo.GetOrders(new TableRequest { ContractType = ContractType.Export }).Select(o => o.OrderReference));
             Assert.Equal(new[] { "PO-1", "PO-2", "PO-3" }, bo.GetOrderList().Result.Select(o => o.TheirRef).OrderBy(r => r));
+            Assert.Equal(new[] { "PO-2" }, bo.GetOrderList(d.B.CompanyGuid).Result.Select(o => o.TheirRef));
             Assert.Equal(new[] { "PO-2" }, d.Bo(d.User("clerk@acme.test", UserRole.User, d.B)).GetOrders(new TableRequest()).Select(o => o.OrderReference));
             var listed = bo.GetOrderList(type: ContractType.Import).Result.Single(o => o.TheirRef == "PO-2");
             Assert.Equal(("102", "Beta Trading Client", "USD", ContractType.Import), (listed.OrderNumber, listed.Client.ClientName, listed.Currency.CurrencyName, listed.OrderType));
@@ -335,7 +336,10 @@ namespace LanneDor.MELTANIA.Tests
                 FCYCurrency = new Currency { CurrencyId = Desk.USD }, FCYValue = 50000, ConversionRate = 82, Spot = 83, Premium = 0.4M, BankMargin = 0.1M, Remarks = "Packing credit",
             };
             var pcfc = bo.SaveBorrowing(New("PCFC-1", TransactionType.OrderPayment, BorrowingType.PreDelivery));
-            var loan = bo.SaveBorrowing(New("PSFC-1", TransactionType.InvoicePayment, BorrowingType.Postfinance));
+            // An invoice-payment borrowing after delivery keeps the rate computed from spot, premium and margin.
+            var loan = New("PSFC-1", TransactionType.InvoicePayment, BorrowingType.Postfinance);
+            loan.ConversionRate = null;
+            bo.SaveBorrowing(loan);
             Assert.Throws<Exception>(() => bo.SaveBorrowing(New("", TransactionType.Payment, BorrowingType.Prefinance)));
             Assert.Equal("Contract No already exists!", Assert.Throws<ExceptionEx>(() => bo.SaveBorrowing(New("pcfc-1", TransactionType.Payment, BorrowingType.Prefinance))).Message);
             Assert.Equal(83.3M, d.Main().Borrowings.Single(b => b.ContractNo == "PSFC-1").ConversionRate);
@@ -353,7 +357,9 @@ namespace LanneDor.MELTANIA.Tests
             Assert.Equal(30000M, bo.GetBorrowingCalc(pcfc.BorrowingGuid.Value).Result.MTMValue);
             Assert.Equal(15000M, bo.GetBorrowingCalc(loan.BorrowingGuid.Value).Result.MTMValue);
 
-            var payment = bo.SaveBorrowing(New("PAY-1", TransactionType.Payment, BorrowingType.Prefinance));
+            var payment = New("PAY-1", TransactionType.Payment, BorrowingType.Prefinance);
+            payment.Order = d.Order("PO-1");
+            bo.SaveBorrowing(payment);
             Assert.Equal(new[] { "PAY-1" }, bo.GetBorrowingListForOutstanding(d.A.CompanyGuid, TransactionType.PaymentTransfer).Select(b => b.ContractNo));
             Assert.Empty(bo.GetBorrowingListForOutstanding(d.A.CompanyGuid, TransactionType.ReceiptTransfer));
 
@@ -361,6 +367,9 @@ namespace LanneDor.MELTANIA.Tests
             Assert.Null(bo.GetBorrowingById(pcfc.BorrowingGuid.Value));
             Assert.True(d.Main().RemittancePayments.Single().IsDeleted);
             Assert.Equal(new[] { "PAY-1", "PSFC-1" }, bo.GetBorrowingList(d.A.CompanyGuid, ContractType.Export).Result.Select(b => b.ContractNo).OrderBy(c => c));
+            Assert.Equal(new[] { "PAY-1" }, bo.GetBorrowingList(orderGuid: payment.Order.OrderGuid).Result.Select(b => b.ContractNo));
+            Assert.Equal(new[] { "PSFC-1" }, bo.GetBorrowingList(category: TransactionType.InvoicePayment).Result.Select(b => b.ContractNo));
+            Assert.Equal(new[] { "PAY-1" }, bo.GetBorrowingList(borrowingGuid: payment.BorrowingGuid).Result.Select(b => b.ContractNo));
         }
 
         [Fact]
@@ -441,7 +450,7 @@ namespace LanneDor.MELTANIA.Tests
             d.Rate("USDINR", 83.5M, Desk.Today.AddDays(-1));
             RemittancePayment Outward(decimal value, RemittancePayment link = null, string segment = "S1")
             {
-                var payment = d.Pay(value, RemittancePaymentType.Outward, order: order, link: link);
+                var payment = d.Pay(value, RemittancePaymentType.Outward, order: order, link: link, rate: 1, margin: 1.001M);
                 d.Main().RemittancePayments.Where(r => r.RemittancePaymentGuid == payment.RemittancePaymentGuid).ExecuteUpdate(s => s.SetProperty(r => r.UserSegment, segment));
                 return payment;
             }
@@ -453,6 +462,10 @@ namespace LanneDor.MELTANIA.Tests
             var rows = bo.GetEEFCOutstandings(request).Result;
             Assert.Equal(new[] { (1000M, 400M), (400M, 0M) }, rows.Select(r => (r.Debit.Value, r.Credit.Value)));
             Assert.Equal(1000M, rows[0].Balance);
+            // Rates carry the stored margin: 83.5 live x 1.001 x 1 = 83.5835, so the realised P/L of
+            // 400 credited against 1,000 debited is 600 x 83.5835, the unrealised one against the
+            // close 83 x 1.001, and the differential at the request's 84 x 1.001, divided by 84.
+            Assert.Equal(new[] { (50150.1M, -49649.6M, -600.6M), (-33433.4M, -33233.2M, -400.4M) }, rows.Select(r => (r.RealisedPL.Value, r.UnrealisedPlPerDay.Value, r.UnrealisedDifferentialPL.Value)));
             bo.GetEEFCOutstandings(request).Wait();
             Assert.Equal(2, d.Main().RemittancePaymentsPLDifferentials.Count(p => p.CurrencyId == Desk.USD));
             Assert.Equal("Please supply Currency or Order", Assert.Throws<AggregateException>(() => bo.GetEEFCOutstandings(new TableRequest()).Wait()).InnerException.Message);

@@ -194,6 +194,7 @@ namespace LanneDor.MELTANIA.BusinessObjects.Helpers
             model.SalesBenchmarkSpot = entity.SalesBenchmarkSpot;
             model.SalesBenchmarkSpotPremium = entity.SalesBenchmarkSpotPremium;
             model.Status = entity.Status;
+            model.OrderMarginRate = entity.OrderMarginRate;
             return model;
         }
 

@@ -80,10 +80,12 @@ namespace LanneDor.MELTANIA.EntityModels
         public long? UpdatedById { get; set; }
 
         // TableUpdate-11: the forward item a payment is booked against, and the user segment
-        // TransactionBO.GetEEFCOutstandings filters on.
+        // TransactionBO.GetEEFCOutstandings filters on and the order margin rate it multiplies by.
         public long? ForwardItemId { get; set; }
 
         public string UserSegment { get; set; }
+
+        public decimal? OrderMarginRate { get; set; }
 
         public BankEntity Bank { get; set; }
 

@@ -82,9 +82,8 @@ namespace LanneDor.MELTANIA.DataAccessObjects.Implementations
                         processResult = RunScripts();
                     }
 
-                    // Each context overwrites the result, so a failure on an earlier context is
-                    // lost if the last one succeeds.
-                    result = processResult;
+                    // A failure on any context makes the whole result false.
+                    result &= processResult;
                 }
                 catch (Exception ex)
                 {
@@ -95,9 +94,8 @@ namespace LanneDor.MELTANIA.DataAccessObjects.Implementations
 
             if (applyUserDefinedContent != SeedFlags.None)
             {
-                // Seeding replaces the result of the database loop, so it decides the final return
-                // value when any flag is set.
-                result = BootstrapUserDefinedContent(applyUserDefinedContent);
+                // Seeding runs after the database loop and cannot undo a failure in it.
+                result &= BootstrapUserDefinedContent(applyUserDefinedContent);
             }
 
             return result;
@@ -114,11 +112,12 @@ namespace LanneDor.MELTANIA.DataAccessObjects.Implementations
                     var databaseName = _bootstrapMigrationTools.GetDatabaseName(dbContext);
                     Console.WriteLine("Migrate database: " + databaseName);
 
-                    result = _bootstrapMigrationTools.Migrate(dbContext);
+                    bool migrated = _bootstrapMigrationTools.Migrate(dbContext);
+                    result &= migrated;
 
                     // Only the auth database lists the companies, so company databases are
                     // migrated only after it migrates successfully.
-                    if (result && databaseName.ToLower() == "meltania-auth")
+                    if (migrated && databaseName.ToLower() == "meltania-auth")
                     {
                         var meltaNiaAuthDatabaseContext = dbContext as MELTANIAAuthDatabaseContext;
 
@@ -127,9 +126,12 @@ namespace LanneDor.MELTANIA.DataAccessObjects.Implementations
 
                         // Get the company that uses the default connection string
                         MasterCompanyEntity masterCompanyEntity = meltaNiaAuthDatabaseContext.Companies.OrderBy(o => o.CreatedTimestamp).Where(f => string.IsNullOrEmpty(f.ConnectionString)).FirstOrDefault();
-                        // Adds the oldest company without its own connection string; if there is
-                        // none, a null is added and the loop below throws on it.
-                        listMasterCompanyEntity.Add(masterCompanyEntity);
+                        // Adds the oldest company without its own connection string, where there is
+                        // one.
+                        if (masterCompanyEntity != null)
+                        {
+                            listMasterCompanyEntity.Add(masterCompanyEntity);
+                        }
 
                         int iterations = 0;
                         foreach (MasterCompanyEntity entity in listMasterCompanyEntity)
@@ -174,9 +176,8 @@ namespace LanneDor.MELTANIA.DataAccessObjects.Implementations
                                     if (!_databaseNames.Contains(databaseName))
                                     {
                                         Console.WriteLine("Database Migrate: " + databaseName);
-                                        // Each migration overwrites the result, so only the last
-                                        // migrated database's outcome is returned.
-                                        result = _bootstrapMigrationTools.Migrate(context);
+                                        // A failure on any company database makes the result false.
+                                        result &= _bootstrapMigrationTools.Migrate(context);
                                         _databaseNames.Add(databaseName);
                                     }
                                 }
@@ -247,14 +248,28 @@ namespace LanneDor.MELTANIA.DataAccessObjects.Implementations
             }
         }
 
-        private static void SeedBaseData(MELTANIADatabaseContext dbContext)
+        /// <summary>
+        /// Imports the master countries and currencies into the main database while its Country
+        /// table is empty.
+        /// </summary>
+        private void SeedBaseData(MELTANIADatabaseContext dbContext)
         {
             Console.WriteLine("Seeding Base Data");
+            if (!dbContext.Countries.Any())
+            {
+                _bootstrapMigrationTools.ImportMasterCSVData(dbContext.Database.GetConnectionString());
+            }
         }
 
+        /// <summary>
+        /// Moves the Country and Currency identity sequences past the imported ids.
+        /// </summary>
         private void ResetSeeds()
         {
             Console.WriteLine("Resetting Postgress Sequences");
+            var dbContext = GetMELTANIADatabaseContext();
+            dbContext.Database.ExecuteSqlRaw("SELECT setval(pg_get_serial_sequence('\"Country\"', 'CountryId'), MAX(\"CountryId\")) FROM \"Country\";");
+            dbContext.Database.ExecuteSqlRaw("SELECT setval(pg_get_serial_sequence('\"Currency\"', 'CurrencyId'), MAX(\"CurrencyId\")) FROM \"Currency\";");
         }
 
         private bool RunScripts()

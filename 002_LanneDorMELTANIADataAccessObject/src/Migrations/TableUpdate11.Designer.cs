@@ -2023,6 +2023,9 @@ namespace LanneDor.MELTANIA.DataAccessObjects.Migrations
                     b.Property<decimal?>("NetRate")
                         .HasColumnType("numeric");
 
+                    b.Property<decimal?>("OrderMarginRate")
+                        .HasColumnType("numeric");
+
                     b.Property<long?>("OrderId")
                         .HasColumnType("bigint");
 

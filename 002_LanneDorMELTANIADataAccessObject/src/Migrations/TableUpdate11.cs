@@ -11,8 +11,8 @@ namespace LanneDor.MELTANIA.DataAccessObjects.Migrations
     {
         /// <summary>
         /// Adds what the transaction pieces store or query beyond TableUpdate-10, all nullable
-        /// (ContractStatus defaults to 0, OPEN): the forward item of a remittance payment and its
-        /// user segment, a forward item's own order reference, a forward's contract status, the
+        /// (ContractStatus defaults to 0, OPEN): the forward item of a remittance payment, its
+        /// user segment and order margin rate, a forward item's own order reference, a forward's contract status, the
         /// order, product and division columns and the Marketing table read by the order list, and
         /// the RemittancePaymentsPLDifferential table kept by the EEFC outstanding list; and what the
         /// other forms of the order and client imports write (DataImportBO.ProcessOrderExcelData,
@@ -33,6 +33,12 @@ namespace LanneDor.MELTANIA.DataAccessObjects.Migrations
                 table: "RemittancePayment",
                 type: "varchar",
                 maxLength: 2000,
+                nullable: true);
+
+            migrationBuilder.AddColumn<decimal>(
+                name: "OrderMarginRate",
+                table: "RemittancePayment",
+                type: "numeric",
                 nullable: true);
 
             migrationBuilder.AddColumn<Guid>(
@@ -372,6 +378,10 @@ namespace LanneDor.MELTANIA.DataAccessObjects.Migrations
 
             migrationBuilder.DropColumn(
                 name: "UserSegment",
+                table: "RemittancePayment");
+
+            migrationBuilder.DropColumn(
+                name: "OrderMarginRate",
                 table: "RemittancePayment");
 
             migrationBuilder.DropColumn(
