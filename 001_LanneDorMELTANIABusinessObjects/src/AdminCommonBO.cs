@@ -32,7 +32,10 @@ namespace LanneDor.MELTANIA.BusinessObjects
         #region "Public Methods"
 
         #region "Company"
-        public List<Currency> GetCompanyCurrencies(Guid companyGuid) => iGeneric.GetCompanyCurrencies(companyGuid);
+        public List<Currency> GetCompanyCurrencies(Guid companyGuid)
+        {
+            return iGeneric.GetCompanyCurrencies(companyGuid);
+        }
 
         public Company GetCompanyById(Guid companyGuid, bool isMaster = true, long? masterCompanyId = null)
         {

@@ -22,15 +22,30 @@ namespace LanneDor.MELTANIA.BusinessObjects
         {
         }
 
-        public List<Country> GetAuthCountries() => AuthContext.Countries.OrderBy(o => o.CountryName).ToList().Select(s => s.Copy<Country>()).ToList();
+        public List<Country> GetAuthCountries()
+        {
+            return AuthContext.Countries.OrderBy(o => o.CountryName).ToList().Select(s => s.Copy<Country>()).ToList();
+        }
 
-        public List<Currency> GetAuthCurrencies() => AuthContext.Currencies.OrderBy(o => o.CurrencyCode).ToList().Select(s => new Currency(s)).ToList();
+        public List<Currency> GetAuthCurrencies()
+        {
+            return AuthContext.Currencies.OrderBy(o => o.CurrencyCode).ToList().Select(s => new Currency(s)).ToList();
+        }
 
-        public List<Country> GetCountries() => DbContext.Countries.OrderBy(o => o.CountryName).ToList().Select(s => s.Copy<Country>()).ToList();
+        public List<Country> GetCountries()
+        {
+            return DbContext.Countries.OrderBy(o => o.CountryName).ToList().Select(s => s.Copy<Country>()).ToList();
+        }
 
-        public Country GetCountryById(int countryId) => DbContext.Countries.Where(f => f.CountryId == countryId).FirstOrDefault().Copy<Country>();
+        public Country GetCountryById(int countryId)
+        {
+            return DbContext.Countries.Where(f => f.CountryId == countryId).FirstOrDefault().Copy<Country>();
+        }
 
-        public List<Currency> GetCurrencies() => DbContext.Currencies.OrderBy(o => o.CurrencyCode).ToList().Select(s => new Currency(s)).ToList();
+        public List<Currency> GetCurrencies()
+        {
+            return DbContext.Currencies.OrderBy(o => o.CurrencyCode).ToList().Select(s => new Currency(s)).ToList();
+        }
 
         /// <summary>
         /// The currencies linked to a company that is not deleted.
@@ -49,7 +64,9 @@ namespace LanneDor.MELTANIA.BusinessObjects
         /// The company's hedge-type currencies, each paired with the company's own currency.
         /// </summary>
         public List<HedgeCurrency> GetHedgeCurrencies(Guid companyGuid, TradeType tradeType, bool defaultCurrency = true)
-            => GetAllHedgeCurrencies(companyGuid).Where(f => f.ToCurrency.CurrencyType == CurrencyType.Hedge).ToList();
+        {
+            return GetAllHedgeCurrencies(companyGuid).Where(f => f.ToCurrency.CurrencyType == CurrencyType.Hedge).ToList();
+        }
 
         /// <summary>
         /// Every currency of the company other than its own, paired with its own currency; the
@@ -73,9 +90,15 @@ namespace LanneDor.MELTANIA.BusinessObjects
             }).ToList();
         }
 
-        public Dictionary<int, string> GetAddressTypes() => Enum.GetValues<AddressType>().Distinct().ToDictionary(t => (int)t, t => t.ToString());
+        public Dictionary<int, string> GetAddressTypes()
+        {
+            return Enum.GetValues<AddressType>().Distinct().ToDictionary(t => (int)t, t => t.ToString());
+        }
 
-        public Dictionary<int, string> GetYearTypes() => Enum.GetValues<YearType>().Distinct().ToDictionary(t => (int)t, t => t.ToString());
+        public Dictionary<int, string> GetYearTypes()
+        {
+            return Enum.GetValues<YearType>().Distinct().ToDictionary(t => (int)t, t => t.ToString());
+        }
 
         /// <summary>
         /// The current and the previous year of the type, newest first: financial years (April to
@@ -96,6 +119,8 @@ namespace LanneDor.MELTANIA.BusinessObjects
         /// The name of one of the company's hedge pairs, or null.
         /// </summary>
         public string GetHedgeCurrency(Guid companyGuid, int currencyId)
-            => GetAllHedgeCurrencies(companyGuid).Where(f => f.ToCurrency.CurrencyId == currencyId).Select(s => s.HedgeName).FirstOrDefault();
+        {
+            return GetAllHedgeCurrencies(companyGuid).Where(f => f.ToCurrency.CurrencyId == currencyId).Select(s => s.HedgeName).FirstOrDefault();
+        }
     }
 }

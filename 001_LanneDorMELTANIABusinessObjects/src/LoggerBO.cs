@@ -28,33 +28,49 @@ namespace LanneDor.MELTANIA.BusinessObjects
 
         public void SaveLog(LogTypes logType, string message, object model, ContractType? contractType = null,
             Guid? refGuid = null, DTable? refType = null, long? size = null, string userName = null, string htmlMessage = null, Guid? masterCompanyGuid = null)
-            => Write(logType, message, model, contractType, refGuid, refType, size, userName, htmlMessage, masterCompanyGuid);
+        {
+            Write(logType, message, model, contractType, refGuid, refType, size, userName, htmlMessage, masterCompanyGuid);
+        }
 
         public void SaveLog(LogTypes logType, string message, ContractType? contractType = null,
             Guid? refGuid = null, DTable? refType = null, long? size = null, string userName = null)
-            => Write(logType, message, null, contractType, refGuid, refType, size, userName, null, null);
+        {
+            Write(logType, message, null, contractType, refGuid, refType, size, userName, null, null);
+        }
 
         public void SaveLog(LogTypes logType, string message, object model, Guid? refGuid = null,
             DTable? refType = null, long? size = null, string userName = null)
-            => Write(logType, message, model, null, refGuid, refType, size, userName, null, null);
+        {
+            Write(logType, message, model, null, refGuid, refType, size, userName, null, null);
+        }
 
         public void SaveLog(LogTypes logType, string message, Guid? refGuid = null,
             DTable? refType = null, string userName = null, long? size = null)
-            => Write(logType, message, null, null, refGuid, refType, size, userName, null, null);
+        {
+            Write(logType, message, null, null, refGuid, refType, size, userName, null, null);
+        }
 
         public void SaveLog(LogTypes logType, string message, string htmlMessage, Guid? refGuid = null,
             DTable? refType = null, string userName = null)
-            => Write(logType, message, null, null, refGuid, refType, null, userName, htmlMessage, null);
+        {
+            Write(logType, message, null, null, refGuid, refType, null, userName, htmlMessage, null);
+        }
 
         public void SaveLog(LogTypes logType, string message, string userName)
-            => Write(logType, message, null, null, null, null, null, userName, null, null);
+        {
+            Write(logType, message, null, null, null, null, null, userName, null, null);
+        }
 
         public void SaveLog(LogTypes logType, string message)
-            => Write(logType, message, null, null, null, null, null, null, null, null);
+        {
+            Write(logType, message, null, null, null, null, null, null, null, null);
+        }
 
         public void SaveLog(LogTypes logType, string message, Guid? masterCompanyGuid, Guid? refGuid = null,
            DTable? refType = null, string userName = null)
-            => Write(logType, message, null, null, refGuid, refType, null, userName, null, masterCompanyGuid);
+        {
+            Write(logType, message, null, null, refGuid, refType, null, userName, null, masterCompanyGuid);
+        }
 
         private void Write(LogTypes logType, string message, object model, ContractType? contractType,
             Guid? refGuid, DTable? refType, long? size, string userName, string htmlMessage, Guid? masterCompanyGuid)

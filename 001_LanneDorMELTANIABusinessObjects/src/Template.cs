@@ -35,6 +35,9 @@ namespace LanneDor.MELTANIA.BusinessObjects
 
         public string Signature => Read(nameof(Signature));
 
-        private string Read(string name) => File.ReadAllText(Path.Combine(templatePath, name + ".html"));
+        private string Read(string name)
+        {
+            return File.ReadAllText(Path.Combine(templatePath, name + ".html"));
+        }
     }
 }

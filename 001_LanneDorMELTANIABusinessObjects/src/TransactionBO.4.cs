@@ -235,7 +235,6 @@ namespace LanneDor.MELTANIA.BusinessObjects
                 // the first 10 non-deleted invoices of the master company are fetched, with no
                 // ordering applied, so which 10 come back is up to the database.
                 var transactionEntities = DbContext.Invoices.Include("Order.Company").Include("Borrowings.Bank")
-                    .Include("Borrowings.Bank").Include("Borrowings.Bank").Include("Borrowings.Company")
                     .Include("Borrowings.Company").Include("Borrowings.FCYCurrency")
                     .Include("Borrowings.Company.Currency").Include(x => x.Order).Include(c => c.RemittancePayments)
                     .Where(r => !r.IsDeleted && r.MasterCompanyId == MasterCompanyId).Take(10).ToList();

@@ -37,7 +37,9 @@ namespace LanneDor.MELTANIA.DataAccessObjects
         }
 
         public int SaveChangesWithoutBase()
-            => base.SaveChanges();
+        {
+            return base.SaveChanges();
+        }
 
         protected override void OnModelCreating(ModelBuilder modelBuilder)
         {

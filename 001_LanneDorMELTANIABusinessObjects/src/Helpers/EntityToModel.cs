@@ -63,7 +63,10 @@ namespace LanneDor.MELTANIA.BusinessObjects.Helpers
             return model;
         }
 
-        public Shipment View(ShipmentEntity entity) => View(entity, true);
+        public Shipment View(ShipmentEntity entity)
+        {
+            return View(entity, true);
+        }
 
         public Invoice View(InvoiceEntity entity)
         {
@@ -106,7 +109,10 @@ namespace LanneDor.MELTANIA.BusinessObjects.Helpers
         /// USDINR, as GenericBO names it. Realised is what the loaded remittance payments and
         /// borrowings drew on the contract; the rest of the hedge value is outstanding.
         /// </summary>
-        public Forward View(ForwardEntity entity) => View(entity, true);
+        public Forward View(ForwardEntity entity)
+        {
+            return View(entity, true);
+        }
 
         /// <summary>
         /// The item's Forward carries no items of its own, so the two never map each other round.
@@ -200,7 +206,10 @@ namespace LanneDor.MELTANIA.BusinessObjects.Helpers
         /// <summary>
         /// A listed row is already a view model; it is handed back as it is.
         /// </summary>
-        public RemittancePayment View(RemittancePayment model) => model;
+        public RemittancePayment View(RemittancePayment model)
+        {
+            return model;
+        }
 
         public Utilisation View(UtilisationEntity entity)
         {
@@ -302,37 +311,56 @@ namespace LanneDor.MELTANIA.BusinessObjects.Helpers
             return new Company { CompanyGuid = entity.CompanyGuid, CompanyName = Encryption.Decrypt(entity.CompanyName), IsMaster = entity.IsMaster, Currency = View(entity.Currency) };
         }
 
-        private Currency View(CurrencyEntity entity) => entity == null ? null : ToView(entity);
+        private Currency View(CurrencyEntity entity)
+        {
+            return entity == null ? null : ToView(entity);
+        }
 
         private CompanyDivision View(CompanyDivisionEntity entity)
-            => entity == null ? null : new CompanyDivision { DivisionGuid = entity.DivisionGuid, DivisionName = Encryption.Decrypt(entity.DivisionName) };
+        {
+            return entity == null ? null : new CompanyDivision { DivisionGuid = entity.DivisionGuid, DivisionName = Encryption.Decrypt(entity.DivisionName) };
+        }
 
         /// <summary>
         /// Marketing user contacts are stored as entered, as AdminBO keeps them.
         /// </summary>
         private MarketingUser View(MarketingUserEntity entity)
-            => entity == null ? null : new MarketingUser { MarketingUserGuid = entity.MarketingUserGuid, Contact = entity.Contact.Copy<Contact>() };
+        {
+            return entity == null ? null : new MarketingUser { MarketingUserGuid = entity.MarketingUserGuid, Contact = entity.Contact.Copy<Contact>() };
+        }
 
         private Client View(ClientEntity entity)
-            => entity == null ? null : new Client { ClientGuid = entity.ClientGuid, ClientType = entity.ClientType, ClientName = Encryption.Decrypt(entity.ClientName), ClientCode = Encryption.Decrypt(entity.ClientCode) };
+        {
+            return entity == null ? null : new Client { ClientGuid = entity.ClientGuid, ClientType = entity.ClientType, ClientName = Encryption.Decrypt(entity.ClientName), ClientCode = Encryption.Decrypt(entity.ClientCode) };
+        }
 
         private Brand View(BrandEntity entity)
-            => entity == null ? null : new Brand { BrandGuid = entity.BrandGuid, BrandName = Encryption.Decrypt(entity.BrandName), BrandCode = Encryption.Decrypt(entity.BrandCode) };
+        {
+            return entity == null ? null : new Brand { BrandGuid = entity.BrandGuid, BrandName = Encryption.Decrypt(entity.BrandName), BrandCode = Encryption.Decrypt(entity.BrandCode) };
+        }
 
         private Product View(ProductEntity entity)
-            => entity == null ? null : new Product { ProductGuid = entity.ProductGuid, ProductName = Encryption.Decrypt(entity.ProductName), ProductCode = Encryption.Decrypt(entity.ProductCode), SubProductName = Encryption.Decrypt(entity.SubProductName) };
+        {
+            return entity == null ? null : new Product { ProductGuid = entity.ProductGuid, ProductName = Encryption.Decrypt(entity.ProductName), ProductCode = Encryption.Decrypt(entity.ProductCode), SubProductName = Encryption.Decrypt(entity.SubProductName) };
+        }
 
         private Bank View(BankEntity entity)
-            => entity == null ? null : new Bank { BankGuid = entity.BankGuid, BankName = Encryption.Decrypt(entity.BankName), BranchCode = Encryption.Decrypt(entity.BranchCode) };
+        {
+            return entity == null ? null : new Bank { BankGuid = entity.BankGuid, BankName = Encryption.Decrypt(entity.BankName), BranchCode = Encryption.Decrypt(entity.BranchCode) };
+        }
 
         private Vessel View(VesselEntity entity)
-            => entity == null ? null : new Vessel { VesselGuid = entity.VesselGuid, VesselName = Encryption.Decrypt(entity.VesselName), VesselCode = Encryption.Decrypt(entity.VesselCode) };
+        {
+            return entity == null ? null : new Vessel { VesselGuid = entity.VesselGuid, VesselName = Encryption.Decrypt(entity.VesselName), VesselCode = Encryption.Decrypt(entity.VesselCode) };
+        }
 
         /// <summary>
         /// The live settlement payouts among the loaded payments, e.g. 1,200 and 800 give 2,000.
         /// </summary>
         private decimal SettlementPayouts(ICollection<RemittancePaymentEntity> payments)
-            => payments.Where(f => f.RemittancePaymentType == TblRemittances.SettlementPayout && !f.IsDeleted).Sum(s => s.RemittancePaymentValue);
+        {
+            return payments.Where(f => f.RemittancePaymentType == TblRemittances.SettlementPayout && !f.IsDeleted).Sum(s => s.RemittancePaymentValue);
+        }
         #endregion
 
         #region MTM

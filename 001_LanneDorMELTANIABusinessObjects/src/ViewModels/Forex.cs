@@ -1,7 +1,7 @@
 namespace LanneDor.MELTANIA.ViewModels
 {
-    // Request and result types of IForex (and KeyValue of IGeneric). No business object body uses
-    // them, so they have no members yet.
+    // Memberless request and result types of the IForex calculators that ForexBO does not
+    // implement (they throw NotImplementedException), and IGeneric's KeyValue, a key with its text.
 
     public class Calculator
     {

@@ -47,7 +47,9 @@ namespace LanneDor.MELTANIA.Common
         /// Encrypts a value's invariant text; null and DBNull give null.
         /// </summary>
         public string Encrypt(object value)
-            => value == null || value is DBNull ? null : Encrypt(Convert.ToString(value, CultureInfo.InvariantCulture));
+        {
+            return value == null || value is DBNull ? null : Encrypt(Convert.ToString(value, CultureInfo.InvariantCulture));
+        }
 
         /// <summary>
         /// Decrypts and converts to T; an empty value gives default(T).

@@ -22,7 +22,9 @@ namespace LanneDor.MELTANIA.Common
         }
 
         public static T CopyToEntity<T>(this object source) where T : new()
-            => Copy<T>(source);
+        {
+            return Copy<T>(source);
+        }
 
         public static void CopyToEntity(this object source, object target)
         {

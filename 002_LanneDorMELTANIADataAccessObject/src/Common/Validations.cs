@@ -10,10 +10,14 @@ namespace LanneDor.MELTANIA.Common
         /// A value that is not blank and holds no markup characters.
         /// </summary>
         public static bool IsValidString(this string value)
-            => !string.IsNullOrWhiteSpace(value) && value.IndexOfAny(new[] { '<', '>' }) < 0;
+        {
+            return !string.IsNullOrWhiteSpace(value) && value.IndexOfAny(new[] { '<', '>' }) < 0;
+        }
 
         public static bool IsValidEmailAddress(string value)
-            => !string.IsNullOrWhiteSpace(value) && MailAddress.TryCreate(value, out MailAddress address) && address.Address == value.Trim();
+        {
+            return !string.IsNullOrWhiteSpace(value) && MailAddress.TryCreate(value, out MailAddress address) && address.Address == value.Trim();
+        }
 
         /// <summary>
         /// At least 8 characters with an upper-case letter, a lower-case letter, a digit and a
@@ -36,6 +40,8 @@ namespace LanneDor.MELTANIA.Common
         /// A tenant name: letters, digits and hyphens, starting with a letter or digit.
         /// </summary>
         public static bool IsValidTenant(string value)
-            => !string.IsNullOrEmpty(value) && Regex.IsMatch(value, "^[A-Za-z0-9][A-Za-z0-9-]*$");
+        {
+            return !string.IsNullOrEmpty(value) && Regex.IsMatch(value, "^[A-Za-z0-9][A-Za-z0-9-]*$");
+        }
     }
 }

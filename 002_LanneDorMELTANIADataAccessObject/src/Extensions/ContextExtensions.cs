@@ -15,7 +15,9 @@ namespace LanneDor.MELTANIA.DataAccessObjects.Extensions
         /// </summary>
         [ModuleInitializer]
         internal static void EnableLegacyTimestamps()
-            => AppContext.SetSwitch("Npgsql.EnableLegacyTimestampBehavior", true);
+        {
+            AppContext.SetSwitch("Npgsql.EnableLegacyTimestampBehavior", true);
+        }
 
         /// <summary>
         /// The table-name and string conventions of MELTANIADatabaseContext, for the other contexts.
