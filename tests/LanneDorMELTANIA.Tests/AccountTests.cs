@@ -67,8 +67,8 @@ namespace LanneDor.MELTANIA.Tests
             Assert.Null(account.ValidateActivation(Guid.NewGuid()));
             Assert.Equal(authUser.UserGuid, account.ValidateActivation(code).UserGuid);
 
-            Assert.ThrowsAny<Exception>(() => account.UpdateUserPassword(authUser.UserGuid, "", ""));
-            Assert.ThrowsAny<Exception>(() => account.UpdateUserPassword(authUser.UserGuid, Tenant.Password, Tenant.Password + "x"));
+            Assert.Equal("Please supply Password", Assert.Throws<Exception>(() => account.UpdateUserPassword(authUser.UserGuid, "", "")).Message);
+            Assert.Equal("Confirm password did not match.", Assert.Throws<Exception>(() => account.UpdateUserPassword(authUser.UserGuid, Tenant.Password, Tenant.Password + "x")).Message);
             Assert.Throws<ExceptionEx>(() => account.UpdateUserPassword(authUser.UserGuid, "weakpass", "weakpass"));
             Assert.Null(t.Auth().Users.Single().PasswordHash);
 
@@ -191,7 +191,7 @@ namespace LanneDor.MELTANIA.Tests
 
             Assert.Equal(t.Master.MasterCompanyGuid, account.GetMasterCompanyGuid(t.Master.Tenant.ToUpper()).Result);
             Assert.Equal(admin.UserGuid, account.GetUserByEmailId("Admin@Acme.test").UserGuid);
-            Assert.ThrowsAny<Exception>(() => account.ResetPassword("not-an-address"));
+            Assert.Equal("Please supply valid Email Address", Assert.Throws<Exception>(() => account.ResetPassword("not-an-address")).Message);
 
             Assert.True(account.ResetPassword("admin@acme.test"));
             Guid code = t.Auth().Users.Single().PasswordResetCode.Value;
@@ -222,7 +222,7 @@ namespace LanneDor.MELTANIA.Tests
             t.AddUser("admin@acme.test");
             var request = t.SignIn("admin@acme.test");
 
-            Assert.ThrowsAny<Exception>(() => t.Account(request).SaveUserData(new UserData { Data = "<script>" }));
+            Assert.Equal("Please supply valid User Data", Assert.Throws<Exception>(() => t.Account(request).SaveUserData(new UserData { Data = "<script>" })).Message);
             t.Account(request).SaveUserData(new UserData { UserDataType = UserDataType.None, Data = "layout", JSONData = "{\"columns\": 3}" });
             t.Account(request).SaveUserData(new UserData { UserDataType = UserDataType.None, Data = "layout2", JSONData = "{\"columns\": 4}" });
 

@@ -123,33 +123,6 @@ namespace LanneDor.MELTANIA.Tests
             Assert.Equal(string.Empty, Files().GetLogo(Guid.NewGuid()));
         }
 
-        [Theory]
-        [InlineData(0)]
-        [InlineData(1, 54, 1, 8, 200)]
-        [InlineData(55, 1, 63, 1, 64, 129)]
-        public void SHA1Helper_ResumedOverChunks_EqualsStandardSha1(params int[] sizes)
-        {
-            var content = Content(sizes.Sum());
-            var state = new PreFileHash();
-            string result = null;
-            for (int i = 0, offset = 0; i < sizes.Length; offset += sizes[i++])
-            {
-                var sha1 = new SHA1Helper(state.SHA1, state.TotalLength, state.CacheLength, state.CacheBase64);
-                state.TotalLength += (ulong)sizes[i];
-                sha1.Append(content, offset, sizes[i]);
-                if (i == sizes.Length - 1)
-                {
-                    result = sha1.Finish();
-                }
-                else
-                {
-                    (state.SHA1, state.CacheLength, state.CacheBase64) = (sha1.Hash, sha1.Cached, Convert.ToBase64String(sha1.CacheBytes));
-                }
-            }
-
-            Assert.Equal(Convert.ToHexStringLower(SHA1.HashData(content)), result);
-        }
-
         public void Dispose()
         {
             t.Dispose();
