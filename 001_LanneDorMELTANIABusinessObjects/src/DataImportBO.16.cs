@@ -21,7 +21,10 @@ namespace LanneDor.MELTANIA.BusinessObjects
         /// currency, opening ledger balance, FIFO borrowing; no division, product or master
         /// company), stays a method of its own.
         /// </summary>
-        Task IDataImport.ProcessOrderExcelData(DataTable dt) => ImportOrder(dt);
+        Task IDataImport.ProcessOrderExcelData(DataTable dt)
+        {
+            return ImportOrder(dt);
+        }
 
         /// <summary>
         /// Checks the sheet's columns, then validates every row, and saves only if no row produced

@@ -26,14 +26,17 @@ namespace LanneDor.MELTANIA.BusinessObjects
             : base(dbContext, fdbContext, appSetting, httpContextAccessor)
         {
         }
+
         public List<UserData> GetUserTickerData()
         {
             throw new NotImplementedException();
         }
+
         public Task<List<ForexRate>> GetLiveRates()
         {
             throw new NotImplementedException();
         }
+
         /// <summary>
         /// The latest spot rate of the pair, or null when none is stored.
         /// </summary>
@@ -43,10 +46,12 @@ namespace LanneDor.MELTANIA.BusinessObjects
                 .OrderByDescending(o => o.RateDate).ThenByDescending(o => o.CreatedOn).FirstOrDefaultAsync();
             return entity == null ? null : ToView(entity);
         }
+
         public Task<List<ForexRate>> GetTopLiveFwdRates(string currency, string desc)
         {
             throw new NotImplementedException();
         }
+
         /// <summary>
         /// The pair's forward rates for value dates after today, the latest one per date, in date
         /// order.
@@ -59,26 +64,32 @@ namespace LanneDor.MELTANIA.BusinessObjects
                 .Select(g => g.OrderByDescending(o => o.RateDate).ThenByDescending(o => o.CreatedOn).First())
                 .OrderBy(o => o.ForwardDate).Select(ToView).ToList();
         }
+
         public Task<List<ForexRate>> GetLiveFwdRates()
         {
             throw new NotImplementedException();
         }
+
         public Task<ForexRate> GetLiveMEFwdRate(string currency, int month)
         {
             throw new NotImplementedException();
         }
+
         public ForexRate GetMEFwdRate(List<ForexRate> fwdData, DateTime date, string currency)
         {
             throw new NotImplementedException();
         }
+
         public ForexRate GetMEFwdRate(List<ForexRate> fwdData, DateTime date, string currency, int month)
         {
             throw new NotImplementedException();
         }
+
         public Task<List<ForexRate>> GetDBSpotRates(string currencyName, RateChartType rateType)
         {
             throw new NotImplementedException();
         }
+
         /// <summary>
         /// The stored spot rates dated from fromDate to toDate (whole days), of one pair when
         /// currencyName is given and of the listed pairs when currencies is, in date order.
@@ -92,10 +103,12 @@ namespace LanneDor.MELTANIA.BusinessObjects
                 .OrderBy(o => o.RateDate).ThenBy(o => o.CreatedOn).ToListAsync();
             return entities.Select(ToView).ToList();
         }
+
         public Task<List<ForexRate>> GetYEDBFWDRates(DateTime fromDate, DateTime toDate, string currencyName = "", List<string> currencies = null)
         {
             throw new NotImplementedException();
         }
+
         /// <summary>
         /// The first of the rates dated on or after the date (of the pair, when given), e.g. for a
         /// Saturday the following Monday's; null when there is none.
@@ -105,10 +118,12 @@ namespace LanneDor.MELTANIA.BusinessObjects
             return data?.Where(f => f.EffectiveDate.Date >= date.Date && (string.IsNullOrEmpty(currency) || f.Symbol == currency))
                 .OrderBy(o => o.EffectiveDate).FirstOrDefault();
         }
+
         public Task<List<ForexRate>> CalcForwardRate(List<Calculator> request)
         {
             throw new NotImplementedException();
         }
+
         /// <summary>
         /// The rate for the date, read off the forward curve: between the two forward rates around
         /// it in proportion to the days, between spot (today) and the first forward rate before
@@ -147,22 +162,27 @@ namespace LanneDor.MELTANIA.BusinessObjects
 
             return new ForexRate { Symbol = currency, ForwardDate = date.Date, Days = (date.Date - today).Days, LastTradedPrice = ToDecimal(rate, 4), EffectiveDate = today };
         }
+
         public Task<ForexRate> CalcForwardRate(string currency, DateTime date)
         {
             throw new NotImplementedException();
         }
+
         public OptionCalcResponse CalcOptionRate(OptionCalc request)
         {
             throw new NotImplementedException();
         }
+
         public decimal GetOptionPremium(OptionCalc request)
         {
             throw new NotImplementedException();
         }
+
         public decimal GetOptionPremium(Forward option)
         {
             throw new NotImplementedException();
         }
+
         /// <summary>
         /// The Black-Scholes premium per unit of an option expiring on the date, with Volatility
         /// and Interest as yearly percentages: a put for the bearish, downside and sell terms, a
@@ -189,34 +209,42 @@ namespace LanneDor.MELTANIA.BusinessObjects
                 : s * Normal.CDF(0, 1, d1) - k * Math.Exp(-r * t) * Normal.CDF(0, 1, d2);
             return ToDecimal((decimal)premium, 4);
         }
+
         public decimal GetForwardPremium(DateTime fromDate, DateTime toDate, List<ForexRate> fwdRates, string currencyName)
         {
             throw new NotImplementedException();
         }
+
         public Task<List<BackTestingCalcResponse>> CalcBackTesting(Calculator request)
         {
             throw new NotImplementedException();
         }
+
         public Task<List<PerformanceRealisationCalc>> CalcPerformanceRealisation(System.Data.DataTable dt)
         {
             throw new NotImplementedException();
         }
+
         public Task<FutureMTMCalcResponse> CalcFutureMTM(FutureMTMCalc request)
         {
             throw new NotImplementedException();
         }
+
         public Task<List<AdditionalHedgeCalc>> CalcAdditionalHedgeCalc(AdditionalHedgeCalcRequest request)
         {
             throw new NotImplementedException();
         }
+
         public Task<EDCPremiumCalc> CalcEDCPremuim(string currencyName, ContractType contractType, DateTime date)
         {
             throw new NotImplementedException();
         }
+
         public Task<PivotTableCalc> CalcPivotTable(string currencyName)
         {
             throw new NotImplementedException();
         }
+
         public Task<StrategyCalcResponse> CalcStrategy(StrategyCalcRequest request)
         {
             throw new NotImplementedException();

@@ -76,7 +76,10 @@ namespace LanneDor.MELTANIA.BusinessObjects
             Guid? refGuid, DTable? refType, long? size, string userName, string htmlMessage, Guid? masterCompanyGuid)
         {
             bool signedIn = httpContext?.User?.Identity?.IsAuthenticated == true;
-            Guid? ClaimGuid(string type) => Guid.TryParse(httpContext?.User?.Claims.FirstOrDefault(c => c.Type == type)?.Value, out Guid guid) ? guid : null;
+            Guid? ClaimGuid(string type)
+            {
+                return Guid.TryParse(httpContext?.User?.Claims.FirstOrDefault(c => c.Type == type)?.Value, out Guid guid) ? guid : null;
+            }
 
             var entity = new AuditLogEntity
             {

@@ -98,7 +98,9 @@ namespace LanneDor.MELTANIA.DataAccessObjects
         /// must stay as the caller set them.
         /// </summary>
         public int SaveChangesWithoutBase()
-            => base.SaveChanges();
+        {
+            return base.SaveChanges();
+        }
 
         /// <summary>
         /// Applies only to entities deriving from BaseEntity. Subclasses may override it to add
