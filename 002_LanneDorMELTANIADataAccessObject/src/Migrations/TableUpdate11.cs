@@ -11,14 +11,15 @@ namespace LanneDor.MELTANIA.DataAccessObjects.Migrations
     {
         /// <summary>
         /// Adds what the transaction pieces store or query beyond TableUpdate-10, all nullable
-        /// (ContractStatus defaults to 0, OPEN): the forward item of a remittance payment, its
-        /// user segment and order margin rate, a forward item's own order reference, a forward's contract status, the
-        /// order, product and division columns and the Marketing table read by the order list, and
-        /// the RemittancePaymentsPLDifferential table kept by the EEFC outstanding list; and what the
-        /// other forms of the order and client imports write (DataImportBO.ProcessOrderExcelData,
-        /// ImportClientAsync): an order's price terms, receiving-currency value, bank currency,
-        /// opening ledger balance and borrowing, a client's hedging flag and limits, and a client
-        /// currency's deletion flag (the flags default to false, price terms to 0, None).
+        /// (ContractStatus defaults to 0, OPEN): the forward item of a remittance payment, its user
+        /// segment and order margin rate, a forward item's own order reference, a forward's
+        /// contract status, the order, product and division columns and the Marketing table read by
+        /// the order list, and the RemittancePaymentsPLDifferential table kept by the EEFC
+        /// outstanding list; and what the other forms of the order and client imports write
+        /// (DataImportBO.ProcessOrderExcelData, ImportClientAsync): an order's price terms,
+        /// receiving-currency value, bank currency, opening ledger balance and borrowing, a
+        /// client's hedging flag and limits, and a client currency's deletion flag (the flags
+        /// default to false, price terms to 0, None).
         /// </summary>
         protected override void Up(MigrationBuilder migrationBuilder)
         {
