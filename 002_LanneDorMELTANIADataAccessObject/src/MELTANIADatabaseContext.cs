@@ -98,9 +98,7 @@ namespace LanneDor.MELTANIA.DataAccessObjects
         /// must stay as the caller set them.
         /// </summary>
         public int SaveChangesWithoutBase()
-        {
-            return base.SaveChanges();
-        }
+            => base.SaveChanges();
 
         /// <summary>
         /// Applies only to entities deriving from BaseEntity. Subclasses may override it to add
