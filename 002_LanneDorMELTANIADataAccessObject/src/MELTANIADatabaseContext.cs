@@ -171,9 +171,11 @@ namespace LanneDor.MELTANIA.DataAccessObjects
             // therefore renames its table.
             modelBuilder.RemovePluralisingTableNameConvention();
 
-            // Any string property with no explicit length becomes varchar(2000). This loop sees
-            // only properties the model already knows at this point, and a length set explicitly
-            // on a property is kept.
+            // Any string property with no explicit length gets a max length of 2000, and one with
+            // no explicit column type the bare type varchar, which wins over that length: the
+            // columns are unbounded varchar, as the migrations create them. This loop sees only
+            // properties the model already knows at this point, and a length set explicitly on a
+            // property is kept.
             foreach (var property in modelBuilder.Model.GetEntityTypes().SelectMany(t => t.GetProperties()).Where(p => p.ClrType == typeof(string)))
             {
                 if (!property.GetMaxLength().HasValue)

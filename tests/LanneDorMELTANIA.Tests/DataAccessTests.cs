@@ -59,6 +59,12 @@ namespace LanneDor.MELTANIA.Tests
                 .UseNpgsql(TestDatabase.Connection(main).Replace("Password=", "Password=wrong")).Options);
             var failing = new PostgresDatabaseBootstrapper(new List<DbContext> { wrongPassword, authContext, forexContext }, Configuration("postgres"), db.Tools);
             Assert.False(failing.BootstrapDatabases(false, true, SeedFlags.None));
+
+            // Nor by the seeding that follows the loop.
+            using var wrongForex = new MELTANIAForexDatabaseContext(new DbContextOptionsBuilder<MELTANIAForexDatabaseContext>()
+                .UseNpgsql(TestDatabase.Connection(forex).Replace("Password=", "Password=wrong")).Options);
+            var seeding = new PostgresDatabaseBootstrapper(new List<DbContext> { mainContext, wrongForex }, Configuration("postgres"), db.Tools);
+            Assert.False(seeding.BootstrapDatabases(false, true, SeedFlags.BaseData));
         }
 
         [Fact]
