@@ -149,9 +149,10 @@ public partial class TransactionBO : Base, ITransaction
         remittancePaymentEntity.Remarks = Encryption.Encrypt(model.Remarks);
 
         DbContext.SaveChanges();
-        // Create and update are told apart by the model's guid, not by whether a row was found. A
-        // new guid is copied back to the caller's model.
-        if (model.RemittancePaymentGuid == null)
+        // A save counts as a create when the model's guid is not the saved row's: none was given,
+        // or the given one was not found and a new row was added. Its guid is copied back to the
+        // caller's model.
+        if (model.RemittancePaymentGuid != remittancePaymentEntity.RemittancePaymentGuid)
         {
             model.RemittancePaymentGuid = remittancePaymentEntity.RemittancePaymentGuid;
             // Only Buy and Sell are logged, as remittance and payment respectively. Other contract

@@ -401,12 +401,14 @@ namespace LanneDor.MELTANIA.BusinessObjects
 
             bool USDCurrencyFlag = false;
 
+            // Without a currency in the request, the rows are valued in the one resolved from the
+            // order's company above.
+            int? currencyId = request.CurrencyId ?? currencies.FirstOrDefault()?.CurrencyId;
+
             foreach (var entity in dbEntities)
             {
-                // Rows are produced only when a rate for the requested currency was found for
-                // yesterday; when CurrencyId is null no row can match, because the list holds a
-                // currency id that is never null.
-                if (currencies.Exists(f => f.CurrencyId == request.CurrencyId))
+                // Rows are produced only when a rate for the currency was found for yesterday.
+                if (currencies.Exists(f => f.CurrencyId == currencyId))
                 {
                     RemittancePayment model = entityToModel.View(entity);
                     model.Debit = model.RemittancePaymentValue;
@@ -418,7 +420,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                     decimal debitamount;
                     decimal realisedPL;
 
-                    var debitExchangeRate = currencies.Where(f => f.CurrencyId == request.CurrencyId).Select(a => a.LiveRate).FirstOrDefault();
+                    var debitExchangeRate = currencies.Where(f => f.CurrencyId == currencyId).Select(a => a.LiveRate).FirstOrDefault();
 
                     // The debit rate is the product of the live rate, the order margin rate and
                     // the row's own exchange rate; for example 83.2 × 1.001 × 1 = 83.2832.
@@ -455,12 +457,12 @@ namespace LanneDor.MELTANIA.BusinessObjects
 
                             // This value is overwritten a few lines below by the contract-rate
                             // version; only the second assignment reaches the model.
-                            model.UnrealisedPlPerDay = NullToZero(calculatePL(creditAmount, creditRate, debitamount, NullToZero(currencies.Where(f => f.CurrencyId == request.CurrencyId).Select(s => s.CurrencyExchangeRate).FirstOrDefault())));
+                            model.UnrealisedPlPerDay = NullToZero(calculatePL(creditAmount, creditRate, debitamount, NullToZero(currencies.Where(f => f.CurrencyId == currencyId).Select(s => s.CurrencyExchangeRate).FirstOrDefault())));
 
-                            var crExchange = currencies.Where(f => f.CurrencyId == request.CurrencyId).Select(a => a.LiveRate).FirstOrDefault();
+                            var crExchange = currencies.Where(f => f.CurrencyId == currencyId).Select(a => a.LiveRate).FirstOrDefault();
                             var crPremium = NullToZero(model.OrderMarginRate);
                             var crCurrentContractRate =  NullToZero(crExchange)*NullToZero(crPremium)*credit.ExchangeRate;
-                            var crPreviousContractRate = NullToZero(currencies.Where(f => f.CurrencyId == request.CurrencyId).Select(s=>s.CurrencyExchangeRate).FirstOrDefault())* NullToZero(crPremium) * credit.ExchangeRate;
+                            var crPreviousContractRate = NullToZero(currencies.Where(f => f.CurrencyId == currencyId).Select(s=>s.CurrencyExchangeRate).FirstOrDefault())* NullToZero(crPremium) * credit.ExchangeRate;
 
                             model.UnrealisedPlPerDay = NullToZero(calculatePL(creditAmount, crCurrentContractRate, debitamount, crPreviousContractRate));
 
@@ -470,14 +472,14 @@ namespace LanneDor.MELTANIA.BusinessObjects
                             var crAccountRate = NullToZero(crSpotRate) * NullToZero(crPremium) * credit.ExchangeRate;
                             // Both account rates come from the same spot, premium and exchange
                             // rate, so the two rates passed are equal; the result is divided by
-                            // the spot rate and rounded to 2 places. A spot rate of zero makes the
-                            // divisor zero.
-                            model.UnrealisedDifferentialPL = ToDecimal(NullToZero(calculatePL(model.Credit, crAccountRatePrevious, debitamount, crAccountRate))/NullToZero(crSpotRate),2);
+                            // the spot rate and rounded to 2 places. With no spot rate for the
+                            // currency in the live rates the differential is zero.
+                            model.UnrealisedDifferentialPL = crSpotRate == 0 ? 0 : ToDecimal(NullToZero(calculatePL(model.Credit, crAccountRatePrevious, debitamount, crAccountRate))/NullToZero(crSpotRate),2);
 
                             // One differential row is kept per remittance and requested currency;
                             // it is inserted on first sight and updated on every later listing, so
                             // reading the list also writes.
-                            var existingDiff = DbContext.RemittancePaymentsPLDifferentials.Where(l => l.RemittancePaymentId == model.RemittancePaymentId && l.CurrencyId == request.CurrencyId).FirstOrDefault();
+                            var existingDiff = DbContext.RemittancePaymentsPLDifferentials.Where(l => l.RemittancePaymentId == model.RemittancePaymentId && l.CurrencyId == currencyId).FirstOrDefault();
 
                             if (existingDiff == null)
                             {
@@ -487,7 +489,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                 diffEntity.MasterCompanyId = MasterCompanyId;
 
                                 diffEntity.RemittancePaymentId = (int)model.RemittancePaymentId;
-                                diffEntity.CurrencyId = (int)request.CurrencyId;
+                                diffEntity.CurrencyId = (int)currencyId;
                                 diffEntity.UnrealisedPl = model.UnrealisedPlPerDay;
                                 diffEntity.UnrealisedDifferentialPl = model.UnrealisedDifferentialPL;
 
@@ -511,7 +513,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                         // USDCurrencyFlag is set false above and never changed here, so the
                         // requested currency's code is always used.
                         if (USDCurrencyFlag == false)
-                            credCurrency = currencies.Where(f => f.CurrencyId == request.CurrencyId).Select(a => a.CurrencyCode).FirstOrDefault();
+                            credCurrency = currencies.Where(f => f.CurrencyId == currencyId).Select(a => a.CurrencyCode).FirstOrDefault();
                         else credCurrency = "USD";
 
                         creditRate =  currencies.Where(f => f.CurrencyCode == credCurrency).Select(a => a.LiveRate).FirstOrDefault();
@@ -534,9 +536,9 @@ namespace LanneDor.MELTANIA.BusinessObjects
                         var crSpotRate = NullToZero(spotCr);
                         var crAccountRatePrevious = NullToZero(crSpotRate) * NullToZero(model.OrderMarginRate) * entity.ExchangeRate;
                         var crAccountRate = NullToZero(crSpotRate) * NullToZero(model.OrderMarginRate) * entity.ExchangeRate;
-                        model.UnrealisedDifferentialPL = ToDecimal(NullToZero(calculatePL(model.Credit, crAccountRatePrevious, debitamount, crAccountRate))/NullToZero(crSpotRate), 2);
+                        model.UnrealisedDifferentialPL = crSpotRate == 0 ? 0 : ToDecimal(NullToZero(calculatePL(model.Credit, crAccountRatePrevious, debitamount, crAccountRate))/NullToZero(crSpotRate), 2);
 
-                        var existingDiff = DbContext.RemittancePaymentsPLDifferentials.Where(l => l.RemittancePaymentId == model.RemittancePaymentId && l.CurrencyId == request.CurrencyId).FirstOrDefault();
+                        var existingDiff = DbContext.RemittancePaymentsPLDifferentials.Where(l => l.RemittancePaymentId == model.RemittancePaymentId && l.CurrencyId == currencyId).FirstOrDefault();
 
                         if (existingDiff == null)
                         {
@@ -546,7 +548,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                             diffEntity.MasterCompanyId = MasterCompanyId;
 
                             diffEntity.RemittancePaymentId = (int)model.RemittancePaymentId;
-                            diffEntity.CurrencyId = (int)request.CurrencyId;
+                            diffEntity.CurrencyId = (int)currencyId;
                             diffEntity.UnrealisedPl = model.UnrealisedPlPerDay;
                             diffEntity.UnrealisedDifferentialPl = model.UnrealisedDifferentialPL;
 
@@ -587,7 +589,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                         // The same contract rate is passed on both sides, and
                                         // Debit was just set to null before this call.
                                         relatedModel.UnrealisedPlPerDay = ToDecimal(NullToZero(calculatePL(relatedModel.Credit, contractRate, relatedModel.Debit, contractRate)) * (-1), 2);
-                                        relatedModel.UnrealisedDifferentialPL = ToDecimal(NullToZero(calculatePL(relatedModel.Credit, crAccountRatePrevious, relatedModel.Debit, crAccountRate)) / NullToZero(crSpotRate), 2);
+                                        relatedModel.UnrealisedDifferentialPL = crSpotRate == 0 ? 0 : ToDecimal(NullToZero(calculatePL(relatedModel.Credit, crAccountRatePrevious, relatedModel.Debit, crAccountRate)) / NullToZero(crSpotRate), 2);
 
                                         entries.Add(entityToModel.View(relatedModel));
                                     }

@@ -46,7 +46,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                 entity = await DbContext.Forwards
                     .Where(f =>
                         f.ForwardGuid == model.ForwardGuid
-                        && (f.MasterCompanyId == MasterCompanyId || HasAdminRole || UserCompanies.Contains(f.CompanyId))
+                        && f.MasterCompanyId == MasterCompanyId && (HasAdminRole || UserCompanies.Contains(f.CompanyId))
                         && f.IsDeleted == false
                     )
                     .FirstOrDefaultAsync();

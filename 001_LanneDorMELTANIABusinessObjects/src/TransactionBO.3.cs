@@ -165,9 +165,10 @@ namespace LanneDor.MELTANIA.BusinessObjects
                     else
                     {
                         // An existing shipment is only found inside the caller's company scope and
-                        // while not deleted; if nothing matches, the following assignments run on
-                        // null.
+                        // while not deleted; if nothing matches, it reads as "does not exist".
                         entity = await DbContext.Shipments.Where(f => f.Order.MasterCompanyId == MasterCompanyId && (HasAdminRole || UserCompanies.Contains(f.Order.CompanyId)) && f.ShipmentGuid == shipment.ShipmentGuid && !f.IsDeleted).FirstOrDefaultAsync();
+                        if (entity == null)
+                            throw new ExceptionEx("Shipment does not exist!");
                         entity.UpdatedById = UserId;
                     }
 

@@ -231,13 +231,17 @@ namespace LanneDor.MELTANIA.BusinessObjects
             if (request != null)
             {
                 // The string Include paths load the invoice's company and the borrowings drawn
-                // against it (their bank, company, currency and the company's home currency). Only
-                // the first 10 non-deleted invoices of the master company are fetched, with no
-                // ordering applied, so which 10 come back is up to the database.
+                // against it (their bank, company, currency and the company's home currency). The
+                // non-deleted invoices of the master company visible to the user, narrowed by the
+                // request's contract type and company, are fetched oldest first.
                 var transactionEntities = DbContext.Invoices.Include("Order.Company").Include("Borrowings.Bank")
                     .Include("Borrowings.Company").Include("Borrowings.FCYCurrency")
                     .Include("Borrowings.Company.Currency").Include(x => x.Order).Include(c => c.RemittancePayments)
-                    .Where(r => !r.IsDeleted && r.MasterCompanyId == MasterCompanyId).Take(10).ToList();
+                    .Where(r => !r.IsDeleted && r.MasterCompanyId == MasterCompanyId
+                    && (HasAdminRole || UserCompanies.Contains(r.Order.CompanyId))
+                    && (!request.ContractType.HasValue || r.ContractType == request.ContractType)
+                    && (!request.CompanyGuid.HasValue || r.Order.Company.CompanyGuid == request.CompanyGuid))
+                    .OrderBy(o => o.CreatedTimestamp).ToList();
                 
                 if (transactionEntities != null && transactionEntities.Count > 0)
                 {

@@ -136,6 +136,8 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                         && (HasAdminRole || UserCompanies.Contains(f.Forward.CompanyId))
                                         && f.ForwardItemGuid == item.ForwardItemGuid
                                         && f.IsDeleted == false);
+                        if (itemDb is null)
+                            throw new ExceptionEx("Forward item does not exist!");
                         itemDb.UpdatedById = UserId;
                         itemDb.UpdatedTimestamp = DateTime.UtcNow;
                     }

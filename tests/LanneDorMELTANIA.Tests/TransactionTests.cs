@@ -212,6 +212,7 @@ namespace LanneDor.MELTANIA.Tests
             Assert.Equal(new[] { 6000M, 4000M }, bo.GetShipmentList(first.OrderGuid.Value).Result.OrderBy(s => s.ShipmentNo).Select(s => s.SalesValue));
             Assert.True(bo.DeleteShipment(shipment.ShipmentGuid.Value).Result);
             Assert.Equal("PO-1/S2", bo.GetShipmentList(first.OrderGuid.Value).Result.Single().ReferenceId);
+            Assert.Equal("Shipment does not exist!", Assert.Throws<AggregateException>(() => bo.SaveShipments(new List<Shipment> { shipment }).Wait()).InnerException.Message);
 
             // 2,500 of the 10,000 is settled; the rest is valued at 83.25 against the benchmark 82.
             d.Pay(2500, RemittancePaymentType.DebitNote, order: first);
@@ -246,6 +247,8 @@ namespace LanneDor.MELTANIA.Tests
             var read = bo.GetInvoiceById(invoice.InvoiceGuid.Value).Result;
             Assert.Equal(("First lot", "Alpha Exports Star", 4000M), (read.Remarks, read.Vessel.VesselName, read.OutstandingValue.Value));
             Assert.Single(bo.GetInvoices(new TableRequest()).Result);
+            Assert.Empty(bo.GetInvoices(new TableRequest { ContractType = ContractType.Import }).Result);
+            Assert.Empty(d.Bo(d.User("clerk@acme.test", UserRole.User, d.B)).GetInvoices(new TableRequest()).Result);
             Assert.Single(bo.GetInvoiceList(d.A.CompanyGuid, ContractType.Export).Result);
             Assert.Empty(bo.GetInvoiceList(d.A.CompanyGuid, ContractType.Import).Result);
 
@@ -264,6 +267,14 @@ namespace LanneDor.MELTANIA.Tests
             Assert.True(bo.DeleteInvoice(invoice.InvoiceGuid.Value).Result);
             Assert.Null(bo.GetInvoiceById(invoice.InvoiceGuid.Value).Result);
             Assert.All(d.Main().RemittancePayments, r => Assert.True(r.IsDeleted));
+
+            // Every invoice is listed, not the first ten.
+            long orderId = d.Main().Orders.Single().OrderId;
+            for (int i = 2; i <= 12; i++)
+            {
+                d.Add(new InvoiceEntity { InvoiceGuid = Guid.NewGuid(), InvoiceNumber = "INV-" + i, OrderId = orderId, MasterCompanyId = d.T.CompanyId, ContractType = ContractType.Export });
+            }
+            Assert.Equal(11, bo.GetInvoices(new TableRequest()).Result.Count);
         }
 
         [Fact]
@@ -278,6 +289,7 @@ namespace LanneDor.MELTANIA.Tests
                 new ForwardItem { ForwardItemNo = 2, OrderReference = "LOT-9", HedgeValue = 1000 },
             });
             Assert.Equal("Contract No already exists!", Assert.Throws<AggregateException>(() => d.Forward("fw-1")).InnerException.Message);
+            Assert.Equal("Forward does not exist!", Assert.Throws<AggregateException>(() => d.Bo(d.User("clerk@acme.test", UserRole.User, d.B)).SaveForward(forward).Wait()).InnerException.Message);
             Assert.Contains("FW-1/PO-1/Payment/01", d.Main().ForwardItems.Select(i => i.ReferenceId));
             Assert.Equal(83.6M, d.Main().Forwards.Single().NetRate);
 
@@ -468,6 +480,11 @@ namespace LanneDor.MELTANIA.Tests
             Assert.Equal(new[] { (50150.1M, -49649.6M, -600.6M), (-33433.4M, -33233.2M, -400.4M) }, rows.Select(r => (r.RealisedPL.Value, r.UnrealisedPlPerDay.Value, r.UnrealisedDifferentialPL.Value)));
             bo.GetEEFCOutstandings(request).Wait();
             Assert.Equal(2, d.Main().RemittancePaymentsPLDifferentials.Count(p => p.CurrencyId == Desk.USD));
+            // Without a currency the order's company currency (here USD) values the order's rows;
+            // live rates without it leave the differential at zero.
+            d.Main().Companies.Where(c => c.CompanyId == d.A.CompanyId).ExecuteUpdate(s => s.SetProperty(c => c.CurrencyId, Desk.USD));
+            rows = bo.GetEEFCOutstandings(new TableRequest { OrderGuid = order.OrderGuid, UserSegment = "S1", LiveRatesList = new List<Currency>() }).Result;
+            Assert.Equal(new[] { (1000M, 0M), (400M, 0M) }, rows.Select(r => (r.Debit.Value, r.UnrealisedDifferentialPL.Value)));
             Assert.Equal("Please supply Currency or Order", Assert.Throws<AggregateException>(() => bo.GetEEFCOutstandings(new TableRequest()).Wait()).InnerException.Message);
         }
     }
