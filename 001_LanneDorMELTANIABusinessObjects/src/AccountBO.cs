@@ -347,16 +347,18 @@ namespace LanneDor.MELTANIA.BusinessObjects
                 {
                     claimList.Add(new Claim("mastercompanyguid", model.MasterCompany.MasterCompanyGuid.ToString()));
                     claimList.Add(new Claim("mastercompanyname", model.MasterCompany.CompanyName));
+                    // The connection string and the key below go into the token encrypted with
+                    // the application's key, so the client holding the token can read neither.
                     if (!String.IsNullOrEmpty(model.MasterCompany.ConnectionString))
                     {
-                        claimList.Add(new Claim("connectionstring", model.MasterCompany.ConnectionString));
+                        claimList.Add(new Claim("connectionstring", new Encryption(AppSetting.EncryptionKey).Encrypt(model.MasterCompany.ConnectionString)));
                     }
                 }
             }
 
             if (model.Role != UserRole.SuperAdmin)
             {
-                claimList.Add(new Claim("encryptionkey", JsonConvert.SerializeObject(model.MasterCompany.EncryptionKey)));
+                claimList.Add(new Claim("encryptionkey", new Encryption(AppSetting.EncryptionKey).Encrypt(JsonConvert.SerializeObject(model.MasterCompany.EncryptionKey))));
 
                 HttpContext?.User?.AddIdentity(new ClaimsIdentity(claimList));
 
@@ -487,7 +489,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
 
                 if (user != null)
                 {
-                    if (user.ActivatedOn != null && user.IsLocked != null && !user.IsLocked.Value)
+                    if (user.ActivatedOn != null)
                     {
                         Guid resetCode = Guid.NewGuid();
 

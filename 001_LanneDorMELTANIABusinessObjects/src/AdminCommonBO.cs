@@ -300,7 +300,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                         velmeViaAuthUserEntity.IsPasswordResetRequired = true;
                         velmeViaAuthUserEntity.PasswordResetExpiresOn = DateTime.UtcNow.AddDays(3);
                         velmeViaAuthUserEntity.IsApproved = model.IsApproved;
-                        velmeViaAuthUserEntity.MasterCompanyGuid = MasterCompanyGuid;
+                        velmeViaAuthUserEntity.MasterCompanyGuid = companyId != null ? DbContext.Companies.Where(f => f.CompanyId == companyId.Value).Select(s => s.CompanyGuid).FirstOrDefault() : MasterCompanyGuid;
                         AuthContext.Users.Add(velmeViaAuthUserEntity);
                         AuthContext.SaveChanges();
 
@@ -430,15 +430,12 @@ namespace LanneDor.MELTANIA.BusinessObjects
                     {
                         ccmList = AuthContext.CompanyModules.Where(f => f.MasterCompanyGuid == MasterCompanyGuid).ToList();
                     }
-                    if (Role != UserRole.SuperAdmin)
+                    List<UserModuleEntity> ucm = DbContext.UserModules.Where(f => f.UserId == userEntity.UserId && f.MasterCompanyId == userEntity.MasterCompanyId).ToList();
+                    foreach (UserModuleEntity userModuleEntity in ucm)
                     {
-                        List<UserModuleEntity> ucm = DbContext.UserModules.Where(f => f.UserId == userEntity.UserId && f.MasterCompanyId == MasterCompanyId).ToList();
-                        foreach (UserModuleEntity userModuleEntity in ucm)
-                        {
-                            DbContext.UserModules.Remove(userModuleEntity);
-                        }
-                        DbContext.SaveChangesWithoutBase();
+                        DbContext.UserModules.Remove(userModuleEntity);
                     }
+                    DbContext.SaveChangesWithoutBase();
                     foreach (Module module in modules)
                     {
                         if (Role == UserRole.SuperAdmin || ccmList.Exists(f => f.ModuleId == module))

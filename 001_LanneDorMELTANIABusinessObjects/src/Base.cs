@@ -73,7 +73,7 @@ namespace LanneDor.MELTANIA.BusinessObjects {
         public EncryptionKey EncryptionKey {
             get
             {
-                string jsonText = this.Claims.FirstOrDefault(f => f.Type == "encryptionkey").Value;
+                string jsonText = new Encryption(AppSetting.EncryptionKey).Decrypt(this.Claims.FirstOrDefault(f => f.Type == "encryptionkey").Value);
                 if (!string.IsNullOrEmpty(jsonText))
                 {
                     return Newtonsoft.Json.JsonConvert.DeserializeObject<EncryptionKey>(jsonText);
@@ -687,7 +687,7 @@ namespace LanneDor.MELTANIA.BusinessObjects {
                          where co.CompanyGuid == companyGuid && c.IsActive == true && co.IsDeleted == false
                          select c).FirstOrDefault();
 
-            return this.ToView(entity);
+            return entity == null ? null : this.ToView(entity);
         }
 
         public long GetVesselId(Guid? vesselGuid) {

@@ -103,7 +103,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                             if (allowedExtensions != null && allowedExtensions.Length > 0)
                             {
                                 var allowed = Path.GetExtension(file.FileName);
-                                if (allowedExtensions.Contains(allowed) == false)
+                                if (allowedExtensions.Contains(allowed, StringComparer.OrdinalIgnoreCase) == false)
                                 {
                                     throw new Exception(string.Format("The selected file format is not allowed.\n\nAllowed file formats are:\n{0}", AppSetting.AllowedExtensions));
                                 }

@@ -144,7 +144,7 @@ namespace LanneDor.MELTANIA.DataAccessObjects
                 // request.
                 if (!string.IsNullOrEmpty(connectionString))
                 {
-                    dbConnectionString = connectionString;
+                    dbConnectionString = new Encryption(appSetting?.EncryptionKey).Decrypt(connectionString);
                 }
                 else if (appSetting != null)
                 {

@@ -163,6 +163,9 @@ namespace LanneDor.MELTANIA.Tests
                 ValidAudience = "meltania-tests",
                 IssuerSigningKey = new SymmetricSecurityKey(Encoding.UTF8.GetBytes(t.AppSetting.JWTSetting.Key)),
             }, out _);
+            string claims = string.Join(" ", new JwtSecurityTokenHandler().ReadJwtToken(userAuth.Token).Claims.Select(c => c.Value));
+            Assert.DoesNotContain(TestDatabase.Connection(t.MainName), claims);
+            Assert.DoesNotContain(t.Master.EncryptionKey.Key, claims);
             Assert.Equal("Asha", userAuth.FirstName);
             Assert.Equal(Enum.GetValues<Module>().Length, userAuth.Modules.Count);
 
@@ -177,6 +180,7 @@ namespace LanneDor.MELTANIA.Tests
             Assert.Equal(Enum.GetValues<Module>(), signedIn.UserModules.OrderBy(m => m).ToArray());
             Assert.Equal("admin@acme.test", signedIn.UserAuth.UserName);
             Assert.Equal(signedIn.UserId, signedIn.DbContext.Users.Single().UserId);
+            Assert.Null(signedIn.GetDefaultCurrency(Guid.NewGuid()));
 
             var anonymous = new Base(t.AppSetting, Tenant.Anonymous());
             Assert.Equal(HttpStatusCode.Unauthorized, Assert.Throws<ExceptionEx>(() => anonymous.UserGuid).StatusCode);
@@ -198,6 +202,24 @@ namespace LanneDor.MELTANIA.Tests
             Assert.Contains("resetpassword?resetcode=" + code, t.Mails().Single());
             Assert.Equal(admin.UserGuid, t.Account().ValidatePasswordReset(code).UserGuid);
             Assert.Null(t.Account().ValidatePasswordReset(Guid.NewGuid()));
+
+            // A user whose lock flag was never set, and a locked one, are mailed a link as well.
+            foreach (bool? locked in new bool?[] { null, true })
+            {
+                using (var auth = t.Auth())
+                {
+                    auth.Users.Single().IsLocked = locked;
+                    auth.SaveChanges();
+                }
+
+                Assert.True(t.Account().ResetPassword("admin@acme.test"));
+            }
+
+            Assert.Equal(3, t.Mails().Count);
+            code = t.Auth().Users.Single().PasswordResetCode.Value;
+            Assert.Contains(t.Mails(), m => m.Contains("resetpassword?resetcode=" + code));
+            Assert.Equal(admin.UserGuid, t.Account().ValidatePasswordReset(code).UserGuid);
+            Assert.False(t.Auth().Users.Single().IsLocked);
 
             Guid expired = Guid.NewGuid();
             t.Account().UpdatePasswordResetCode("admin@acme.test", expired);

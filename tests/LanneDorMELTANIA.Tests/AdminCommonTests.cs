@@ -96,6 +96,19 @@ namespace LanneDor.MELTANIA.Tests
                 long userId = main.Users.Single(u => u.UserGuid == clerk.UserGuid).UserId;
                 Assert.Equal(new[] { Module.Forwards, Module.Reports }, main.UserModules.Where(m => m.UserId == userId).Select(m => m.ModuleId).OrderBy(m => m));
             }
+
+            // The super admin, whose requests reach this database, replaces the clerk's modules and
+            // adds a user to this master company by its id.
+            string root = o.Token("root@meltania.test");
+            Assert.True(o.Common(root).SaveUserModules(clerk.UserGuid.Value, o.T.CompanyId, new List<Module> { Module.Reports, Module.Invoices }));
+            User teller = o.Common(root).SaveUser(AccountTests.NewUser("teller@acme.test"), o.T.CompanyId);
+            Assert.Equal(o.T.Master.MasterCompanyGuid, o.T.Auth().Users.Single(u => u.UserGuid == teller.UserGuid).MasterCompanyGuid);
+            using (var main = o.T.Db.Main(o.T.MainName))
+            {
+                long userId = main.Users.Single(u => u.UserGuid == clerk.UserGuid).UserId;
+                Assert.Equal(new[] { Module.Invoices, Module.Reports }, main.UserModules.Where(m => m.UserId == userId).Select(m => m.ModuleId).OrderBy(m => m));
+                Assert.Equal(o.T.CompanyId, main.Users.Single(u => u.UserGuid == teller.UserGuid).MasterCompanyId);
+            }
         }
     }
 

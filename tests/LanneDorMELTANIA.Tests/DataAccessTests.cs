@@ -130,7 +130,7 @@ namespace LanneDor.MELTANIA.Tests
             db.CreateDatabase(db.AppSetting.DefaultDatabase);
 
             using (var context = new MELTANIADatabaseContext(new DbContextOptions<MELTANIADatabaseContext>(), db.AppSetting,
-                TestDatabase.Accessor(new[] { new Claim("connectionstring", TestDatabase.Connection(fromClaim)) })))
+                TestDatabase.Accessor(new[] { new Claim("connectionstring", new Encryption(db.AppSetting.EncryptionKey).Encrypt(TestDatabase.Connection(fromClaim))) })))
             {
                 Assert.Equal(fromClaim, context.Database.GetDbConnection().Database);
             }

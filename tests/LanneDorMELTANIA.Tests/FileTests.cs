@@ -91,6 +91,7 @@ namespace LanneDor.MELTANIA.Tests
             Assert.Equal(2, failed.Count);
             var json = new Encryption(t.AppSetting.EncryptionKey).Decrypt(failed.Single(l => l.LogMessage.Contains("tool.exe")).LogJson);
             Assert.Contains("not allowed", json);
+            Assert.Equal(FileStatus.Complete, Upload("Scan.PDF", Content(10), 10).FileStatus);
         }
 
         [Fact]
