@@ -1784,6 +1784,10 @@ namespace LanneDor.MELTANIA.BusinessObjects
                     entity = this.commonBO.ViewToEntity(model, entity);
                     entity.UpdatedById = this.UserId;
                 }
+                else
+                {
+                    throw new ExceptionEx("Product does not exist!");
+                }
             }
             else    // Save scenario
             {
@@ -2140,6 +2144,10 @@ namespace LanneDor.MELTANIA.BusinessObjects
                     entity = this.commonBO.ViewToEntity(model, entity);
                     entity.UpdatedById = this.UserId;
                 }
+                else
+                {
+                    throw new ExceptionEx("Vessel does not exist!");
+                }
             }
             else    // Save scenario
             {
@@ -2188,7 +2196,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                     entity.UpdatedById = this.UserId;
                     this.DbContext.SaveChanges();
 
-                    this.Logger.SaveLog(LogTypes.BankDeleted, "Vessel deleted, Vessel Name: " + Encryption.Decrypt(entity.VesselName), vesselGuid, DTable.Vessels);
+                    this.Logger.SaveLog(LogTypes.Deleted, "Vessel deleted, Vessel Name: " + Encryption.Decrypt(entity.VesselName), vesselGuid, DTable.Vessels);
 
                     return true;
                 }
@@ -2286,6 +2294,10 @@ namespace LanneDor.MELTANIA.BusinessObjects
                     entity = this.commonBO.ViewToEntity(model, entity);
                     entity.UpdatedById = this.UserId;
                 }
+                else
+                {
+                    throw new ExceptionEx("Brand does not exist!");
+                }
             }
             else    // Save scenario
             {
@@ -2314,7 +2326,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
             }
             else
             {
-                this.Logger.SaveLog(LogTypes.VesselUpdated, "Brand updated, Brand Name: " + model.BrandName, model, model.BrandGuid, DTable.Brands);
+                this.Logger.SaveLog(LogTypes.Updated, "Brand updated, Brand Name: " + model.BrandName, model, model.BrandGuid, DTable.Brands);
             }
 
             return model;
@@ -2349,7 +2361,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
 
                     this.DbContext.SaveChanges();
 
-                    this.Logger.SaveLog(LogTypes.BankDeleted, "Brand deleted, Branc Name: " + Encryption.Decrypt(entity.BrandName), brandGuid, DTable.Brands);
+                    this.Logger.SaveLog(LogTypes.Deleted, "Brand deleted, Branc Name: " + Encryption.Decrypt(entity.BrandName), brandGuid, DTable.Brands);
 
                     return true;
                 }
