@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using LanneDor.MELTANIA.BusinessObjects.Interfaces;
 using LanneDor.MELTANIA.Common;
 using LanneDor.MELTANIA.DataAccessObjects;
+using LanneDor.MELTANIA.DataAccessObjects.Extensions;
 using LanneDor.MELTANIA.EntityModels;
 using LanneDor.MELTANIA.ViewModels;
 
@@ -39,6 +40,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                 if (!dt.Columns.Contains("SpotRate")) { error += "<strong>SpotRate</strong> Column is missing from Excel file<br/>"; }
                 if (!dt.Columns.Contains("CashSpot")) { error += "<strong>CashSpot</strong> Column is missing from Excel file<br/>"; }
                 if (!dt.Columns.Contains("EDC")) { error += "<strong>EDC</strong> Column is missing from Excel file<br/>"; }
+                if (!dt.Columns.Contains("Remarks")) { error += "<strong>Remarks</strong> Column is missing from Excel file<br/>"; }
                 if (string.IsNullOrEmpty(error))
                 {
                     List<OrderEntity> orderList = await GetOrderList();
@@ -96,10 +98,9 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                 {
                                     if (f.OrderType == entity.ContractType)
                                     {
-                                        // OutstandingValue comes from the loaded list and is not
-                                        // reduced as rows are processed. Two rows on the same
-                                        // order are each checked against the full outstanding
-                                        // amount.
+                                        // OutstandingValue comes from the loaded list and is
+                                        // reduced by each row checked below, so a later row on the
+                                        // same order is checked against what remains.
                                         return (Compare(f.OrderNo.ToString(), dr["OrderReference"]) || Compare(f.OrderReference, dr["OrderReference"]))
                                             && f.OutstandingValue > 0;
                                     }
@@ -141,6 +142,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                 {
                                     error += String.Format("<strong>RemittancePaymentAmount</strong> can not be greater than order outstanding value. <strong>Outstanding: {0}</strong> <strong>OrderNo: {1}</strong> at <strong>row number {2}</strong> in Excel file.<br/>", orderEntity.OutstandingValue, orderEntity.OrderNo, rowNo);
                                 }
+                                orderEntity.OutstandingValue = orderEntity.OutstandingValue - entity.RemittancePaymentValue;
 
                                 if (string.IsNullOrEmpty(referenceContract) && entity.ReferenceType != TransactionType.OwnBalance)
                                 {
@@ -396,6 +398,11 @@ namespace LanneDor.MELTANIA.BusinessObjects
                     int rowNo = 2;
                     foreach (DataRow dr in dt.Rows)
                     {
+                        if (!Enum.TryParse<AddressType>(TrimString(dr["AddressType"]), true, out _))
+                        {
+                            error += String.Format("<strong>AddressType</strong> at <strong>row number {0}</strong> in Excel file is invalid.<br/>", rowNo);
+                        }
+
                         if (!string.IsNullOrEmpty(ToString(dr["AddressName"])))
                         {
                             if (!Validations.IsValidString(ToString(dr["AddressName"])))
@@ -496,10 +503,9 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                     addressEntity.AddressGuid = Guid.NewGuid();
                                     addressEntity.CreatedById = UserId;
                                     addressEntity.CreatedTimestamp = DateTime.UtcNow;
-                                    // Unlike Type above, this parse is case-sensitive, and
-                                    // AddressType is not checked in the first pass. A bad value is
-                                    // reported only here, after earlier rows are already saved.
-                                    addressEntity.AddressType = Enum.Parse<AddressType>(TrimString(dr["AddressType"]));
+                                    // Read as the first pass checked it, ignoring case, so a
+                                    // bad value was refused there before any row was saved.
+                                    addressEntity.AddressType = Enum.Parse<AddressType>(TrimString(dr["AddressType"]), true);
                                     addressEntity.AddressName = Encryption.Encrypt(ToString(dr["AddressName"]));
                                     addressEntity.AddressLine1 = Encryption.Encrypt(ToString(dr["AddressLine1"]));
                                     addressEntity.AddressLine2 = Encryption.Encrypt(ToString(dr["AddressLine2"]));
@@ -525,6 +531,9 @@ namespace LanneDor.MELTANIA.BusinessObjects
                             }
                             catch (Exception ex)
                             {
+                                // The failed row's entries are dropped so the next row's save
+                                // does not try them again.
+                                DbContext.ChangeTracker.DetachPending();
                                 error += String.Format("Error at <strong>row number {0}</strong> in Excel file. Error: {1}<br/>", rowNo, ex.Message);
                             }
                             rowNo++;

@@ -7,6 +7,7 @@ using System.Net;
 using System.Threading.Tasks;
 using LanneDor.MELTANIA.BusinessObjects.Interfaces;
 using LanneDor.MELTANIA.Common;
+using LanneDor.MELTANIA.DataAccessObjects.Extensions;
 using LanneDor.MELTANIA.EntityModels;
 using LanneDor.MELTANIA.ViewModels;
 
@@ -292,6 +293,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                 if (!dt.Columns.Contains("CompanyName")) { error += "<strong>CompanyName</strong> Column is missing from Excel file<br/>"; }
                 if (!dt.Columns.Contains("DivisionName")) { error += "<strong>DivisionName</strong> Column is missing from Excel file<br/>"; }
                 if (!dt.Columns.Contains("Title")) { error += "<strong>Title</strong> Column is missing from Excel file<br/>"; }
+                if (!dt.Columns.Contains("JobTitle")) { error += "<strong>JobTitle</strong> Column is missing from Excel file<br/>"; }
                 if (!dt.Columns.Contains("FirstName")) { error += "<strong>FirstName</strong> Column is missing from Excel file<br/>"; }
                 if (!dt.Columns.Contains("LastName")) { error += "<strong>LastName</strong> Column is missing from Excel file<br/>"; }
                 if (!dt.Columns.Contains("EmailAddress")) { error += "<strong>EmailAddress</strong> Column is missing from Excel file<br/>"; }
@@ -394,6 +396,9 @@ namespace LanneDor.MELTANIA.BusinessObjects
                             }
                             catch (Exception ex) 
                             {
+                                // The failed row's entries are dropped so the next row's save
+                                // does not try them again.
+                                DbContext.ChangeTracker.DetachPending();
                                 error += string.Format("Error at <strong>row number {0}</strong> in Excel file. Error: {1}<br/>", rowNo, ex.Message);
                             }
                             rowNo += 1;

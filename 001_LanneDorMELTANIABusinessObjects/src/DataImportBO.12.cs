@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
 using LanneDor.MELTANIA.Common;
+using LanneDor.MELTANIA.DataAccessObjects.Extensions;
 using LanneDor.MELTANIA.BusinessObjects.Interfaces;
 using LanneDor.MELTANIA.EntityModels;
 using LanneDor.MELTANIA.ViewModels;
@@ -366,6 +367,9 @@ namespace LanneDor.MELTANIA.BusinessObjects
                             }
                             catch (Exception e)
                             {
+                                // The failed row's entries are dropped so the next row's save
+                                // does not try them again.
+                                DbContext.ChangeTracker.DetachPending();
                                 error += $"Error at <strong>row number {rowNo}</strong> in Excel file. Error: {e.Message}<br/>";
                             }
 

@@ -9,6 +9,7 @@ using Microsoft.EntityFrameworkCore;
 
 using LanneDor.MELTANIA.Common;
 using LanneDor.MELTANIA.DataAccessObjects;
+using LanneDor.MELTANIA.DataAccessObjects.Extensions;
 using LanneDor.MELTANIA.EntityModels;
 using LanneDor.MELTANIA.ViewModels;
 
@@ -56,6 +57,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                 {
                     //get companies
                     List<CompanyEntity> companies = await this.GetCompanyList();
+                    List<Currency> currencies = this.iGeneric.GetCurrencies();
 
                     // Row numbers start at 2 because row 1 of the sheet holds the column headers;
                     // a message for the first data row reads "row number 2".
@@ -74,7 +76,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                         // accepted and stored as empty.
                         if (!string.IsNullOrEmpty(this.ToString(dr["LimitCurrency"])) && !Validations.IsValidString(this.ToString(dr["LimitCurrency"]))) message += string.Format("<strong>LimitCurrency</strong> at <strong>row number {0}</strong> in Excel file is invalid.<br/>", rowNumber);
                         if (!string.IsNullOrEmpty(this.ToString(dr["LimitAssigned"])) && !Validations.IsValidString(this.ToString(dr["LimitAssigned"]))) message += string.Format("<strong>LimitAssigned</strong> at <strong>row number {0}</strong> in Excel file is invalid.<br/>", rowNumber);
-                        if (!Validations.IsValidString(this.ToString(dr["BillingCurrency"]))) message += string.Format("<strong>BillingCurrency</strong> at <strong>row number {0}</strong> in Excel file is invalid.<br/>", rowNumber);
+                        if (!Validations.IsValidString(this.ToString(dr["BillingCurrency"])) || this.ToString(dr["BillingCurrency"]).Split(new char[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Any(c => !currencies.Exists(f => this.Compare(f.Name, c)))) message += string.Format("<strong>BillingCurrency</strong> at <strong>row number {0}</strong> in Excel file is invalid.<br/>", rowNumber);
                         if (!Validations.IsValidString(this.ToString(dr["AddressLine1"]))) message += string.Format("<strong>AddressLine1</strong> at <strong>row number {0}</strong> in Excel file is invalid.<br/>", rowNumber);
                         if (!string.IsNullOrEmpty(this.ToString(dr["AddressLine2"])) && !Validations.IsValidString(this.ToString(dr["AddressLine2"]))) message += string.Format("<strong>AddressLine2</strong> at <strong>row number {0}</strong> in Excel file is invalid.<br/>", rowNumber);
                         if (!Validations.IsValidString(this.ToString(dr["City/Town"]))) message += string.Format("<strong>City/Town</strong> at <strong>row number {0}</strong> in Excel file is invalid.<br/>", rowNumber);
@@ -102,8 +104,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                         // both passes point to the same sheet row.
                         int rowCount = 2;
 
-                        //get currencies, countries
-                        List<Currency> currencies = this.iGeneric.GetCurrencies();
+                        //get countries
                         List<Country> countries = this.iGeneric.GetCountries();
                         foreach (DataRow dr in dt.Rows)
                         {
@@ -176,12 +177,9 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                     {
                                         foreach (string currency in currencyNames)
                                         {
-                                            // Billing currency names are not checked against the
-                                            // currency list during validation, so an unknown name
-                                            // makes Find return null here, and reading CurrencyId
-                                            // throws; the catch then reports that row while its
-                                            // address and client are already saved.
-                                            await this.DbContext.ClientCurrencies.AddAsync(new ClientCurrencyEntity() { ClientId = client.ClientId, CurrencyId = currencies.Find(f => string.Compare(f.Name, currency) == 0).CurrencyId.Value });
+                                            // Validation has already matched every billing currency
+                                            // name against the currency list, ignoring case as here.
+                                            await this.DbContext.ClientCurrencies.AddAsync(new ClientCurrencyEntity() { ClientId = client.ClientId, CurrencyId = currencies.Find(f => this.Compare(f.Name, currency)).CurrencyId.Value });
                                         }
 
                                         //save
@@ -195,7 +193,9 @@ namespace LanneDor.MELTANIA.BusinessObjects
                             catch (Exception er)
                             {
                                 // Only the exception text is kept; the failing row is not rolled
-                                // back.
+                                // back, but its entries still pending are dropped so the next
+                                // row's save does not try them again.
+                                this.DbContext.ChangeTracker.DetachPending();
                                 message += string.Format("Error at <strong>row number {0}</strong> in Excel file. Error: {1}<br/>", rowCount, er.Message);
                             }
 

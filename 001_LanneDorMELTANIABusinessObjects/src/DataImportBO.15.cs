@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 
 using LanneDor.MELTANIA.BusinessObjects.Interfaces;
 using LanneDor.MELTANIA.Common;
+using LanneDor.MELTANIA.DataAccessObjects.Extensions;
 using LanneDor.MELTANIA.DataAccessObjects.Interfaces;
 using LanneDor.MELTANIA.EntityModels;
 using LanneDor.MELTANIA.ViewModels;
@@ -47,6 +48,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                 // Starts at 2 because the first spreadsheet row holds the headers, so the first
                 // data row is row 2 in the file.
                 int rowNo = 2;
+                List<Currency> currencies = this.iGeneric.GetCurrencies();
                 foreach (DataRow dr in dt.Rows)
                 {
                     // Data Validation
@@ -66,6 +68,10 @@ namespace LanneDor.MELTANIA.BusinessObjects
                     // for the same row.
                     if (!Validations.IsValidEmailAddress(ToString(dr["ContactEmailAddress"]))) message += string.Format("<strong>ContactEmailAddress</strong> at <strong>row number {0}</strong> in Excel file is invalid.<br/>", rowNo);
                     if (!string.IsNullOrEmpty(ToString(dr["ContactNo"])) && !Validations.IsValidString(ToString(dr["ContactNo"]))) message += string.Format("<strong>ContactNo</strong> at <strong>row number {0}</strong> in Excel file is invalid.<br/>", rowNo);
+                    // Currency codes must be in the currency list, matched as the save below
+                    // matches them.
+                    if (!string.IsNullOrEmpty(ToString(dr["DefaultCurrency"])) && !currencies.Exists(t => t.Code.Equals(ToString(dr["DefaultCurrency"]), StringComparison.OrdinalIgnoreCase))) message += string.Format("<strong>DefaultCurrency</strong> at <strong>row number {0}</strong> in Excel file is invalid.<br/>", rowNo);
+                    if (ToString(dr["BillingCurrency"]).Split(new char[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Any(c => !currencies.Exists(t => t.Code.Equals(c, StringComparison.OrdinalIgnoreCase)))) message += string.Format("<strong>BillingCurrency</strong> at <strong>row number {0}</strong> in Excel file is invalid.<br/>", rowNo);
 
                     ++rowNo;
                 }
@@ -77,7 +83,6 @@ namespace LanneDor.MELTANIA.BusinessObjects
                 // Counts rows the same way as the validation pass, so error messages point at the
                 // same file row numbers.
                 int successCount = 0, rowCount = 2;
-                List<Currency> currencies = this.iGeneric.GetCurrencies();
                 foreach (DataRow dr in dt.Rows)
                 {
                     // An exception here is recorded against the row and the loop goes on. Rows
@@ -147,7 +152,9 @@ namespace LanneDor.MELTANIA.BusinessObjects
                     catch (Exception ex)
                     {
                         // Adds the row's error to the message instead of rethrowing, so the other
-                        // rows still get imported.
+                        // rows still get imported; the row's entries still pending are dropped so
+                        // the later rows' saves do not try them again.
+                        this.DbContext.ChangeTracker.DetachPending();
                         message += string.Format("Error at <strong>row number {0}</strong> in Excel file. Error: {1}<br/>", rowCount, ex.Message);
                     }
                     ++rowCount;

@@ -283,9 +283,10 @@ namespace LanneDor.MELTANIA.BusinessObjects
             // The result starts empty, so the method returns an empty list, not null, when the
             // tenant has no advances.
             List<RemittancePaymentEntity> remittancePayments = new List<RemittancePaymentEntity>();
-            // Advance payments are those of type 1. Each one's outstanding balance is its value
-            // minus the value of the type-2 payments linked to it through LinkRemittancePaymentId.
-            List<RemittancePaymentEntity> dbOrderRemPay = await DbContext.RemittancePayments.Include(r => r.Order).ThenInclude(o => o.Currency).Where(r => (int)r.RemittancePaymentType == 1 && r.MasterCompanyId == MasterCompanyId && !r.IsDeleted).ToListAsync();
+            // Advance payments are those of type 1, limited through their order's company like the
+            // lists above. Each one's outstanding balance is its value minus the value of the
+            // type-2 payments linked to it through LinkRemittancePaymentId.
+            List<RemittancePaymentEntity> dbOrderRemPay = await DbContext.RemittancePayments.Include(r => r.Order).ThenInclude(o => o.Currency).Where(r => (int)r.RemittancePaymentType == 1 && r.MasterCompanyId == MasterCompanyId && (HasAdminRole || UserCompanies.Contains(r.Order.CompanyId)) && !r.IsDeleted).ToListAsync();
             // This loads every linked type-2 payment for the tenant in one query, so the matching
             // below runs in memory and does not query once per advance. Only rows with both a link
             // and an invoice count toward the deduction.

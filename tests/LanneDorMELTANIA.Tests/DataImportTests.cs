@@ -162,6 +162,11 @@ namespace LanneDor.MELTANIA.Tests
             await Refused(() => s.Import.ProcessProductExcelData(Table(ProductColumns, "Acme Exports|Apex|P2|Polo||||||")), "<strong>Brand</strong> is invalid or does not exist in the system at <strong>row number 2</strong>");
             await Refused(() => s.Import.ProcessBankExcelData(Table(BankColumns.Replace("|RM|", "|"), "x")), "<strong>RM</strong> Column is missing from Excel file");
             await Refused(() => s.Import.ProcessVesselExcelData(Table("CompanyName|VesselName|Remarks", "Acme Exports|Blue Whale|", "Acme Exports|Red Whale|<b>")), "<strong>Remarks</strong> at <strong>row number 3</strong>");
+            // Unknown currencies and address types, and a missing JobTitle column, are refused before any row is stored.
+            await Refused(() => s.Import.ProcessCompanyExcelData(Table(CompanyColumns, "Acme Dyes|USD|Ravi|Nair|ravi@dyes.test||||||USD, XYZ|")), "<strong>BillingCurrency</strong> at <strong>row number 2</strong>");
+            await Refused(() => s.Import.ProcessCompanyAddressExcelData(Table("CompanyName|AddressType|AddressName|AddressLine1|AddressLine2|City/Town|Region/County|PostCode|Country|Remarks", "Acme Knits|billing|Depot|||Pune|||India|", "Acme Knits|Office|Depot|||Pune|||India|")), "<strong>AddressType</strong> at <strong>row number 3</strong>");
+            await Refused(() => s.Import.ProcessMarketingUserExcelData(Table(MarketingColumns.Replace("|JobTitle|", "|"), "x")), "<strong>JobTitle</strong> Column is missing from Excel file");
+            await Refused(() => s.Import.ProcessClientExcelData(Table(ClientColumns, "Acme Exports|Retail|Initech|INI|USD|10|USD, XYZ|1 Road||Pune||411001|India|")), "<strong>BillingCurrency</strong> at <strong>row number 2</strong>");
 
             await Refused(() => s.Import.ProcessVesselExcelData(Table("CompanyName|VesselName")), "Excel file has no data to import.");
 
@@ -184,6 +189,23 @@ namespace LanneDor.MELTANIA.Tests
             Assert.Null(s.Admin.GetCompanyTurnover(s.Master, 2024).Single(t => t.Month == 5).TurnoverAmount);
             Assert.Equal((1, 1, 1, 2, 1, 1, 1, 1), (s.Admin.GetCompanyDivisions().Count, s.Admin.GetMarketingUsers().Count, s.Admin.GetClients().Count, s.Admin.GetBrands().Count,
                 s.Admin.GetProducts().Count, s.Admin.GetBanks().Count, s.Admin.GetVessels().Count, s.Stored.Addresses.Count() - addresses + 1));
+        }
+
+        [Fact]
+        public async Task Masters_ARowThatFailsToSaveLeavesTheRowsAfterItImported()
+        {
+            using var s = new Site();
+            await s.Masters();
+            // Longer than the company name (once encrypted) and the contact title take.
+            string tooLong = new string('x', 150);
+            await Refused(() => s.Import.ProcessCompanyExcelData(Table(CompanyColumns, $"{tooLong}|USD|Ravi|Nair|ravi@dyes.test||||||USD|", "Acme Dyes|USD|Ravi|Nair|ravi@dyes.test||||||USD|")), "Error at <strong>row number 2</strong>");
+            await Refused(() => s.Import.ProcessMarketingUserExcelData(Table(MarketingColumns, $"Acme Exports|Knits|{tooLong}||Ravi|Nair|ravi@acme.test", "Acme Exports|Knits|Ms||Asha|Rao|asha@acme.test")), "Error at <strong>row number 2</strong>");
+            Assert.Equal(new[] { "Acme Dyes", "Acme Exports" }, s.Admin.GetCompanies().Select(c => c.CompanyName).OrderBy(n => n));
+            Assert.Equal(new[] { "asha@acme.test", "meera@acme.test" }, s.Admin.GetMarketingUsers().Select(m => m.Contact.EmailAddress).OrderBy(e => e));
+
+            // A client's billing currencies are matched in any case.
+            await s.Import.ProcessClientExcelData(Table(ClientColumns, "Acme Exports|Retail|Umbrella|UMB|USD|10|usd, Inr|1 Road||Pune||411001|India|"));
+            Assert.Equal(3, s.Stored.ClientCurrencies.Count());
         }
 
         [Fact]
@@ -360,6 +382,9 @@ namespace LanneDor.MELTANIA.Tests
             await s.Bo.ProcessEEFCRemittancePaymentExcelData(Table(columns, "Sales|Forex|FX-1|PO-1||2025-03-04|||300|SB01|0.05|83.5|0.1"), RemittancePaymentType.Payment);
             await Refused(() => s.Bo.ProcessEEFCRemittancePaymentExcelData(Table(columns, "Sales|Forex|FX-2|PO-1||2025-03-04|||1|SB01|0|1|0", "Sales|Forex|FX-3|PO-9||2025-03-04|||1|SB01|0|1|0"), RemittancePaymentType.Payment),
                 "<strong>OrderReference</strong> is invalid or does not exist in the system at <strong>row number 3</strong>");
+            // Rows of one sheet on the same order may not add up to more than is left of it (PO-1: 700).
+            await Refused(() => s.Bo.ProcessEEFCRemittancePaymentExcelData(Table(columns, "Sales|Forex|FX-2|PO-1||2025-03-04|||400|SB01|0|1|0", "Sales|Forex|FX-3|PO-1||2025-03-04|||400|SB01|0|1|0"), RemittancePaymentType.Payment),
+                "<strong>Outstanding: 300</strong>", "<strong>row number 3</strong>");
 
             var payments = s.Stored.RemittancePayments.OrderBy(p => p.RemittancePaymentId).ToList();
             long advance = payments[0].RemittancePaymentId, invoice = s.Stored.Invoices.Single().InvoiceId;

@@ -60,5 +60,17 @@ namespace LanneDor.MELTANIA.DataAccessObjects.Extensions
                 }
             }
         }
+
+        /// <summary>
+        /// Stops tracking the entries a failed save left pending (added, modified or deleted), so
+        /// the context's next save does not try them again; unchanged entries stay tracked.
+        /// </summary>
+        public static void DetachPending(this ChangeTracker changeTracker)
+        {
+            foreach (var item in changeTracker.Entries().Where(e => e.State != EntityState.Unchanged).ToList())
+            {
+                item.State = EntityState.Detached;
+            }
+        }
     }
 }
