@@ -133,12 +133,12 @@ namespace LanneDor.MELTANIA.BusinessObjects
                             if (entityCompany != null)
                             {
                                 // An existing order is matched by company and OrderReference; when
-                                // one is found, the row reuses its OrderId instead of getting a
-                                // new number.
+                                // one is found, the row is written onto that tracked order instead
+                                // of a new one.
                                 EntityModels.OrderEntity tempOrder = orderList.Find(f => f.CompanyId == entityCompany.CompanyId && Compare(f.OrderReference, dr["OrderReference"]));
                                 if (tempOrder != null)
                                 {
-                                    entityOrder.OrderId = tempOrder.OrderId;
+                                    entityOrder = tempOrder;
                                 }
 
                                 entityOrder.CompanyId = entityCompany.CompanyId;
@@ -146,10 +146,11 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                     error += string.Format("<strong>OrderReference</strong> at <strong>row number {0}</strong> in Excel file is invalid.<br/>", rowNo);
                                 entityOrder.OrderReference = TrimString(dr["OrderReference"]);
 
-                                // An empty or unparseable date becomes DateTime.MinValue here
-                                // rather than raising an error, and that date also drives the FIFO
-                                // borrowing choice below.
+                                // An empty or unparseable date becomes DateTime.MinValue here and
+                                // is refused; the date also drives the FIFO borrowing choice below.
                                 entityOrder.OrderDate = ParseDateTime(dr["OrderDate"]).GetValueOrDefault();
+                                if (entityOrder.OrderDate == DateTime.MinValue)
+                                    error += string.Format("Invalid or missing <strong>OrderDate</strong> at <strong>row number {0}</strong> in Excel file<br/>", rowNo);
                                 // Enum.Parse ignores case but throws on an unknown or empty name;
                                 // the catch below turns that into an error for this row.
                                 entityOrder.OrderType = (ContractType)Enum.Parse(typeof(ContractType), dr["Type"].ToString(), true);
@@ -213,6 +214,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                         entityOrder.OrderGuid = Guid.NewGuid();
                                         entityOrder.OrderNo = await GetNextOrderNo();
                                         entityOrder.CreatedById = UserId;
+                                        entityOrder.MasterCompanyId = MasterCompanyId;
                                         entityOrder.CreatedTimestamp = DateTime.UtcNow;
                                         await DbContext.Orders.AddAsync(entityOrder);
 
@@ -523,11 +525,12 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                 if (entityOrder.Quantity == 0)
                                     entityOrder.Quantity = quantity;
                             }
-                            // SalesFC is always recomputed from price times quantity, overriding
-                            // any SalesValue cell read above. For example, ProductPrice 2.5 and
-                            // Quantity 4 give 10. Both values go through ToDecimal with 4 places
-                            // first.
-                            entityOrder.SalesFC = ToDecimal(entityOrder.ProductPrice, 4) * ToDecimal(entityOrder.Quantity, 4);
+                            // SalesFC is recomputed from price times quantity when the row
+                            // changes either of them and gives no SalesValue. For example,
+                            // ProductPrice 2.5 and Quantity 4 give 10. Both values go through
+                            // ToDecimal with 4 places first.
+                            if (!HasValue(dr["SalesValue"]) && (HasValue(dr["ProductPrice"]) || HasValue(dr["Quantity"])))
+                                entityOrder.SalesFC = ToDecimal(entityOrder.ProductPrice, 4) * ToDecimal(entityOrder.Quantity, 4);
                             if (HasValue(dr["BenchmarkCost"]))
                                 entityOrder.BenchmarkCost = ParseDecimal(dr["BenchmarkCost"]);
 
@@ -606,9 +609,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                     List<EntityModels.OrderEntity> orderList = await GetOrderList();
                     List<EntityModels.ShipmentEntity> shipmentList = await GetShipmentList();
 
-                    // Shipment numbers start at 1 for each import and go up only for rows that are
-                    // actually staged.
-                    int rowNo = 2, counter = 1;
+                    int rowNo = 2;
 
                     foreach (DataRow dr in dt.Rows)
                     {
@@ -629,8 +630,6 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                 // order reference, limited to the row's company.
                                 EntityModels.OrderEntity entityOrder = orderList.Find(f => f.CompanyId == entityCompany.CompanyId && (Compare(f.OrderNo.ToString(), dr["OrderReference"]) || Compare(f.OrderReference, dr["OrderReference"])));
 
-                                // When no order matches, the row is skipped without any error
-                                // message.
                                 if (entityOrder != null)
                                 {
                                     entityShipment.OrderId = entityOrder.OrderId;
@@ -658,7 +657,9 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                     if (string.IsNullOrEmpty(error))
                                     {
                                         entityShipment.ShipmentGuid = Guid.NewGuid();
-                                        entityShipment.ShipmentNo = counter;
+                                        // Each order numbers its shipments on from the highest
+                                        // one it has, counting those staged by earlier rows.
+                                        entityShipment.ShipmentNo = shipmentList.Where(f => f.OrderId == entityShipment.OrderId).Select(f => f.ShipmentNo).DefaultIfEmpty().Max() + 1;
                                         entityShipment.CreatedById = UserId;
                                         entityShipment.CreatedTimestamp = DateTime.UtcNow;
                                         await DbContext.Shipments.AddAsync(entityShipment);
@@ -666,10 +667,10 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                         // Adding the staged shipment to the list makes it count
                                         // toward the cap for later rows on the same order.
                                         shipmentList.Add(entityShipment);
-
-                                        counter++;
                                     }
                                 }
+                                else
+                                    error += string.Format("<strong>OrderReference</strong> is invalid or does not exist in the system at <strong>row number {0}</strong> in Excel file.<br/>", rowNo);
                             }
                             else
                                 error += string.Format("<strong>CompanyName</strong> is invalid or does not exist in the system at <strong>row number {0}</strong> in Excel file.<br/>", rowNo);

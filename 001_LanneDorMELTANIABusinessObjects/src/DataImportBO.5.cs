@@ -373,7 +373,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                             if (string.IsNullOrEmpty(error))
                             {
                                 forwardEntity.UpdatedById = UserId;
-                                forwardEntity.CreatedTimestamp = DateTime.UtcNow;
+                                forwardEntity.UpdatedTimestamp = DateTime.UtcNow;
                             }
                         }
                         catch (Exception ex)

@@ -66,6 +66,9 @@ namespace LanneDor.MELTANIA.BusinessObjects
                 if (!dt.Columns.Contains("Remarks"))
                     error += "<strong>Remarks</strong> Column is missing from Excel file<br/>";
 
+                if (!dt.Columns.Contains("ContractNoNew"))
+                    error += "<strong>ContractNoNew</strong> Column is missing from Excel file<br/>";
+
                 // Rows are only examined once every required column is present, so the dr["..."]
                 // lookups below can rely on those names.
                 if (string.IsNullOrEmpty(error))

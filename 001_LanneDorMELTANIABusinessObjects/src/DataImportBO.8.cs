@@ -177,11 +177,15 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                     }
 
                                     // This is checked even when the amount is zero or negative, so
-                                    // one row can report both amount errors.
+                                    // one row can report both amount errors. The amount is then
+                                    // taken off the order's outstanding value in memory, so later
+                                    // rows of the file on the same order are checked against what
+                                    // is left.
                                     if (entity.RemittancePaymentValue > orderEntity.OutstandingValue)
                                     {
                                         error += string.Format("<strong>RemittancePaymentAmount</strong> can not be greater than order outstanding value. <strong>Outstanding: {0}</strong> <strong>OrderNo: {1}</strong> at <strong>row number {2}</strong> in Excel file.<br/>", orderEntity.OutstandingValue, orderEntity.OrderNo, rowNo);
                                     }
+                                    orderEntity.OutstandingValue -= entity.RemittancePaymentValue;
 
                                     // ReferenceContract may be blank only for PartialPCFCMaturity.
                                     // In that case no borrowing lookup runs below, and the

@@ -189,12 +189,13 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                     }
 
                                     // This is checked against the outstanding value loaded before
-                                    // the loop. Earlier rows in the same file against the same
-                                    // order do not reduce it.
+                                    // the loop, less what earlier rows in the same file took from
+                                    // the same order.
                                     if (entity.RemittancePaymentValue > orderEntity.OutstandingValue)
                                     {
                                         error += string.Format("<strong>RemittancePaymentAmount</strong> can not be greater than order outstanding value. <strong>Outstanding: {0}</strong> <strong>OrderNo: {1}</strong> at <strong>row number {2}</strong> in Excel file.<br/>", orderEntity.OutstandingValue, orderEntity.OrderNo, rowNo);
                                     }
+                                    orderEntity.OutstandingValue -= entity.RemittancePaymentValue;
                                     // CashMarginDebit is the only reference type allowed to have
                                     // no reference contract.
                                     if (string.IsNullOrEmpty(referenceContract) && entity.ReferenceType != TransactionType.CashMarginDebit)

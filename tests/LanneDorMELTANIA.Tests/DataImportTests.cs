@@ -212,6 +212,7 @@ namespace LanneDor.MELTANIA.Tests
             await s.Import.ProcessShipmentExcelData(Table(ShipmentColumns, "Acme Exports|PO-1|SH-1|1200|30|2025-02-01|2025-03-01", $"Acme Exports|{orders[0].OrderNo}|SH-2|500|45|2025-02-15|"));
             await Refused(() => s.Import.ProcessShipmentExcelData(Table(ShipmentColumns, "Acme Exports|PO-1|SH-3|200|30||", "Acme Exports|PO-1|SH-4|200|30||")), "<strong>Sales Value</strong> can not be greater than order FC value", "<strong>row number 3</strong>");
             await Refused(() => s.Import.ProcessShipmentExcelData(Table(ShipmentColumns, "Nobody Ltd|PO-1|SH-3|200|30||")), "<strong>CompanyName</strong> is invalid or does not exist in the system at <strong>row number 2</strong>");
+            await Refused(() => s.Import.ProcessShipmentExcelData(Table(ShipmentColumns, "Acme Exports|PO-9|SH-3|200|30||")), "<strong>OrderReference</strong> is invalid or does not exist in the system at <strong>row number 2</strong>");
             string shipmentUpdate = "OrderReference|ReferenceId|ReferenceIdNew|SalesValue|CreditPeriod|ExpectedShipmentDate|ExpectedRemittanceDate";
             await s.Import.ProcessShipmentUpdateExcelData(Table(shipmentUpdate, "PO-1|SH-2|SH-2B|800|60||2025-04-01"));
             await Refused(() => s.Import.ProcessShipmentUpdateExcelData(Table(shipmentUpdate, "PO-1|SH-1||1300|||")), "<strong>Sales Value</strong> can not be greater than order FC value. <strong>Order Sales FC: 2000</strong>", "<strong>row number 2</strong>");
@@ -219,6 +220,21 @@ namespace LanneDor.MELTANIA.Tests
             var shipments = s.Transaction.GetShipmentList(orders[0].OrderGuid.Value).Result.OrderBy(o => o.ReferenceId).ToList();
             Assert.Equal(new[] { ("SH-1", 1200m, 30), ("SH-2B", 800m, 60) }, shipments.Select(o => (o.ReferenceId, o.SalesValue, o.CreditPeriod.Value)));
             Assert.Empty(s.Transaction.GetShipmentList(orders[1].OrderGuid.Value).Result);
+
+            // An update's sales value is kept; each order numbers its shipments on from the last import.
+            await s.Import.ProcessOrderUpdateExcelData(Table(update, "|PO-2A|||||||||||||||4500||"));
+            await s.Import.ProcessShipmentExcelData(Table(ShipmentColumns, "Acme Exports|PO-2A|SH-5|100|30||"));
+            await s.Import.ProcessShipmentExcelData(Table(ShipmentColumns, "Acme Exports|PO-2A|SH-6|100|30||"));
+            Assert.Equal(4500m, s.Transaction.GetOrderById(orders[1].OrderGuid.Value).SalesFC);
+            Assert.Equal(new[] { 1L, 2L }, s.Transaction.GetShipmentList(orders[1].OrderGuid.Value).Result.OrderBy(o => o.ReferenceId).Select(o => o.ShipmentNo));
+
+            // The other form of the order import writes a row onto the order of its company and reference, and needs a date.
+            string other = "CompanyName|OrderReference|BuyerSeller|InvoiceNumber|OrderDate|Type|PriceTerms|OrderValue|Currency|AmountReceivingCurrency|ReceivingCurrency|OpeningLedgerBalance";
+            await s.Bo.ProcessOrderExcelData(Table(other, "Acme Exports|PO-5|Globex|PI-5|2025-01-17|Export|None|700|USD|||0"));
+            await s.Bo.ProcessOrderExcelData(Table(other, "Acme Exports|PO-5|Globex|PI-6|2025-01-18|Export|None|900|USD|||0"));
+            await Refused(() => s.Bo.ProcessOrderExcelData(Table(other, "Acme Exports|PO-6|Globex|||Export|None|100|USD|||0")), "Invalid or missing <strong>OrderDate</strong> at <strong>row number 2</strong>");
+            var po5 = s.Stored.Orders.Single(o => o.OrderReference == "PO-5" || o.OrderReference == "PO-6");
+            Assert.Equal((900m, "PI-6", new DateTime(2025, 1, 18), s.T.CompanyId), (po5.SalesFC, po5.InvoiceNumber, po5.OrderDate, po5.MasterCompanyId));
         }
 
         [Fact]
@@ -281,6 +297,8 @@ namespace LanneDor.MELTANIA.Tests
             forwards = s.Transaction.GetForwardList().Result.OrderBy(f => f.ContractNo).ToList();
             Assert.Equal(new[] { ("C-1", 12000m), ("C-2A", 5000m) }, forwards.Select(f => (f.ContractNo, f.HedgeValue)));
             Assert.All(forwards, f => Assert.Equal(TradeType.ForeignExchange, f.TradeType));
+            var updated = s.Stored.Forwards.Single(f => f.ContractNo == "C-1");
+            Assert.Equal((c1.CreatedTimestamp, true), (updated.CreatedTimestamp, updated.UpdatedTimestamp.HasValue));
 
             // The items of a contract may not add up to more than its hedge value.
             string items = "CompanyName|ContractNo|Category|OrderReference|HedgeValue";
@@ -324,6 +342,7 @@ namespace LanneDor.MELTANIA.Tests
             await s.Import.ProcessBorrowingUpdateExcelData(Table(update, "PCFC-1|Acme Knits||||||R-1A|USD|4500|||7.25||PCFC-1A"));
             await Refused(() => s.Import.ProcessBorrowingUpdateExcelData(Table(update, "PSFC-1||NotApplicable")), "<strong>Category: NotApplicable</strong> is invalid or does not exist in the system at <strong>row number 2</strong>");
             await Refused(() => s.Import.ProcessBorrowingUpdateExcelData(Table(update, "PSFC-1|||||||||450", "PCFC-9|||||||||1")), "<strong>ContractNo: PCFC-9</strong> is invalid or does not exist in the system at <strong>row number 3</strong>");
+            await Refused(() => s.Import.ProcessBorrowingUpdateExcelData(Table(update.Replace("|ContractNoNew", ""), "PSFC-1")), "<strong>ContractNoNew</strong> Column is missing from Excel file");
             Guid knits = s.Admin.GetCompanies().Single(c => c.CompanyName == "Acme Knits").CompanyGuid.Value;
             var moved = Assert.Single(s.Transaction.GetBorrowingList(knits).Result);
             Assert.Equal(("PCFC-1A", "R-1A", 4500m, 7.25m), (moved.ContractNo, moved.ReferenceNo, moved.FCYValue, moved.InterestRate.Value));
@@ -348,7 +367,7 @@ namespace LanneDor.MELTANIA.Tests
             // Payments lower what is left of their order (PO-2: 500).
             await s.Import.ProcessRemittancePaymentExcelData(Table(columns, "Import|Cash|PAY-1|PO-2||2025-03-02|||100|State Bank|0.05|83.5|0.1"), RemittancePaymentType.Payment);
             await Refused(() => s.Import.ProcessRemittancePaymentExcelData(Table(columns, "Import|Cash|PAY-2|PO-2||2025-03-02|||50|State Bank|0|1|0", "Import|Cash|PAY-3|PO-2||2025-03-02|||450|State Bank|0|1|0"), RemittancePaymentType.Payment),
-                "<strong>Outstanding: 400</strong>", "<strong>row number 3</strong>");
+                "<strong>Outstanding: 350</strong>", "<strong>row number 3</strong>");
             await Refused(() => s.Import.ProcessRemittancePaymentExcelData(Table(columns, "Import||PAY-2|PO-2||2025-03-02|||50"), RemittancePaymentType.Payment), "<strong>ReferenceType</strong> is invalid or missing at <strong>row number 2</strong>");
 
             // The public update form and the EEFC form add payments of buy/sell contracts and of purchase/sales orders.
@@ -356,6 +375,8 @@ namespace LanneDor.MELTANIA.Tests
             string update = "OrderNo|OrderReference|Type|ReferenceType|ReferenceContract|InvoiceNoNew|RemittancePaymentAmount|RemittancePaymentDate|TransferTo|PCINRReferenceContract|Bank|BankMargin|SpotRate|CashSpot|EDC|Remarks";
             await s.Bo.ProcessRemittancePaymentUpdateExcelData(Table(update, "|PO-2|SellContract|BankTransfer|BT-1||50|2025-03-03|||12345|0.05|83.5|0.1"), RemittancePaymentType.Remittance);
             await Refused(() => s.Bo.ProcessRemittancePaymentUpdateExcelData(Table(update, "|PO-2|SellContract|BankTransfer|BT-2||50|2025-03-03|||Other Bank|0|1|0"), RemittancePaymentType.Remittance), "<strong>Bank</strong> at <strong>row number 2</strong> in Excel file does not exist");
+            await Refused(() => s.Bo.ProcessRemittancePaymentUpdateExcelData(Table(update, "|PO-2|SellContract|BankTransfer|BT-2||300|2025-03-03|||12345|0|1|0", "|PO-2|SellContract|BankTransfer|BT-3||300|2025-03-03|||12345|0|1|0"), RemittancePaymentType.Remittance),
+                "<strong>Outstanding: 100</strong>", "<strong>row number 3</strong>");
             await Refused(() => s.Bo.ProcessRemittancePaymentUpdateExcelData(Table(update.Replace("OrderNo|", ""), "x"), RemittancePaymentType.Remittance), "<strong>OrderNo</strong> Column is missing from Excel file");
             await s.Bo.ProcessEEFCRemittancePaymentExcelData(Table(columns, "Sales|Forex|FX-1|PO-1||2025-03-04|||300|SB01|0.05|83.5|0.1"), RemittancePaymentType.Payment);
             await Refused(() => s.Bo.ProcessEEFCRemittancePaymentExcelData(Table(columns, "Sales|Forex|FX-2|PO-1||2025-03-04|||1|SB01|0|1|0", "Sales|Forex|FX-3|PO-9||2025-03-04|||1|SB01|0|1|0"), RemittancePaymentType.Payment),
