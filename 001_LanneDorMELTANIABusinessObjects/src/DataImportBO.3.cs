@@ -312,7 +312,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                     // invoiceList, a repeat within the file is caught too.
                                     if (invoiceList.Exists(f => f.ContractType == oe.OrderType && f.OrderId == oe.OrderId && Compare(f.InvoiceNumber, entity.InvoiceNumber)))
                                     {
-                                        error += $"<strong>InvoiceNo: {orderReference}</strong> at <strong>row number {rowNo}</strong> in Excel file already exists in the excel or in the system.<br/>";
+                                        error += $"<strong>InvoiceNo: {entity.InvoiceNumber}</strong> at <strong>row number {rowNo}</strong> in Excel file already exists in the excel or in the system.<br/>";
                                     }
 
                                     DateTime? invoiceDate = ParseDateTime(dr["InvoiceDate"]);

@@ -30,6 +30,8 @@ namespace LanneDor.MELTANIA.BusinessObjects
                     error += "<strong>ItemReference</strong> Column is missing from Excel file<br/>";
                 if (!dt.Columns.Contains("Category"))
                     error += "<strong>Category</strong> Column is missing from Excel file<br/>";
+                if (!dt.Columns.Contains("OrderReference"))
+                    error += "<strong>OrderReference</strong> Column is missing from Excel file<br/>";
                 if (!dt.Columns.Contains("HedgeValue"))
                     error += "<strong>HedgeValue</strong> Column is missing from Excel file<br/>";
 

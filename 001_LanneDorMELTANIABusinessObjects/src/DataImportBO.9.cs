@@ -167,7 +167,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                 {
                                     error += string.Format("<strong>OrderReference</strong> is invalid or does not exist in the system at <strong>row number {0}</strong> in Excel file.<br/>", rowNo);
                                 }
-                                else if (string.IsNullOrEmpty(error))
+                                else
                                 {
                                     entity.OrderId = orderEntity.OrderId;
                                     if (remittancePaymentType == RemittancePaymentType.Payment)
