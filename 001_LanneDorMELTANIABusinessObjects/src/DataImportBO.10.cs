@@ -202,6 +202,9 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                     else
                                     {
                                         entity.ForwardId = forwardEntity.ForwardId;
+                                        // Lowered in memory, as the order's value is, so later rows of
+                                        // the file on this contract are checked against what is left.
+                                        forwardEntity.OutstandingValue -= entity.RemittancePaymentValue;
                                         entity.ExchangeRate = ToDecimal(forwardEntity.NetRate, 4);
                                     }
                                 }
@@ -261,6 +264,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                     else
                                     {
                                         entity.BorrowingId = borrowingEntity.BorrowingId;
+                                        borrowingEntity.OutstandingValue -= entity.RemittancePaymentValue;
                                         entity.ExchangeRate = ToDecimal(borrowingEntity.ConversionRate, 4);
                                     }
                                 }
@@ -289,6 +293,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                             else
                                             {
                                                 entity.BorrowingId = borrowingEntity.BorrowingId;
+                                                borrowingEntity.OutstandingValue -= entity.RemittancePaymentValue;
                                                 entity.ExchangeRate = ToDecimal(borrowingEntity.ConversionRate, 4);
                                             }
                                         }

@@ -258,6 +258,9 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                         else
                                         {
                                             entity.ForwardId = forward.ForwardId;
+                                            // Lowered in memory, as the order's value is, so later rows of
+                                            // the file on this contract are checked against what is left.
+                                            forward.OutstandingValue -= entity.RemittancePaymentValue;
                                             entity.ExchangeRate = ToDecimal(forward.NetRate, 4);
                                         }
                                     }
@@ -315,6 +318,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                         else
                                         {
                                             entity.BorrowingId = borrowing.BorrowingId;
+                                            borrowing.OutstandingValue -= entity.RemittancePaymentValue;
                                             entity.ExchangeRate = ToDecimal(borrowing.ConversionRate, 4);
                                         }
                                     }
@@ -349,6 +353,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                                     else
                                                     {
                                                         entity.BorrowingId = borrowing.BorrowingId;
+                                                        borrowing.OutstandingValue -= entity.RemittancePaymentValue;
                                                         entity.ExchangeRate = ToDecimal(borrowing.ConversionRate, 4);
                                                     }
                                                 }

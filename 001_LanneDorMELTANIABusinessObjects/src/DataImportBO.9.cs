@@ -267,6 +267,9 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                         else
                                         {
                                             entity.ForwardId = forwardEntity.ForwardId;
+                                            // Lowered in memory, as the order's value is, so later rows of
+                                            // the file on this contract are checked against what is left.
+                                            forwardEntity.OutstandingValue -= entity.RemittancePaymentValue;
                                             // The forward's net rate is rounded to 4 decimal
                                             // places.
                                             entity.ExchangeRate = ToDecimal(forwardEntity.NetRate, 4);
@@ -330,6 +333,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                         else
                                         {
                                             entity.BorrowingId = borrowEntity.BorrowingId;
+                                            borrowEntity.OutstandingValue -= entity.RemittancePaymentValue;
                                             // The borrowing's conversion rate is rounded to 4
                                             // decimal places.
                                             entity.ExchangeRate = ToDecimal(borrowEntity.ConversionRate, 4);
@@ -365,6 +369,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                                     else
                                                     {
                                                         entity.BorrowingId = borrowEntity.BorrowingId;
+                                                        borrowEntity.OutstandingValue -= entity.RemittancePaymentValue;
                                                         entity.ExchangeRate = ToDecimal(borrowEntity.ConversionRate, 4);
                                                     }
                                                 }

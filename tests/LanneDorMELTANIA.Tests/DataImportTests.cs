@@ -406,6 +406,11 @@ namespace LanneDor.MELTANIA.Tests
             // Rows of one sheet on the same order may not add up to more than is left of it (PO-1: 700).
             await Refused(() => s.Bo.ProcessEEFCRemittancePaymentExcelData(Table(columns, "Sales|Forex|FX-2|PO-1||2025-03-04|||400|SB01|0|1|0", "Sales|Forex|FX-3|PO-1||2025-03-04|||400|SB01|0|1|0"), RemittancePaymentType.Payment),
                 "<strong>Outstanding: 300</strong>", "<strong>row number 3</strong>");
+            // Nor on the same borrowing (PCFC-5: 200).
+            await s.Import.ProcessBorrowingExcelData(Table("Type|CompanyName|Category|BorrowingType|DateofBorrowing|OrderReference|Bank|ContractNo|ReferenceNo|FCYCurrency|FCYValue|PaymentDueDate|ConversionRate|InterestRate|Remarks",
+                "Sales|Acme Exports|ProformaInvoice|Prefinance|2025-01-10||State Bank|PCFC-5||USD|200|2025-07-10|82.5|7.5|"));
+            await Refused(() => s.Bo.ProcessEEFCRemittancePaymentExcelData(Table(columns, "Sales|PCFC|PCFC-5|PO-1||2025-03-04|||150|SB01|0|1|0", "Sales|PCFC|PCFC-5|PO-1||2025-03-04|||150|SB01|0|1|0"), RemittancePaymentType.Payment),
+                "PCFC outstanding value. <strong>Outstanding: 50</strong>", "<strong>row number 3</strong>");
 
             var payments = s.Stored.RemittancePayments.OrderBy(p => p.RemittancePaymentId).ToList();
             long advance = payments[0].RemittancePaymentId, invoice = s.Stored.Invoices.Single().InvoiceId;
