@@ -71,7 +71,7 @@ namespace LanneDor.MELTANIA.ViewModels
         public string CountryName { get; set; }
 
         /// <summary>
-        /// Another name for CountryName, read by the data import (DataImportBO.14.cs).
+        /// Another name for CountryName, read by the client import (ProcessClientExcelData).
         /// </summary>
         public string Name
         {

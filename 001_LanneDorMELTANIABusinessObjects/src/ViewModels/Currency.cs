@@ -36,7 +36,7 @@ namespace LanneDor.MELTANIA.ViewModels
         public string CurrencyName { get; set; }
 
         /// <summary>
-        /// Another name for CurrencyCode, read by the data import (DataImportBO.15.cs).
+        /// Another name for CurrencyCode, read by the company import (ProcessCompanyExcelData).
         /// </summary>
         public string Code
         {
@@ -45,7 +45,7 @@ namespace LanneDor.MELTANIA.ViewModels
         }
 
         /// <summary>
-        /// Another name for CurrencyCode, read by the data import (DataImportBO.14.cs), which
+        /// Another name for CurrencyCode, read by the client import (ProcessClientExcelData), which
         /// matches it against the currency column of the sheet.
         /// </summary>
         public string Name
@@ -65,7 +65,7 @@ namespace LanneDor.MELTANIA.ViewModels
         public decimal LiveRate { get; set; }
 
         /// <summary>
-        /// Read from TableRequest.LiveRatesList (TransactionBO.11.cs).
+        /// Read from TableRequest.LiveRatesList (GetEEFCOutstandings).
         /// </summary>
         public decimal? SpotRate { get; set; }
     }

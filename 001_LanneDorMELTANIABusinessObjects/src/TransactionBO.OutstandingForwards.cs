@@ -65,7 +65,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
 
         /// <summary>
         /// ITransaction's outstanding list is served by the overload above, the fuller of the two
-        /// pieces that do this job (GetForwardOutstandingList of TransactionBO.4 only filters on
+        /// methods that do this job (the public GetForwardOutstandingList only filters on
         /// ContractStatus): the forwards with hedge value left after remittances, cancellations and
         /// borrowings, of the given to-currency when one other than 0 is given.
         /// </summary>

@@ -17,9 +17,9 @@ namespace LanneDor.MELTANIA.BusinessObjects
 
         /// <summary>
         /// The order import of the interface is this one, the fuller of the two forms of the job.
-        /// ProcessOrderExcelData in DataImportBO.2.cs, the other form (price terms, receiving
-        /// currency, opening ledger balance, FIFO borrowing; no division, product or master
-        /// company), stays a method of its own.
+        /// ProcessOrderExcelData in DataImportBO.OrdersAndShipments.cs, the other form (price
+        /// terms, receiving currency, opening ledger balance, FIFO borrowing; no division, product
+        /// or master company), stays a method of its own.
         /// </summary>
         Task IDataImport.ProcessOrderExcelData(DataTable dt)
         {
