@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using LanneDor.MELTANIA.EntityModels;
 using LanneDor.MELTANIA.ViewModels;
 using LanneDor.MELTANIA.Common;
-using LanneDor.MELTANIA.BusinessObjects.DbContexts;
 using LanneDor.MELTANIA.BusinessObjects.Interfaces;
 using Microsoft.EntityFrameworkCore;
 using System;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.EntityFrameworkCore;
-using LanneDor.MELTANIA.BusinessObjects.Exceptions;
 using LanneDor.MELTANIA.BusinessObjects.Helpers;
 using LanneDor.MELTANIA.BusinessObjects.Interfaces;
 using LanneDor.MELTANIA.Common;
