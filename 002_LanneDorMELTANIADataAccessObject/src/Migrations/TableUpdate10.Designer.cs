@@ -4,7 +4,6 @@ using System;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Migrations;
-using LanneDor.MELTANIA.DataAccessObjects.DatabaseContexts;
 
 namespace LanneDor.MELTANIA.DataAccessObjects.Migrations
 {

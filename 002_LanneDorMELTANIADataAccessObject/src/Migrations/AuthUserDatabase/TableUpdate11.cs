@@ -4,7 +4,6 @@ using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Metadata;
 using Microsoft.EntityFrameworkCore.Migrations;
 using Npgsql.EntityFrameworkCore.PostgreSQL.Metadata;
-using LanneDor.MELTANIA.DataAccessObjects.AuthUserDatabase;
 
 namespace LanneDor.MELTANIA.DataAccessObjects.Migrations.AuthUserDatabase
 {
