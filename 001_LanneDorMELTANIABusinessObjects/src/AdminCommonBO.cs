@@ -289,19 +289,19 @@ namespace LanneDor.MELTANIA.BusinessObjects
                         DbContext.Users.Add(entity);
                         DbContext.SaveChanges();
 
-                        AuthUserEntity velmeViaAuthUserEntity = new AuthUserEntity();
-                        velmeViaAuthUserEntity.UserGuid = entity.UserGuid;
-                        velmeViaAuthUserEntity.UserName = model.Contact.EmailAddress.ToLower();
-                        velmeViaAuthUserEntity.FirstName = model.Contact.FirstName;
-                        velmeViaAuthUserEntity.LastName = model.Contact.LastName;
-                        velmeViaAuthUserEntity.Role = model.Role;
-                        velmeViaAuthUserEntity.ActivatedOn = DateTime.UtcNow;
-                        velmeViaAuthUserEntity.PasswordResetCode = Guid.NewGuid();
-                        velmeViaAuthUserEntity.IsPasswordResetRequired = true;
-                        velmeViaAuthUserEntity.PasswordResetExpiresOn = DateTime.UtcNow.AddDays(3);
-                        velmeViaAuthUserEntity.IsApproved = model.IsApproved;
-                        velmeViaAuthUserEntity.MasterCompanyGuid = companyId != null ? DbContext.Companies.Where(f => f.CompanyId == companyId.Value).Select(s => s.CompanyGuid).FirstOrDefault() : MasterCompanyGuid;
-                        AuthContext.Users.Add(velmeViaAuthUserEntity);
+                        AuthUserEntity authUserEntity = new AuthUserEntity();
+                        authUserEntity.UserGuid = entity.UserGuid;
+                        authUserEntity.UserName = model.Contact.EmailAddress.ToLower();
+                        authUserEntity.FirstName = model.Contact.FirstName;
+                        authUserEntity.LastName = model.Contact.LastName;
+                        authUserEntity.Role = model.Role;
+                        authUserEntity.ActivatedOn = DateTime.UtcNow;
+                        authUserEntity.PasswordResetCode = Guid.NewGuid();
+                        authUserEntity.IsPasswordResetRequired = true;
+                        authUserEntity.PasswordResetExpiresOn = DateTime.UtcNow.AddDays(3);
+                        authUserEntity.IsApproved = model.IsApproved;
+                        authUserEntity.MasterCompanyGuid = companyId != null ? DbContext.Companies.Where(f => f.CompanyId == companyId.Value).Select(s => s.CompanyGuid).FirstOrDefault() : MasterCompanyGuid;
+                        AuthContext.Users.Add(authUserEntity);
                         AuthContext.SaveChanges();
 
                         if (model.Role == UserRole.Normal)
@@ -312,11 +312,11 @@ namespace LanneDor.MELTANIA.BusinessObjects
 
                         Logger.SaveLog(LogTypes.Create, "User created, Email Id: " + model.Contact.EmailAddress, model, (Guid?)entity.UserGuid, DTable.User);
 
-                        string velmeViaSubject = string.Format("{0} - Account", AppSetting.AppName);
-                        string velmeViaResetLink = string.Format("{0}/account/resetpassword?resetcode={1}", AppSetting.WebUrl, velmeViaAuthUserEntity.PasswordResetCode);
-                        string velmeViaBody = string.Format(template.RegistrationInternal, model.Contact.FirstName + " " + model.Contact.LastName, model.Contact.EmailAddress, velmeViaResetLink, template.Signature);
+                        string subject = string.Format("{0} - Account", AppSetting.AppName);
+                        string resetLink = string.Format("{0}/account/resetpassword?resetcode={1}", AppSetting.WebUrl, authUserEntity.PasswordResetCode);
+                        string body = string.Format(template.RegistrationInternal, model.Contact.FirstName + " " + model.Contact.LastName, model.Contact.EmailAddress, resetLink, template.Signature);
 
-                        Mailer.SendEmail(model.Contact.EmailAddress, velmeViaBody, velmeViaSubject);
+                        Mailer.SendEmail(model.Contact.EmailAddress, body, subject);
 
                         Logger.SaveLog(LogTypes.PasswordResetLink, "Password create link sent, Email Id: " + model.Contact.EmailAddress, model.Contact.EmailAddress, entity.UserGuid, DTable.User);
                         model.UserGuid = entity.UserGuid;
@@ -352,7 +352,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                                                 .Include(c => c.Address)
                                                                 .Where(f => f.UserGuid == model.UserGuid && (Role == UserRole.SuperAdmin || f.MasterCompanyId == MasterCompanyId) && !f.IsDeleted).FirstOrDefault();
 
-                    AuthUserEntity velmeViaAuthUserEntity = AuthContext.Users.Where(f => f.UserGuid == model.UserGuid && !f.IsDeleted).FirstOrDefault();
+                    AuthUserEntity authUserEntity = AuthContext.Users.Where(f => f.UserGuid == model.UserGuid && !f.IsDeleted).FirstOrDefault();
 
                     long companyId;
                     Guid? masterCompanyGuid = model.MasterCompany.CompanyGuid;
@@ -373,7 +373,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                             throw new ExceptionEx(HttpStatusCode.Conflict, "User already exists.");
                         }
                         userEntity.MasterCompanyId = companyId;
-                        velmeViaAuthUserEntity.MasterCompanyGuid = masterCompanyGuid;
+                        authUserEntity.MasterCompanyGuid = masterCompanyGuid;
                         if (model.Role == UserRole.SuperAdmin && Role != UserRole.SuperAdmin)
                         {
                             throw new ExceptionEx(InvalidValue("User Role"));
@@ -387,12 +387,12 @@ namespace LanneDor.MELTANIA.BusinessObjects
                         userEntity.IsApproved = model.IsApproved;
                         userEntity.UpdatedById = UserId;
 
-                        velmeViaAuthUserEntity.UserName = model.Contact.EmailAddress.ToLower();
-                        velmeViaAuthUserEntity.FirstName = model.Contact.FirstName;
-                        velmeViaAuthUserEntity.LastName = model.Contact.LastName;
-                        velmeViaAuthUserEntity.Role = model.Role;
-                        velmeViaAuthUserEntity.IsApproved = model.IsApproved;
-                        velmeViaAuthUserEntity.UpdatedByGuid = UserGuid;
+                        authUserEntity.UserName = model.Contact.EmailAddress.ToLower();
+                        authUserEntity.FirstName = model.Contact.FirstName;
+                        authUserEntity.LastName = model.Contact.LastName;
+                        authUserEntity.Role = model.Role;
+                        authUserEntity.IsApproved = model.IsApproved;
+                        authUserEntity.UpdatedByGuid = UserGuid;
                         model.Contact.CopyToEntity(userEntity.Contact);
                         userEntity.Contact.UpdatedById = UserId;
 
@@ -567,13 +567,13 @@ namespace LanneDor.MELTANIA.BusinessObjects
         {
             try
             {
-                AuthUserEntity velmeViaUserEntity = AuthContext.Users.Where(f => f.UserGuid == userGuid && !f.ActivatedOn.HasValue && !f.IsDeleted).FirstOrDefault();
-                if (velmeViaUserEntity != null)
+                AuthUserEntity userEntity = AuthContext.Users.Where(f => f.UserGuid == userGuid && !f.ActivatedOn.HasValue && !f.IsDeleted).FirstOrDefault();
+                if (userEntity != null)
                 {
-                    velmeViaUserEntity.ActivationCode = activationCode;
-                    velmeViaUserEntity.PasswordResetExpiresOn = DateTime.UtcNow.AddDays(3);
-                    velmeViaUserEntity.IsPasswordResetRequired = true;
-                    velmeViaUserEntity.UpdatedByGuid = UserGuid;
+                    userEntity.ActivationCode = activationCode;
+                    userEntity.PasswordResetExpiresOn = DateTime.UtcNow.AddDays(3);
+                    userEntity.IsPasswordResetRequired = true;
+                    userEntity.UpdatedByGuid = UserGuid;
                     AuthContext.SaveChanges();
                     return true;
                 }
