@@ -310,7 +310,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                             SaveUserCompanies(entity.UserId, model.CompanyList);
                         }
 
-                        Logger.SaveLog(LogTypes.Create, "User created, Email Id: " + model.Contact.EmailAddress, model, (Guid?)entity.UserGuid, DTable.User);
+                        Logger.SaveLog(LogTypes.Create, "User created, Email Id: " + model.Contact.EmailAddress, model, entity.UserGuid, DTable.User);
 
                         string subject = string.Format("{0} - Account", AppSetting.AppName);
                         string resetLink = string.Format("{0}/account/resetpassword?resetcode={1}", AppSetting.WebUrl, authUserEntity.PasswordResetCode);
