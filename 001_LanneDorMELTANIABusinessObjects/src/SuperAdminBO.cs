@@ -102,21 +102,21 @@ namespace LanneDor.MELTANIA.BusinessObjects
         {
             try
             {
-                var companies = AuthContext.Companies.Include(ek => ek.EncryptionKey).Include(m => m.MasterModules).Where(f => f.MasterCompanyGuid == companyGuid).FirstOrDefault();
-                if (companies != null)
+                var company = AuthContext.Companies.Include(ek => ek.EncryptionKey).Include(m => m.MasterModules).Where(f => f.MasterCompanyGuid == companyGuid).FirstOrDefault();
+                if (company != null)
                 {
                     Encryption encryption = null;
-                    if (companies.EncryptionKey != null)
+                    if (company.EncryptionKey != null)
                     {
-                        encryption = new Encryption(companies.EncryptionKey.Key, companies.EncryptionKey.IV);
+                        encryption = new Encryption(company.EncryptionKey.Key, company.EncryptionKey.IV);
                     }
                     else
                     {
                         encryption = new Encryption(AppSetting.EncryptionKey);
                     }
 
-                    var model = _commonBO.EntityToView(companies);
-                    model.Remarks = encryption.Decrypt(companies.Remarks);
+                    var model = _commonBO.EntityToView(company);
+                    model.Remarks = encryption.Decrypt(company.Remarks);
                     return model;
                 }
                 return null;
