@@ -744,8 +744,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
             try
             {
                 // Keys are the enum's numeric values and values its member names.
-                var list = Enum.GetValues(typeof(Module)).Cast<Module>().ToDictionary((Module t) => (int)t, (Module t) => t.ToString());
-                return list;
+                return Enum.GetValues(typeof(Module)).Cast<Module>().ToDictionary((Module t) => (int)t, (Module t) => t.ToString());
             }
             catch (Exception ex)
             {
