@@ -29,8 +29,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
 
         public async Task<Guid?> GetMasterCompanyGuid(string tenant)
         {
-            var masterCompanyGuid = await AuthContext.Companies.Where(f => f.Tenant.ToLower() == tenant.ToLower()).Select(s => s.MasterCompanyGuid).FirstOrDefaultAsync();
-            return masterCompanyGuid;
+            return await AuthContext.Companies.Where(f => f.Tenant.ToLower() == tenant.ToLower()).Select(s => s.MasterCompanyGuid).FirstOrDefaultAsync();
         }
 
         public bool CreateUser(User model)
