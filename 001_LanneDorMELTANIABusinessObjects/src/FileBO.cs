@@ -102,8 +102,8 @@ namespace LanneDor.MELTANIA.BusinessObjects
                             var allowedExtensions = AppSetting.AllowedExtensions.Split(new char[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries);
                             if (allowedExtensions != null && allowedExtensions.Length > 0)
                             {
-                                var allowed = Path.GetExtension(file.FileName);
-                                if (allowedExtensions.Contains(allowed, StringComparer.OrdinalIgnoreCase) == false)
+                                var extension = Path.GetExtension(file.FileName);
+                                if (allowedExtensions.Contains(extension, StringComparer.OrdinalIgnoreCase) == false)
                                 {
                                     throw new Exception(string.Format("The selected file format is not allowed.\n\nAllowed file formats are:\n{0}", AppSetting.AllowedExtensions));
                                 }
