@@ -19,16 +19,16 @@ namespace LanneDor.MELTANIA.BusinessObjects
             // Orders are filtered by master company, optional company and contract type;
             // ContractType.All or no type disables the type filter, and non-admins see only their
             // own companies.
-            var models = await DbContext.Orders.Include(c => c.Company).Include(c => c.Currency).Where(
+            var entities = await DbContext.Orders.Include(c => c.Company).Include(c => c.Currency).Where(
                             f => ((f.MasterCompanyId == MasterCompanyId)) &&
                                         (companyGuid.HasValue ? f.Company.CompanyGuid == companyGuid.Value : true) &&
                                             (!type.HasValue || (int?)type == (int?)ContractType.All || (int?)f.OrderType == (int?)type) &&
                                                     (HasAdminRole || UserCompanies.Contains(f.CompanyId)) &&
                                                         (!f.IsDeleted && !f.Company.IsDeleted)).ToListAsync();
 
-            if (models != null && models.Count > 0)
+            if (entities != null && entities.Count > 0)
             {
-                foreach (var entity in models)
+                foreach (var entity in entities)
                 {
                     var model = entityToModel.View(entity);
                     var remittances = GetRemittancePayments(model.OrderGuid.Value, DTable.Order, TransactionType.Cash);
