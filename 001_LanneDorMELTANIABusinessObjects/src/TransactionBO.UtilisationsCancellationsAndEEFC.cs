@@ -300,7 +300,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
             List<Currency> currencies = new List<Currency>();
             // Loads every stored rate from the earliest SQL Server datetime up to today; only
             // yesterday's rate per currency is picked from it below.
-            var currenciesResult = await iForex.GetDBSpotRates(new DateTime(1753, 1, 1), DateTime.Today);
+            var spotRates = await iForex.GetDBSpotRates(new DateTime(1753, 1, 1), DateTime.Today);
 
             // With no currency in the request, the currency is taken from the order's company, so
             // OrderGuid must then match an existing order and company, or the lookups below hit
@@ -310,15 +310,15 @@ namespace LanneDor.MELTANIA.BusinessObjects
                 var orderResult = DbContext.Orders
                     .Where(o => o.OrderGuid == request.OrderGuid).FirstOrDefault();
 
-                var currencyResult = DbContext.Companies
+                var companyResult = DbContext.Companies
                     .Where(c => c.CompanyId == orderResult.CompanyId).FirstOrDefault();
 
                 var currency = DbContext.Currencies
-                    .Where(cu => cu.CurrencyId == currencyResult.CurrencyId).FirstOrDefault();
+                    .Where(cu => cu.CurrencyId == companyResult.CurrencyId).FirstOrDefault();
 
                 // Only a rate with an effective date of yesterday is used; with none, the currency
                 // list stays empty and no rows are returned.
-                var currencyData = currenciesResult
+                var currencyData = spotRates
                     .Where(f => f.CurrencyCode == currency.CurrencyCode &&
                                 f.EffectiveDate.Date == DateTime.Today.AddDays(-1).Date)
                     .FirstOrDefault();
@@ -353,7 +353,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                 })
                 .FirstOrDefault();
 
-                var currencyData = currenciesResult
+                var currencyData = spotRates
                     .Where(f => f.CurrencyCode == currency.CurrencyCode &&
                                 f.EffectiveDate.Date == DateTime.Today.AddDays(-1).Date)
                     .FirstOrDefault();
