@@ -183,13 +183,13 @@ namespace LanneDor.MELTANIA.BusinessObjects
         private decimal GetRemittanceRealisedByBorrowing(Guid borrowingGuid, TransactionType category = TransactionType.Undefined)
         {
             decimal remittanceRealised = 0;
-            var linkedForwardPayments = DbContext.RemittancePayments.Include(b => b.Borrowing)
+            var borrowingPayments = DbContext.RemittancePayments.Include(b => b.Borrowing)
                                            .Where(f => f.Borrowing != null && f.Borrowing.BorrowingGuid == borrowingGuid && f.ReferenceType != TransactionType.BorrowingByBorrowing && f.ReferenceType != TransactionType.BorrowingSettlement
                                                   && (category==TransactionType.Undefined || f.ReferenceType == category) 
                                                   && !f.IsDeleted).ToList();
-            if(linkedForwardPayments != null && linkedForwardPayments.Count > 0)
+            if(borrowingPayments != null && borrowingPayments.Count > 0)
             {
-                foreach(var payment in linkedForwardPayments)
+                foreach(var payment in borrowingPayments)
                 {
                     //if payment is received in the borrowing Currency then we will use the same else we will convert value into borrowingCurrency using ExchangeRate
                     if (payment.LinkBorrowingId.HasValue)
