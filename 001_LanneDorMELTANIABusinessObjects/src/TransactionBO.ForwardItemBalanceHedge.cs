@@ -31,11 +31,11 @@ namespace LanneDor.MELTANIA.BusinessObjects
                        f.Forward.Company.CompanyGuid == companyGuid &&
                        f.Forward.ForwardType == ForwardType.Hedge &&
                        (contractType == null || f.Forward.ContractType == contractType) &&
-                       (HasAdminRole || UserCompanies.Contains((long)f.Forward.CompanyId)) &&
+                       (HasAdminRole || UserCompanies.Contains(f.Forward.CompanyId)) &&
                        !f.IsDeleted &&
-                       !(bool)f.Forward.IsDeleted &&
-                       !(bool)f.Forward.Company.IsDeleted
-           ).OrderBy(o => o.CreatedTimestamp); ;
+                       !f.Forward.IsDeleted &&
+                       !f.Forward.Company.IsDeleted
+           ).OrderBy(o => o.CreatedTimestamp);
 
             // Items matching the order come first; with orderGuid equal to Guid.Empty every item
             // matches here.
