@@ -27,7 +27,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                 .Include(f => f.Order).Include(f => f.Bank)
                 .Include(f => f.FromCurrency).Include(f => f.ToCurrency)
                 .Where(f => f.MasterCompanyId == this.MasterCompanyId &&
-                (int)f.ForwardType == 1
+                f.ForwardType == ForwardType.Simple
                 && (contractType == null || (f.ContractType == contractType.Value))
                 && (companyGuid == null || (f.Company != null && f.Company.CompanyGuid == companyGuid))
                 && (HasAdminRole || UserCompanies.Contains(f.CompanyId))
