@@ -279,7 +279,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                     ReferenceNo = model.ReferenceNo,
                     RemittancePaymentDate = model.BorrowingDate,
                     RemittancePaymentValue = model.FCYValue,
-                    ExchangeRate = entity.ConversionRate.HasValue ? entity.ConversionRate.Value : 1,
+                    ExchangeRate = entity.ConversionRate.HasValue ? entity.ConversionRate.Value : DefaultExchangeRate,
                     RemittancePaymentType = RemittancePaymentType.FCYProceedConversion,
                     Status = model.Status,
                 };
