@@ -205,7 +205,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                 // The filtered Include loads only the live type-2 payments for each order, so the
                 // sum below never counts advances or deleted rows. Orders whose company is deleted
                 // are left out even when the order itself is live.
-                List<OrderEntity> dbOrder = await DbContext.Orders.Include(c => c.Company).Include(rp => rp.RemittancePayments.Where(f => (int)f.RemittancePaymentType == 2 && !f.IsDeleted)).Where(f => f.MasterCompanyId == MasterCompanyId && (HasAdminRole || UserCompanies.Contains(f.CompanyId)) && !f.IsDeleted && !f.Company.IsDeleted).ToListAsync();
+                List<OrderEntity> dbOrder = await DbContext.Orders.Include(c => c.Company).Include(rp => rp.RemittancePayments.Where(f => f.RemittancePaymentType == RemittancePaymentType.DebitNote && !f.IsDeleted)).Where(f => f.MasterCompanyId == MasterCompanyId && (HasAdminRole || UserCompanies.Contains(f.CompanyId)) && !f.IsDeleted && !f.Company.IsDeleted).ToListAsync();
                 if (dbOrder != null)
                 {
                     foreach (OrderEntity entity in dbOrder)
@@ -259,7 +259,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                 // The f.Order != null test drops invoices with no order. Company visibility and
                 // deletion are then judged through the linked order's company, not through a
                 // company on the invoice itself.
-                List<InvoiceEntity> dbInvoice = await DbContext.Invoices.Include(o => o.Order).ThenInclude(c => c.Company).Include(rp => rp.RemittancePayments.Where(f => (int)f.RemittancePaymentType == 2 && !f.IsDeleted)).Where(f => f.MasterCompanyId == MasterCompanyId && f.Order != null && !f.Order.IsDeleted && (HasAdminRole || UserCompanies.Contains(f.Order.CompanyId)) && !f.IsDeleted && !f.Order.Company.IsDeleted).ToListAsync();
+                List<InvoiceEntity> dbInvoice = await DbContext.Invoices.Include(o => o.Order).ThenInclude(c => c.Company).Include(rp => rp.RemittancePayments.Where(f => f.RemittancePaymentType == RemittancePaymentType.DebitNote && !f.IsDeleted)).Where(f => f.MasterCompanyId == MasterCompanyId && f.Order != null && !f.Order.IsDeleted && (HasAdminRole || UserCompanies.Contains(f.Order.CompanyId)) && !f.IsDeleted && !f.Order.Company.IsDeleted).ToListAsync();
                 if (dbInvoice != null)
                 {
                     foreach (InvoiceEntity entity in dbInvoice)
@@ -286,11 +286,11 @@ namespace LanneDor.MELTANIA.BusinessObjects
             // Advance payments are those of type 1, limited through their order's company like the
             // lists above. Each one's outstanding balance is its value minus the value of the
             // type-2 payments linked to it through LinkRemittancePaymentId.
-            List<RemittancePaymentEntity> dbOrderRemPay = await DbContext.RemittancePayments.Include(r => r.Order).ThenInclude(o => o.Currency).Where(r => (int)r.RemittancePaymentType == 1 && r.MasterCompanyId == MasterCompanyId && (HasAdminRole || UserCompanies.Contains(r.Order.CompanyId)) && !r.IsDeleted).ToListAsync();
+            List<RemittancePaymentEntity> dbOrderRemPay = await DbContext.RemittancePayments.Include(r => r.Order).ThenInclude(o => o.Currency).Where(r => r.RemittancePaymentType == RemittancePaymentType.Advance && r.MasterCompanyId == MasterCompanyId && (HasAdminRole || UserCompanies.Contains(r.Order.CompanyId)) && !r.IsDeleted).ToListAsync();
             // This loads every linked type-2 payment for the tenant in one query, so the matching
             // below runs in memory and does not query once per advance. Only rows with both a link
             // and an invoice count toward the deduction.
-            List<RemittancePaymentEntity> dbCreditNoteRemPay = await DbContext.RemittancePayments.Where(r => r.LinkRemittancePaymentId != null && r.InvoiceId != null && (int)r.RemittancePaymentType == 2 && r.MasterCompanyId == MasterCompanyId && !r.IsDeleted).ToListAsync();
+            List<RemittancePaymentEntity> dbCreditNoteRemPay = await DbContext.RemittancePayments.Where(r => r.LinkRemittancePaymentId != null && r.InvoiceId != null && r.RemittancePaymentType == RemittancePaymentType.DebitNote && r.MasterCompanyId == MasterCompanyId && !r.IsDeleted).ToListAsync();
             if (dbOrderRemPay != null && dbOrderRemPay.Count > 0)
             {
                 foreach (RemittancePaymentEntity entity in dbOrderRemPay)
@@ -323,7 +323,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
         {
             // Unlike GetAdvanceRemittancePayments, this returns every live payment of the given
             // type, with no balance worked out and no company visibility filter.
-            return await DbContext.RemittancePayments.Include(r => r.Order).ThenInclude(o => o.Currency).Where(r => (int)r.RemittancePaymentType == (int)remittancePaymentType && r.MasterCompanyId == MasterCompanyId && !r.IsDeleted).ToListAsync();
+            return await DbContext.RemittancePayments.Include(r => r.Order).ThenInclude(o => o.Currency).Where(r => r.RemittancePaymentType == remittancePaymentType && r.MasterCompanyId == MasterCompanyId && !r.IsDeleted).ToListAsync();
         }
     }
 }
