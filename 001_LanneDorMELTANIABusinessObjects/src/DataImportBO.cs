@@ -290,14 +290,14 @@ namespace LanneDor.MELTANIA.BusinessObjects
             // This loads every linked type-2 payment for the tenant in one query, so the matching
             // below runs in memory and does not query once per advance. Only rows with both a link
             // and an invoice count toward the deduction.
-            List<RemittancePaymentEntity> dbCreditNoteRemPay = await DbContext.RemittancePayments.Where(r => r.LinkRemittancePaymentId != null && r.InvoiceId != null && r.RemittancePaymentType == RemittancePaymentType.DebitNote && r.MasterCompanyId == MasterCompanyId && !r.IsDeleted).ToListAsync();
+            List<RemittancePaymentEntity> dbInvoiceRemPay = await DbContext.RemittancePayments.Where(r => r.LinkRemittancePaymentId != null && r.InvoiceId != null && r.RemittancePaymentType == RemittancePaymentType.DebitNote && r.MasterCompanyId == MasterCompanyId && !r.IsDeleted).ToListAsync();
             if (dbOrderRemPay != null && dbOrderRemPay.Count > 0)
             {
                 foreach (RemittancePaymentEntity entity in dbOrderRemPay)
                 {
                     // FindAll never returns null. An advance with no linked rows falls to the else
                     // branch, and its full value stays outstanding.
-                    List<RemittancePaymentEntity> childRecords = dbCreditNoteRemPay.FindAll(f => f.LinkRemittancePaymentId == entity.RemittancePaymentId);
+                    List<RemittancePaymentEntity> childRecords = dbInvoiceRemPay.FindAll(f => f.LinkRemittancePaymentId == entity.RemittancePaymentId);
                     if (childRecords != null && childRecords.Count > 0)
                     {
                         // For example, an advance of 1000 with linked rows of 300 and 200 leaves a
