@@ -189,7 +189,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
         public async Task ProcessInvoiceExcelData(DataTable dt)
         {
             // Used as the default quantity of 1 when the Quantity cell is zero or blank.
-            int col = 1;
+            int quantity = 1;
             string error = string.Empty;
             if (dt != null && dt.Rows.Count > 0)
             {
@@ -399,7 +399,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
 
                                     if (entity.Quantity == 0)
                                     {
-                                        entity.Quantity = col;
+                                        entity.Quantity = quantity;
                                     }
                                     if (entity.SalesFC == 0)
                                     {
