@@ -278,20 +278,20 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                     else if (remittancePaymentType == RemittancePaymentType.Payment && entity.ReferenceType == TransactionType.AdvanceRemittance)
                                     {
                                         // get remittance for that order and contract type
-                                        List<RemittancePaymentEntity> paymentEntity = remPayList.FindAll(f => f.OrderId == entity.OrderId && f.ContractType == entity.ContractType);
+                                        List<RemittancePaymentEntity> advPayList = remPayList.FindAll(f => f.OrderId == entity.OrderId && f.ContractType == entity.ContractType);
                                         RemittancePaymentEntity existingRemPaymentEntity = null;
-                                        if (paymentEntity != null || paymentEntity.Count > 0)
+                                        if (advPayList != null || advPayList.Count > 0)
                                         {
                                             // A single advance for the order and contract type is
                                             // taken as is. With several, the reference contract
                                             // picks one.
-                                            if (paymentEntity.Count == 1)
+                                            if (advPayList.Count == 1)
                                             {
-                                                existingRemPaymentEntity = paymentEntity[0];
+                                                existingRemPaymentEntity = advPayList[0];
                                             }
                                             else
                                             {
-                                                existingRemPaymentEntity = paymentEntity.Find(f => Compare(f.ReferenceNo, referenceContract));
+                                                existingRemPaymentEntity = advPayList.Find(f => Compare(f.ReferenceNo, referenceContract));
                                             }
                                         }
                                         if (existingRemPaymentEntity == null)
@@ -433,8 +433,8 @@ namespace LanneDor.MELTANIA.BusinessObjects
                     // imported in full or not at all.
                     if (string.IsNullOrEmpty(error))
                     {
-                        int rImp = await DbContext.SaveChangesAsync();
-                        Logger.SaveLog(LogTypes.Import, string.Format("Remittance/Payment excel data imported, count: {0}", rImp));
+                        int count = await DbContext.SaveChangesAsync();
+                        Logger.SaveLog(LogTypes.Import, string.Format("Remittance/Payment excel data imported, count: {0}", count));
                     }
                 }
             }
