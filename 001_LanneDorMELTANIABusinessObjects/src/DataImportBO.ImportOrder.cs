@@ -83,8 +83,8 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                 OrderType = Enum.Parse<ContractType>(TrimString(dr["Type"]), true)
                             };
 
-                            var clientType = entity.OrderType;
-                            if (clientType == ContractType.Import || clientType == ContractType.Export)
+                            var orderType = entity.OrderType;
+                            if (orderType == ContractType.Import || orderType == ContractType.Export)
                             {
                                 var company = companies.Find(x => x.CompanyName.ToLower() == ToLower(dr["CompanyName"]));
                                 if (company == null)
