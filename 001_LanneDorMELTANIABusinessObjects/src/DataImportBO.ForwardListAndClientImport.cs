@@ -26,7 +26,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                                 .Include(c => c.Cancellations.Where(f => !f.IsDeleted))
                                 .Include(b => b.Borrowings.Where(b => !b.IsDeleted))
                                 .Where(b => b.MasterCompanyId == MasterCompanyId &&
-                                            (forwardType == ForwardType.Forward || (int)b.ForwardType == (int)forwardType) &&
+                                            (forwardType == ForwardType.Forward || b.ForwardType == forwardType) &&
                                             (HasAdminRole || UserCompanies.Contains(b.CompanyId)) && !b.IsDeleted && !b.Company.IsDeleted)
                                 .ToListAsync();
 
