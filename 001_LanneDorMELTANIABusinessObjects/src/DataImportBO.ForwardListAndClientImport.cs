@@ -78,7 +78,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                             CountryId = country?.CountryId ?? 0,
                         };
 
-                        var addresDBO = await DbContext.Addresses.AddAsync(address);
+                        await DbContext.Addresses.AddAsync(address);
                         // Saved here so that address.AddressId is populated before the client
                         // refers to it.
                         await DbContext.SaveChangesAsync();
