@@ -22,7 +22,7 @@ namespace LanneDor.MELTANIA.ViewModels
             CurrencyId = entity.CurrencyId;
             CurrencyCode = entity.CurrencyCode;
             CurrencySymbol = entity.CurrencySymbol;
-            CurrencyType = (CurrencyType)entity.CurrencyType;
+            CurrencyType = entity.CurrencyType;
         }
 
         public int? CurrencyId { get; set; }
