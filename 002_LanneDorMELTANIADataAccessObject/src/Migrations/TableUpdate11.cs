@@ -10,7 +10,7 @@ namespace LanneDor.MELTANIA.DataAccessObjects.Migrations
     public partial class TableUpdate11 : Migration
     {
         /// <summary>
-        /// Adds what the transaction pieces store or query beyond TableUpdate-10, all nullable
+        /// Adds what TransactionBO stores or queries beyond TableUpdate-10, all nullable
         /// (ContractStatus defaults to 0, OPEN): the forward item of a remittance payment, its user
         /// segment and order margin rate, a forward item's own order reference, a forward's
         /// contract status, the order, product and division columns and the Marketing table read by
