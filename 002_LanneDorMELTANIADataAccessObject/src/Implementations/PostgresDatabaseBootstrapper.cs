@@ -119,13 +119,13 @@ namespace LanneDor.MELTANIA.DataAccessObjects.Implementations
                     // migrated only after it migrates successfully.
                     if (migrated && databaseName.ToLower() == "meltania-auth")
                     {
-                        var authContext = dbContext as MELTANIAAuthDatabaseContext;
+                        var meltaNiaAuthDatabaseContext = dbContext as MELTANIAAuthDatabaseContext;
 
                         // Get list of all companies with connection strings
-                        List<MasterCompanyEntity> listMasterCompanyEntity = authContext.Companies.Include(ek => ek.EncryptionKey).OrderBy(o => o.CreatedTimestamp).Where(f => !string.IsNullOrEmpty(f.ConnectionString)).ToList();
+                        List<MasterCompanyEntity> listMasterCompanyEntity = meltaNiaAuthDatabaseContext.Companies.Include(ek => ek.EncryptionKey).OrderBy(o => o.CreatedTimestamp).Where(f => !string.IsNullOrEmpty(f.ConnectionString)).ToList();
 
                         // Get the company that uses the default connection string
-                        MasterCompanyEntity masterCompanyEntity = authContext.Companies.OrderBy(o => o.CreatedTimestamp).Where(f => string.IsNullOrEmpty(f.ConnectionString)).FirstOrDefault();
+                        MasterCompanyEntity masterCompanyEntity = meltaNiaAuthDatabaseContext.Companies.OrderBy(o => o.CreatedTimestamp).Where(f => string.IsNullOrEmpty(f.ConnectionString)).FirstOrDefault();
                         // Adds the oldest company without its own connection string, where there is
                         // one.
                         if (masterCompanyEntity != null)
