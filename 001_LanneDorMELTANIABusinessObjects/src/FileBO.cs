@@ -134,7 +134,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
 
                             file.FileGuid = fileData.FileGuid;
 
-                            var fileChunkIdentifier = Helper.GetRandomString2(4);
+                            var fileChunkIdentifier = Helper.GetRandomString(4);
                             fullPath = new FullPath
                             {
                                 ChunkIdentifier = fileChunkIdentifier,
