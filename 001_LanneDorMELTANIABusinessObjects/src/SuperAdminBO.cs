@@ -1019,8 +1019,8 @@ namespace LanneDor.MELTANIA.BusinessObjects
                 var dbContext = GetDBContext(connectionString);
                 try
                 {
-                    var tlcuser = await dbContext.Users.Where(f => f.UserGuid == userGuid).FirstOrDefaultAsync();
-                    if (tlcuser == null)
+                    var newUserEntity = await dbContext.Users.Where(f => f.UserGuid == userGuid).FirstOrDefaultAsync();
+                    if (newUserEntity == null)
                     {
                         // Address and contact are copied from the old tenant; zeroed ids and fresh
                         // guids make them insert as new rows. This needs the old company to exist,
@@ -1037,24 +1037,24 @@ namespace LanneDor.MELTANIA.BusinessObjects
 
                         await dbContext.SaveChangesAsync();
 
-                        tlcuser = new UserEntity();
-                        tlcuser.UserGuid = authUser.UserGuid;
-                        tlcuser.UserName = authUser.UserName;
-                        tlcuser.Role = authUser.Role;
-                        tlcuser.IsApproved = true;
-                        tlcuser.ContactId = contactEntity.ContactId;
-                        tlcuser.AddressId = addressEntity.AddressId;
-                        tlcuser.CreatedTimestamp = DateTime.UtcNow;
-                        dbContext.Users.Add(tlcuser);
+                        newUserEntity = new UserEntity();
+                        newUserEntity.UserGuid = authUser.UserGuid;
+                        newUserEntity.UserName = authUser.UserName;
+                        newUserEntity.Role = authUser.Role;
+                        newUserEntity.IsApproved = true;
+                        newUserEntity.ContactId = contactEntity.ContactId;
+                        newUserEntity.AddressId = addressEntity.AddressId;
+                        newUserEntity.CreatedTimestamp = DateTime.UtcNow;
+                        dbContext.Users.Add(newUserEntity);
                     }
 
-                    tlcuser.UpdatedTimestamp = DateTime.UtcNow;
+                    newUserEntity.UpdatedTimestamp = DateTime.UtcNow;
                     // Resolves the tenant-side master company id by guid; yields 0 when no master
                     // row matches.
-                    tlcuser.MasterCompanyId = dbContext.Companies.Where(f => f.CompanyGuid == newMasterCompanyGuid && f.IsMaster).Select(s => s.CompanyId).FirstOrDefault();
-                    tlcuser.Role = UserRole.Admin;
-                    tlcuser.IsApproved = true;
-                    tlcuser.IsDeleted = false;
+                    newUserEntity.MasterCompanyId = dbContext.Companies.Where(f => f.CompanyGuid == newMasterCompanyGuid && f.IsMaster).Select(s => s.CompanyId).FirstOrDefault();
+                    newUserEntity.Role = UserRole.Admin;
+                    newUserEntity.IsApproved = true;
+                    newUserEntity.IsDeleted = false;
                     await dbContext.SaveChangesAsync();
                 }
                 finally
