@@ -109,16 +109,16 @@ namespace LanneDor.MELTANIA.BusinessObjects
                 // Transfer categories are matched against the stored Payment or Receipt category
                 // rather than against themselves.
                 if (category == TransactionType.PaymentTransfer)
-                    queryFilteredBorrowings = query.Where(f => (int)f.Category == (int)TransactionType.Payment).OrderBy(o => o.CreatedTimestamp).ToList();
+                    queryFilteredBorrowings = query.Where(f => f.Category == TransactionType.Payment).OrderBy(o => o.CreatedTimestamp).ToList();
                 else if (category == TransactionType.ReceiptTransfer)
-                    queryFilteredBorrowings = query.Where(f => (int)f.Category == (int)TransactionType.Receipt).OrderBy(o => o.CreatedTimestamp).ToList();
+                    queryFilteredBorrowings = query.Where(f => f.Category == TransactionType.Receipt).OrderBy(o => o.CreatedTimestamp).ToList();
                 else if (category == TransactionType.Funding)
-                    queryFilteredBorrowings = query.Where(f => (int)f.Category == (int)TransactionType.Payment || (int)f.Category == (int)TransactionType.Receipt).OrderBy(o => o.Category).ThenBy(o => o.CreatedTimestamp).ToList();
+                    queryFilteredBorrowings = query.Where(f => f.Category == TransactionType.Payment || f.Category == TransactionType.Receipt).OrderBy(o => o.Category).ThenBy(o => o.CreatedTimestamp).ToList();
             }
             else if (transferCategory.HasValue && transferCategory.Value != TransactionType.Undefined)
             {
                 // The transfer category is compared directly with the stored category value.
-                queryFilteredBorrowings = query.Where(f => (int)f.Category == (int?)transferCategory).OrderBy(o => o.CreatedTimestamp).ToList();
+                queryFilteredBorrowings = query.Where(f => f.Category == transferCategory).OrderBy(o => o.CreatedTimestamp).ToList();
             }                                      
 
             if (queryFilteredBorrowings != null && queryFilteredBorrowings.Count > 0)

@@ -38,9 +38,9 @@ namespace LanneDor.MELTANIA.BusinessObjects
                 .Include(c => c.FromCurrency)
                 .Include(c => c.ToCurrency)
                 .Where(f => f.MasterCompanyId == MasterCompanyId
-                && (!forwardType.HasValue || forwardType== ForwardType.None || (int)f.ForwardType == (int)forwardType)
+                && (!forwardType.HasValue || forwardType== ForwardType.None || f.ForwardType == forwardType)
                 && (HasAdminRole || UserCompanies.Contains(f.CompanyId))
-                && (!request.ContractType.HasValue || (int)f.ContractType == (int)request.ContractType)
+                && (!request.ContractType.HasValue || f.ContractType == request.ContractType)
                 && (!request.CompanyGuid.HasValue || f.Company.CompanyGuid == request.CompanyGuid)
                 && !f.IsDeleted)
                 .OrderBy(o => o.CreatedTimestamp).ToList();
@@ -69,7 +69,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                 .Include(c => c.Bank)
                 .Where(f => f.MasterCompanyId == MasterCompanyId
                 && (!companyGuid.HasValue || companyGuid == Guid.Empty || f.Company.CompanyGuid == companyGuid)
-                && (!contractType.HasValue || (int)f.ContractType == (int)contractType)
+                && (!contractType.HasValue || f.ContractType == contractType)
                 && (!forwardGuid.HasValue || f.ForwardGuid == forwardGuid)
                 && !f.IsDeleted)
                 .OrderByDescending(o => o.ForwardId).ToList();
@@ -99,7 +99,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
                .Where(f => f.Forward.MasterCompanyId == MasterCompanyId
                && (!companyGuid.HasValue || f.Forward.Company.CompanyGuid == companyGuid)
                && (!orderGuid.HasValue || f.Order.OrderGuid == orderGuid)
-               && (!contractType.HasValue || (int)f.Forward.ContractType == (int)contractType)
+               && (!contractType.HasValue || f.Forward.ContractType == contractType)
                && (!forwardItemGuid.HasValue || f.ForwardItemGuid == forwardItemGuid)
                && !f.IsDeleted)
                .OrderByDescending(o => o.ForwardItemId).ToList();
@@ -127,7 +127,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
             var forwards = DbContext.Forwards
                 .Where(f => f.MasterCompanyId == MasterCompanyId
                 && (!companyGuid.HasValue || companyGuid == Guid.Empty || f.Company.CompanyGuid == companyGuid)
-                && (!contractType.HasValue || (int)f.ContractType == (int)contractType)
+                && (!contractType.HasValue || f.ContractType == contractType)
                 && (!currencyId.HasValue || currencyId == 0 || f.ToCurrencyId == currencyId)
                 && f.ContractStatus == ContractStatus.OPEN
                 && f.IsDeleted == false)

@@ -22,7 +22,7 @@ namespace LanneDor.MELTANIA.BusinessObjects
             var entities = await DbContext.Orders.Include(c => c.Company).Include(c => c.Currency).Where(
                             f => ((f.MasterCompanyId == MasterCompanyId)) &&
                                         (companyGuid.HasValue ? f.Company.CompanyGuid == companyGuid.Value : true) &&
-                                            (!type.HasValue || (int?)type == (int?)ContractType.All || (int?)f.OrderType == (int?)type) &&
+                                            (!type.HasValue || type == ContractType.All || f.OrderType == type) &&
                                                     (HasAdminRole || UserCompanies.Contains(f.CompanyId)) &&
                                                         (!f.IsDeleted && !f.Company.IsDeleted)).ToListAsync();
 
