@@ -16,10 +16,10 @@ namespace LanneDor.MELTANIA.BusinessObjects
         #region Order Import
 
         /// <summary>
-        /// The order import of the interface is this one, the fuller of the two forms of the job.
-        /// ProcessOrderExcelData in DataImportBO.OrdersAndShipments.cs, the other form (price
-        /// terms, receiving currency, opening ledger balance, FIFO borrowing; no division, product
-        /// or master company), stays a method of its own.
+        /// IDataImport's order import is ImportOrder. The public ProcessOrderExcelData in
+        /// DataImportBO.OrdersAndShipments.cs imports the other sheet layout (price terms,
+        /// receiving currency, opening ledger balance, FIFO borrowing; no division, product or
+        /// master company).
         /// </summary>
         Task IDataImport.ProcessOrderExcelData(DataTable dt)
         {

@@ -64,10 +64,10 @@ namespace LanneDor.MELTANIA.BusinessObjects
         }
 
         /// <summary>
-        /// ITransaction's outstanding list is served by the overload above, the fuller of the two
-        /// methods that do this job (the public GetForwardOutstandingList only filters on
-        /// ContractStatus): the forwards with hedge value left after remittances, cancellations and
-        /// borrowings, of the given to-currency when one other than 0 is given.
+        /// ITransaction's outstanding list, served by the overload above (the public
+        /// GetForwardOutstandingList only filters on ContractStatus): the forwards with hedge value
+        /// left after remittances, cancellations and borrowings, of the given to-currency when one
+        /// other than 0 is given.
         /// </summary>
         async Task<List<Forward>> ITransaction.GetForwardOutstandingList(Guid? companyGuid, ContractType? contractType, int? currencyId)
         {
